@@ -1,0 +1,89 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Obrovio
+{
+    [ToolboxItem(true)]
+    [DesignerCategory("QuateTia.RalreTro")]
+    public class XToolStripMenuItem : ToolStripMenuItem
+    {
+        string imageKey;
+
+        #region "PROPERTIES"
+
+        [Category("Appearance")]
+        [DefaultValue(null)]
+        public string ImageXamlKey
+        {
+            get { return imageKey; }
+            set
+            {
+                imageKey = value;
+                SetImage();
+            }
+        }
+
+        #endregion
+        #region "EVENTS"
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            // Rebuilding on every paint makes the icon follow the parent's current
+            // ImageScalingSize.
+            SetImage();
+
+            base.OnPaint(e);
+        }
+
+        #endregion
+        #region "PRIVATE METHODS"
+
+        /// <summary>
+        /// Re-renders the icon from the XAML resource at the owning strip's ImageScalingSize, or at
+        /// the current image size when there is no parent. With neither, it returns before
+        /// Invalidate and the image stays as it is. A key missing from loaded resources throws.
+        /// </summary>
+        void SetImage()
+        {
+            if (DesignMode)
+            {
+                return;
+            }
+
+            // Blank key or resources not yet loaded: only Invalidate runs.
+            if (!string.IsNullOrWhiteSpace(imageKey) && XamlRenderer.IsLoaded)
+            {
+                if (!XamlRenderer.Exists(imageKey))
+                {
+                    throw new NotSupportedException($"'{imageKey}' is not available in XAML resources.");
+                }
+
+                Size itemSize;
+
+                if (Parent != null)
+                {
+                    itemSize = Parent.ImageScalingSize;
+                }
+                else if (Image != null)
+                {
+                    itemSize = Image.Size;
+                }
+                else
+                {
+                    return;
+                }
+
+                Image = (Image)XamlRenderer.Get(imageKey, itemSize.Width, itemSize.Height, 96, null);
+            }
+
+            if (!IsDisposed)
+            {
+                Invalidate();
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,5 @@
+#pragma warning disable 8981
+internal sealed class 矠 {
+   internal static 矠 ato;
+}
+#pragma warning restore

@@ -1,0 +1,5 @@
+#pragma warning disable 8981
+internal sealed class 矱 {
+   internal static 矱 auj;
+}
+#pragma warning restore

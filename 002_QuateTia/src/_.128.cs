@@ -1,0 +1,5 @@
+#pragma warning disable 8981
+internal sealed class 矶 {
+   internal static 矶 auw;
+}
+#pragma warning restore

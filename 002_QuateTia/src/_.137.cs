@@ -1,0 +1,5 @@
+#pragma warning disable 8981
+internal sealed class 矿 {
+   internal static 矿 avg;
+}
+#pragma warning restore

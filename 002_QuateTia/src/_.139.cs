@@ -1,0 +1,5 @@
+#pragma warning disable 8981
+internal sealed class 码 {
+   internal static 码 avl;
+}
+#pragma warning restore

@@ -1,0 +1,5 @@
+#pragma warning disable 8981
+internal sealed class 砄 {
+   internal static 砄 avo;
+}
+#pragma warning restore

@@ -1,0 +1,5 @@
+#pragma warning disable 8981
+internal sealed class 砆 {
+   internal static 砆 avq;
+}
+#pragma warning restore

@@ -1,0 +1,5 @@
+#pragma warning disable 8981
+internal sealed class 砉 {
+   internal static 砉 avt;
+}
+#pragma warning restore

@@ -1,0 +1,5 @@
+#pragma warning disable 8981
+internal sealed class 砝 {
+   internal static 砝 axe;
+}
+#pragma warning restore

@@ -1,0 +1,5 @@
+#pragma warning disable 8981
+internal sealed class 砡 {
+   internal static 砡 axi;
+}
+#pragma warning restore

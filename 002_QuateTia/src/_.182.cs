@@ -1,0 +1,5 @@
+#pragma warning disable 8981
+internal sealed class 砬 {
+   internal static 砬 axu;
+}
+#pragma warning restore

@@ -1,0 +1,5 @@
+#pragma warning disable 8981
+internal sealed class 瞘 {
+   internal static 瞘 aoj;
+}
+#pragma warning restore

@@ -1,0 +1,5 @@
+#pragma warning disable 8981
+internal sealed class 瞝 {
+   internal static 瞝 aoo;
+}
+#pragma warning restore

@@ -1,0 +1,5 @@
+#pragma warning disable 8981
+internal sealed class 瞰 {
+   internal static 瞰 aqz;
+}
+#pragma warning restore

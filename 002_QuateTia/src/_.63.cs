@@ -1,0 +1,5 @@
+#pragma warning disable 8981
+internal sealed class 瞵 {
+   internal static 瞵 are;
+}
+#pragma warning restore

@@ -1,0 +1,5 @@
+#pragma warning disable 8981
+internal sealed class 瞾 {
+   internal static 瞾 arn;
+}
+#pragma warning restore

@@ -1,0 +1,5 @@
+#pragma warning disable 8981
+internal sealed class 矌 {
+   internal static 矌 asj;
+}
+#pragma warning restore
