@@ -69,7 +69,7 @@ public class XLogger
         AppName = entryAssembly.GetName().Name;
         try
         {
-            ProcessId = Environment.ProcessId;
+            ProcessId = Process.GetCurrentProcess().Id;
         }
         catch
         {

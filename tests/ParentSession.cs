@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Obrovio.Tests
+{
+/// <summary>
+/// Runs the README's start: the parent stand-in, which starts ObrovioRpc, under the test's display.
+/// </summary>
+internal sealed class ParentSession : IDisposable
+{
+    public static readonly string BinFolder = Path.GetDirectoryName(typeof(ParentSession).Assembly.Location);
+    private readonly Process parent;
+    private readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+
+    public ParentSession(bool legacyMode = true)
+    {
+        parent = Start("ObrovioParent.exe", "ObrovioRpc.exe " + legacyMode, redirect: true);
+        parent.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
+        parent.BeginOutputReadLine();
+        RpcPid = int.Parse(Expect("started ").Substring(8));
+        Expect("connected");
+    }
+
+    public int RpcPid { get; }
+
+    public Process Rpc => Process.GetProcessById(RpcPid);
+
+    public static Process Start(string exe, string args, bool redirect = false)
+    {
+        return Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(BinFolder, exe)}\" {args}")
+        {
+            UseShellExecute = false,
+            RedirectStandardInput = redirect,
+            RedirectStandardOutput = redirect,
+            WorkingDirectory = BinFolder,
+        });
+    }
+
+    /// <summary>
+    /// The ids of the windows mapped on the display now.
+    /// </summary>
+    public static string[] VisibleWindows()
+    {
+        var xdotool = Process.Start(new ProcessStartInfo("xdotool", "search --onlyvisible --name .*") { UseShellExecute = false, RedirectStandardOutput = true });
+        var output = xdotool.StandardOutput.ReadToEnd();
+        xdotool.WaitForExit();
+        return output.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+    }
+
+    public string Send(string line, string expected = "answer ")
+    {
+        parent.StandardInput.WriteLine(line);
+        return Expect(expected);
+    }
+
+    /// <summary>
+    /// The next line the parent prints that starts with prefix; earlier lines are skipped.
+    /// </summary>
+    public string Expect(string prefix, int timeout = 20000)
+    {
+        var watch = Stopwatch.StartNew();
+        while (lines.TryTake(out var line, Math.Max(0, timeout - (int)watch.ElapsedMilliseconds)))
+        {
+            if (line.StartsWith(prefix))
+            {
+                return line;
+            }
+        }
+        throw new TimeoutException("The parent printed no line starting with " + prefix);
+    }
+
+    /// <summary>
+    /// True when a line starting with prefix comes within the time given.
+    /// </summary>
+    public bool Prints(string prefix, int timeout)
+    {
+        try
+        {
+            Expect(prefix, timeout);
+            return true;
+        }
+        catch (TimeoutException)
+        {
+            return false;
+        }
+    }
+
+    public void Dispose()
+    {
+        foreach (var process in new[] { parent }.Concat(Process.GetProcesses().Where(p => p.Id == RpcPid)))
+        {
+            if (!process.HasExited)
+            {
+                process.Kill();
+            }
+        }
+    }
+}
+}
