@@ -53,7 +53,7 @@ public class ObrovioRpcTests
         using (var session = new ParentSession())
         {
             session.Send("dispose", "exited ");
-            log = File.ReadAllLines(Path.Combine(Path.GetTempPath(), "ObrovioRpcLog.txt")).Where(l => l.Contains("|" + session.RpcPid + "|")).ToArray();
+            log = ParentSession.LogOf(session.RpcPid);
         }
         Assert.Contains(log, l => l.Contains("|Program|Main2|0|args=ObrovioRpcCommands") && l.EndsWith(",ObrovioParent,True"));
         Assert.Contains(log, l => l.EndsWith("|Program|Main2|-1|=Shutdown"));

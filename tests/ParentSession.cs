@@ -31,15 +31,37 @@ internal sealed class ParentSession : IDisposable
 
     public Process Rpc => Process.GetProcessById(RpcPid);
 
-    public static Process Start(string exe, string args, bool redirect = false)
+    public static Process Start(string exe, string args, bool redirect = false, string configHome = null)
     {
-        return Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(BinFolder, exe)}\" {args}")
+        var startInfo = new ProcessStartInfo("mono", $"\"{Path.Combine(BinFolder, exe)}\" {args}")
         {
             UseShellExecute = false,
             RedirectStandardInput = redirect,
             RedirectStandardOutput = redirect,
             WorkingDirectory = BinFolder,
-        });
+        };
+        if (configHome != null)
+        {
+            // Mono's application data folder.
+            startInfo.EnvironmentVariables["XDG_CONFIG_HOME"] = configHome;
+        }
+        return Process.Start(startInfo);
+    }
+
+    /// <summary>
+    /// The lines of ObrovioRpc's log written by the process with this id.
+    /// </summary>
+    public static string[] LogOf(int processId)
+    {
+        return File.ReadAllLines(Path.Combine(Path.GetTempPath(), "ObrovioRpcLog.txt")).Where(l => l.Contains("|" + processId + "|")).ToArray();
+    }
+
+    /// <summary>
+    /// Presses keys on the display, such as "ctrl+F5".
+    /// </summary>
+    public static void Press(string keys)
+    {
+        Process.Start(new ProcessStartInfo("xdotool", "key " + keys) { UseShellExecute = false }).WaitForExit();
     }
 
     /// <summary>

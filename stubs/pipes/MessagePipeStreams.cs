@@ -45,7 +45,7 @@ public abstract class PipeStream : IDisposable
         {
             return 0;
         }
-        return EndRead(await Inner.ReadAsync(buffer, offset, Math.Min(count, remaining), cancellationToken).ConfigureAwait(false));
+        return EndRead(await Cancellable(() => Inner.ReadAsync(buffer, offset, Math.Min(count, remaining), cancellationToken), cancellationToken).ConfigureAwait(false));
     }
 
     public void Write(byte[] buffer, int offset, int count)
@@ -73,6 +73,25 @@ public abstract class PipeStream : IDisposable
         Inner.Dispose();
     }
 
+    /// <summary>
+    /// Mono's pipes on Linux let a pending wait or read run on when its token is cancelled; the
+    /// stream is closed instead, and the operation ends as cancelled, as on Windows.
+    /// </summary>
+    protected async Task<T> Cancellable<T>(Func<Task<T>> operation, CancellationToken cancellationToken)
+    {
+        using (cancellationToken.Register(Inner.Dispose))
+        {
+            try
+            {
+                return await operation().ConfigureAwait(false);
+            }
+            catch (Exception) when (cancellationToken.IsCancellationRequested)
+            {
+                throw new OperationCanceledException(cancellationToken);
+            }
+        }
+    }
+
     private static byte[] Frame(byte[] buffer, int offset, int count)
     {
         var message = new byte[count + 4];
@@ -88,7 +107,7 @@ public abstract class PipeStream : IDisposable
     {
         for (int read = 0; read < header.Length;)
         {
-            int n = await Inner.ReadAsync(header, read, header.Length - read, cancellationToken).ConfigureAwait(false);
+            int n = await Cancellable(() => Inner.ReadAsync(header, read, header.Length - read, cancellationToken), cancellationToken).ConfigureAwait(false);
             if (n == 0)
             {
                 return false;
@@ -130,7 +149,7 @@ public sealed class NamedPipeServerStream : PipeStream
 
     public Task WaitForConnectionAsync(CancellationToken cancellationToken)
     {
-        return inner.WaitForConnectionAsync(cancellationToken);
+        return Cancellable(async () => { await inner.WaitForConnectionAsync(cancellationToken).ConfigureAwait(false); return true; }, cancellationToken);
     }
 
     public void Disconnect()
@@ -157,7 +176,7 @@ public sealed class NamedPipeClientStream : PipeStream
 
     public Task ConnectAsync(int timeout, CancellationToken cancellationToken)
     {
-        return inner.ConnectAsync(timeout, cancellationToken);
+        return Cancellable(async () => { await inner.ConnectAsync(timeout, cancellationToken).ConfigureAwait(false); return true; }, cancellationToken);
     }
 }
 }

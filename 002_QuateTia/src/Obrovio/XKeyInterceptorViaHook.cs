@@ -90,7 +90,7 @@ public sealed class XKeyInterceptorViaHook : IKeyInterceptor
                 {
                     // Modifier state is not in the hook data, so it is read from the current key
                     // state.
-                    if (kvp.Value.KeyValue == kbdInput)
+                    if ((int)kvp.Value.KeyCode == kbdInput)
                     {
                         Keys key = GetModifierKey();
                         bool win = GetModifierWinKey();

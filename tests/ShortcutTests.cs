@@ -1,0 +1,130 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Obrovio.Tests
+{
+public class ShortcutTests
+{
+    [Fact]
+    public void LegacyModeRegistersPressesAndUnregisters()
+    {
+        using (var session = new ParentSession(true))
+        {
+            Assert.Equal("answer True", session.Send("register 1 Control, F5"));
+            Assert.Equal("answer False", session.Send("register 2 Control, F5"));
+            ParentSession.Press("ctrl+F5");
+            Assert.Equal("hotkey 1", session.Expect("hotkey "));
+            Assert.Equal("answer True", session.Send("unregister 1"));
+            ParentSession.Press("ctrl+F5");
+            Assert.False(session.Prints("hotkey ", 2000));
+        }
+    }
+
+    [Fact]
+    public void MixerModeFallsBackToTheHookForAKeyHeldElsewhere()
+    {
+        using (var holder = new Form())
+        {
+            // This process holds Ctrl+F7, so ObrovioRpc's form can't take it.
+            Assert.True(NativeMethods.RegisterHotKey(holder.Handle, 70, (int)NativeMethods.MOD_CONTROL, (int)Keys.F7));
+            try
+            {
+                using (var session = new ParentSession(false))
+                {
+                    Assert.Equal("answer True", session.Send("register 1 Control, F7"));
+                    ParentSession.Press("ctrl+F7");
+                    Assert.Equal("hotkey 1", session.Expect("hotkey "));
+                }
+            }
+            finally
+            {
+                NativeMethods.UnregisterHotKey(holder.Handle, 70);
+            }
+        }
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void HookResultIsTheAnswerAndAnUnhandledKeyGoesOnToTheNextHook(bool answer)
+    {
+        var passedOn = 0;
+        NativeMethods.LowLevelProc next = (code, wParam, lParam) =>
+        {
+            if (wParam == NativeMethods.WM_KEYDOWN && Marshal.ReadInt32(lParam) == (int)Keys.F8)
+            {
+                Interlocked.Increment(ref passedOn);
+            }
+            return IntPtr.Zero;
+        };
+        var nextHook = NativeMethods.SetWindowsHookEx2(NativeMethods.WH_KEYBOARD_LL, next);
+        var pressed = new ManualResetEventSlim();
+        using (var hook = new XKeyInterceptorViaHook { HotKey = id => { pressed.Set(); return answer; } })
+        {
+            hook.RegisterHotKey(4, Keys.Control | Keys.F8, false);
+            ParentSession.Press("ctrl+F8");
+            Assert.True(pressed.Wait(5000));
+            Thread.Sleep(500);
+        }
+        NativeMethods.UnhookWindowsHookEx(nextHook);
+        GC.KeepAlive(next);
+        Assert.Equal(answer ? 0 : 1, passedOn);
+    }
+
+    [Fact]
+    public void NoneRegistersWithoutGrabbingAKey()
+    {
+        using (var session = new ParentSession(true))
+        {
+            Assert.Equal("answer True", session.Send("register 3 None"));
+            Assert.DoesNotContain(ParentSession.LogOf(session.RpcPid), l => l.Contains("Exception"));
+        }
+    }
+
+    [Fact]
+    public void AutoCloserEndsTheProcessWhenTheParentIsGone()
+    {
+        var name = "ObrovioAutoClose" + Process.GetCurrentProcess().Id;
+        using (var notifications = new XNamedPipeServer(name + "N"))
+        {
+            var rpc = ParentSession.Start("ObrovioRpc.exe", $"{name}C {name}N NoSuchParentProcess true");
+            Assert.True(rpc.WaitForExit(90000));
+        }
+    }
+
+    [Fact]
+    public void MemoryCleanerCollectsMemory()
+    {
+        NativeMethods.CollectMemory();
+    }
+
+    [Theory]
+    [InlineData("All", false)]
+    [InlineData("KeyInterceptorRpcClient", false)]
+    [InlineData("AutoCloser MemoryCleaner Connect", true)]
+    public void DisablesFileTurnsFeaturesOff(string disables, bool keepsRunning)
+    {
+        var configHome = Path.Combine(Path.GetTempPath(), "ObrovioDisables" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(configHome, "Quatetia", "Obrovio"));
+        File.WriteAllText(Path.Combine(configHome, "Quatetia", "Obrovio", "obroviorpc_disables.txt"), disables);
+        var rpc = ParentSession.Start("ObrovioRpc.exe", "NoCommands NoNotifications NoSuchParentProcess true", configHome: configHome);
+        Assert.Equal(keepsRunning, !rpc.WaitForExit(15000));
+        if (keepsRunning)
+        {
+            rpc.Kill();
+        }
+        rpc.WaitForExit();
+
+        var log = ParentSession.LogOf(rpc.Id);
+        var warned = disables.Split(' ').Where(feature => feature != "All").Select(feature => $"|Program|Main2|1|{feature}=False");
+        Assert.All(warned, warning => Assert.Contains(log, l => l.EndsWith(warning)));
+        Assert.Equal(disables == "All", log.Length == 0);
+    }
+}
+}
