@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
 
@@ -89,7 +88,7 @@ public class ObrovioRpcTests
         var name = "ObrovioRpcTest" + Process.GetCurrentProcess().Id;
         using (var notifications = new XNamedPipeServer(name + "N"))
         {
-            Task.Run(() => notifications.Listen(true, (byte[] data, out byte[] answer) => { answer = null; return true; }, null)).Wait();
+            ParentSession.OffTheTestContext(() => notifications.Listen(true, (byte[] data, out byte[] answer) => { answer = null; return true; }, null));
             var rpc = ParentSession.Start("ObrovioRpc.exe", $"{name}C {name}N ObrovioParent true");
             try
             {
@@ -115,8 +114,8 @@ public class ObrovioRpcTests
         using (var server = new XNamedPipeServer(name))
         using (var client = new XNamedPipeClient(name))
         {
-            // Listening from a pool thread posts the handler to the pool, not to this blocked thread.
-            Task.Run(() => server.Listen(true, (byte[] data, out byte[] answer) => { answer = Enumerable.Reverse(data).ToArray(); return true; }, null)).Wait();
+            // Listening off the test's context posts the handler to the pool, not to this blocked thread.
+            ParentSession.OffTheTestContext(() => server.Listen(true, (byte[] data, out byte[] answer) => { answer = Enumerable.Reverse(data).ToArray(); return true; }, null));
             client.Connect(3000);
             Assert.Equal(Enumerable.Reverse(message), client.Write(message));
         }

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -62,6 +63,17 @@ internal sealed class ParentSession : IDisposable
     public static void Press(string keys)
     {
         Process.Start(new ProcessStartInfo("xdotool", "key " + keys) { UseShellExecute = false }).WaitForExit();
+    }
+
+    /// <summary>
+    /// Runs a call that captures the caller's synchronization context on a thread of its own:
+    /// xunit waits at the end of a test for every operation started on the test's context.
+    /// </summary>
+    public static void OffTheTestContext(Action action)
+    {
+        var thread = new Thread(() => action());
+        thread.Start();
+        thread.Join();
     }
 
     /// <summary>

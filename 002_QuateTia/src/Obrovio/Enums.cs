@@ -11,7 +11,9 @@ namespace Obrovio
         ValueUpdatedOnPaint,
         ValueChangedByCode,
         MinimumReached,
-        MaximumReached
+        MaximumReached,
+        MouseWheel,
+        Key
     }
 
     [Serializable]

@@ -1295,7 +1295,7 @@ public class XButton : XButtonBase, IButtonControl
                 // Rescales the 96-DPI image with the current scale factor. For example, 32x32 at a
                 // factor of 1.5 becomes 48x48. At factor 1 the source instance is used as it is.
                 if (XForm.ScaleFactor.Width != 1 || XForm.ScaleFactor.Height != 1)
-                    imageToUse = image96Dpi.GetThumbnailImage((int)(image96Dpi.Width * XForm.ScaleFactor.Width), (int)(image96Dpi.Height * XForm.ScaleFactor.Height), null, nint.Zero);
+                    imageToUse = image96Dpi.GetThumbnailImage((int)(image96Dpi.Width * XForm.ScaleFactor.Width), (int)(image96Dpi.Height * XForm.ScaleFactor.Height), null, IntPtr.Zero);
                 else
                     imageToUse = image96Dpi;
             }

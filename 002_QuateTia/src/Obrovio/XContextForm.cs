@@ -310,7 +310,7 @@ namespace Obrovio
             var gp = new GraphicsPath();
 
             // Half-width of the arrow base: 10 pixels at scale 1, so the base is 20 wide.
-            int curve = (int)(10 * ScaleFactor.Width);
+            int curve = (int)(10 * XForm.ScaleFactor.Width);
             int left = 0;
             int top = 0;
 
@@ -540,8 +540,8 @@ namespace Obrovio
                     btn.Click += BtnRemove_Click;
                     // The X is placed over the control's top-right corner: 7 pixels left of its
                     // right edge and 4 above its top at scale 1, with a size of 11x11.
-                    btn.Location = new Point(control.Bounds.Right - (int)(7 * ScaleFactor.Width), control.Bounds.Top - (int)(4 * ScaleFactor.Height));
-                    btn.Size = new Size((int)(11 * ScaleFactor.Width), (int)(11 * ScaleFactor.Height));
+                    btn.Location = new Point(control.Bounds.Right - (int)(7 * XForm.ScaleFactor.Width), control.Bounds.Top - (int)(4 * XForm.ScaleFactor.Height));
+                    btn.Size = new Size((int)(11 * XForm.ScaleFactor.Width), (int)(11 * XForm.ScaleFactor.Height));
                     // Added before the control so that it is on top in z-order.
                     btn.Tag = control;
                     pnlControls.Controls.Add(btn);

@@ -8,7 +8,7 @@ namespace Obrovio
     /// <summary>
     /// Creates data objects of files to be used in drag and drop operations.
     /// </summary>
-    public static class XDataObject
+    public partial class XDataObject
     {
         /// <summary>
         /// Creates an object that can be used on a drop operation

@@ -9,7 +9,7 @@ namespace Obrovio
 /// </summary>
 public static class XMessageBox
 {
-    private static readonly string AssemblyNameCache = Path.GetFileNameWithoutExtension(Environment.ProcessPath);
+    private static readonly string AssemblyNameCache = Path.GetFileNameWithoutExtension(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
 
     public static string AssemblyName => AssemblyNameCache;
 

@@ -222,8 +222,8 @@ namespace Obrovio
 			set
 			{
 				// Setting Value in code is clamped to the range and raises ValueChanged with cause
-				// Code only if the value really changes.
-				SetValue(value, XValueChangedCause.Code);
+				// ValueChangedByCode only if the value really changes.
+				SetValue(value, XValueChangedCause.ValueChangedByCode);
 			}
 		}
 
@@ -428,7 +428,7 @@ namespace Obrovio
 					return;
 				}
 
-				SetValueUsingX(e.X,XValueChangedCause.Mouse);
+				SetValueUsingX(e.X,XValueChangedCause.MouseDrag);
 			}
 			catch (Exception)
 			{
@@ -458,7 +458,7 @@ namespace Obrovio
 
 			if (e.Button == MouseButtons.Left)
 			{
-				SetValueUsingX(e.X,XValueChangedCause.Mouse);
+				SetValueUsingX(e.X,XValueChangedCause.MouseClick);
 			}
 		}
 
@@ -466,9 +466,9 @@ namespace Obrovio
 		{
 			// Wheel up lowers the value and wheel down raises it, by SmallChange each notch.
 			if(e.Delta>0)
-				SetValue(currentValue - smallChange, XValueChangedCause.Mouse);
+				SetValue(currentValue - smallChange, XValueChangedCause.MouseWheel);
 			else
-				SetValue(currentValue + smallChange, XValueChangedCause.Mouse);
+				SetValue(currentValue + smallChange, XValueChangedCause.MouseWheel);
 			base.OnMouseWheel(e);
 		}
 

@@ -3685,7 +3685,7 @@ namespace Obrovio
 			int num = -1;
 			if (image == null && this.imageList != null)
 			{
-				int actualIndex = tabPage.ImageIndexer.ActualIndex;
+				int actualIndex = tabPage.ImageIndexHelper.ActualIndex;
 				if (actualIndex >= 0 && actualIndex < this.imageList.Images.Count)
 				{
 					num = actualIndex;

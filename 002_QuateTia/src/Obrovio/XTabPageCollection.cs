@@ -30,13 +30,13 @@ namespace Obrovio
         {
             get
             {
-                // Counts only pages whose TabPageType is TabPage, so Count can be lower than
+                // Counts only pages whose TabPageType is Normal, so Count can be lower than
                 // CountAll and must not be used to check indexes against Controls.
                 int count = 0;
                 // The cast throws InvalidCastException if the owner holds any control that is not
                 // an XTabPage.
                 foreach (XTabPage page in _owner.Controls)
-                    if (page.TabPageType == XTabPageType.TabPage) count++;
+                    if (page.TabPageType == XTabPageType.Normal) count++;
                 return count;
             }
         }

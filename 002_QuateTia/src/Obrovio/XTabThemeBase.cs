@@ -700,12 +700,12 @@ namespace Obrovio
                     var imageList = owner.ImageList;
                     if (imageList is not null)
                     {
-                        var actualIndex = tabPage.HotImageIndexer.ActualIndex;
+                        var actualIndex = tabPage.HotImageIndexHelper.ActualIndex;
                         // An out-of-range index yields no image rather than an exception, so a
                         // stale index in an image list is ignored.
                         if (actualIndex >= 0 && actualIndex < imageList.Images.Count)
                         {
-                            image = imageList.Images[tabPage.HotImageIndexer.ActualIndex];
+                            image = imageList.Images[tabPage.HotImageIndexHelper.ActualIndex];
                         }
                     }
                 }
@@ -722,10 +722,10 @@ namespace Obrovio
                     var imageList = owner.ImageList;
                     if (imageList is not null)
                     {
-                        var actualIndex = tabPage.ImageIndexer.ActualIndex;
+                        var actualIndex = tabPage.ImageIndexHelper.ActualIndex;
                         if (actualIndex >= 0 && actualIndex < imageList.Images.Count)
                         {
-                            image = imageList.Images[tabPage.ImageIndexer.ActualIndex];
+                            image = imageList.Images[tabPage.ImageIndexHelper.ActualIndex];
                         }
                     }
                 }

@@ -1,4 +1,4 @@
-namespace QuateTia.RalreTro;
+namespace Obrovio;
 
 /// <summary>
 /// Clip bounds in the same units as its users; nothing enforces ClipStart &lt;= ClipEnd.

@@ -10,7 +10,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 
-namespace QuateTia.RalreTro
+namespace Obrovio
 {
 
 /// <summary>

@@ -7,13 +7,13 @@ using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Text;
 
-namespace QuateTia.RalreTro;
+namespace Obrovio;
 
 /// <summary>
 /// OLE data object kept as a list of format and medium pairs. It offers CF_HDROP paths, file group
 /// descriptors, per-file content streams and a drag image.
 /// </summary>
-public class XDataObject : IDataObject, IDisposable
+public partial class XDataObject : IDataObject, IDisposable
 {
     readonly List<ComDataObject> dataObjects = [];
 
@@ -345,18 +345,18 @@ public class XDataObject : IDataObject, IDisposable
 
         try
         {
-            NativeMethods.ShDragImage dragImage = default;
-            dragImage.SizeDragImage.CX = bitmap.Width;
-            dragImage.SizeDragImage.CY = bitmap.Height;
-            dragImage.offset.X = cursorOffset.X;
-            dragImage.offset.Y = cursorOffset.Y;
+            NativeMethods.SHDRAGIMAGE dragImage = default;
+            dragImage.sizeDragImage.CX = bitmap.Width;
+            dragImage.sizeDragImage.CY = bitmap.Height;
+            dragImage.ptOffset.X = cursorOffset.X;
+            dragImage.ptOffset.Y = cursorOffset.Y;
             // The white background becomes transparent through ColorKey.
             dragImage.hbmpDragImage = bitmap.GetHbitmap(Color.White);
-            dragImage.ColorKey = Color.White.ToArgb();
+            dragImage.crColorKey = Color.White.ToArgb();
 
             try
             {
-                IDragSourceHelper dragSourceHelper = (IDragSourceHelper)new DragDropHelper();
+                NativeMethods.IDragSourceHelper dragSourceHelper = (NativeMethods.IDragSourceHelper)new DragDropHelper();
 
                 // On success the helper holds the bitmap handle; on failure the handle is deleted
                 // here.

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-namespace QuateTia.RalreTro
+namespace Obrovio
 {
     [System.ComponentModel.DesignerCategory("QuateTia.RalreTro")]
     [ToolboxItem(true)]

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Design;
 using System.Windows.Forms;
-namespace QuateTia.RalreTro
+namespace Obrovio
 {
     /// <summary>
     /// Represents a single tab page in the XTabControl.

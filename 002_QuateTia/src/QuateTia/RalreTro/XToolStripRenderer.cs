@@ -1,7 +1,7 @@
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 
-namespace QuateTia.RalreTro;
+namespace Obrovio;
 
 public class XToolStripRenderer : ToolStripProfessionalRenderer
 {

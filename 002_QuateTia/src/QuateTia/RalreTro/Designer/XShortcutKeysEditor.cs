@@ -3,9 +3,8 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using System.ComponentModel;
 using System.ComponentModel.Design;
-using QuateTia.RalreTro;
 
-namespace QuateTia.RalreTro.Designer
+namespace Obrovio
 {
 	/// <summary>
 	/// Designer editor for shortcut keys that asks before reusing a shortcut another control on the
@@ -44,7 +43,7 @@ namespace QuateTia.RalreTro.Designer
 			{
 				return true;
 			}
-			Control control = xform.pp((Keys)value);
+			Control control = xform.GetShortcutTarget((Keys)value);
 			// A match on the control being edited is its own shortcut and needs no prompt.
 			if (control == null || control == context.Instance)
 			{
