@@ -66,14 +66,30 @@ internal sealed class ParentSession : IDisposable
     }
 
     /// <summary>
-    /// Runs a call that captures the caller's synchronization context on a thread of its own:
-    /// xunit waits at the end of a test for every operation started on the test's context.
+    /// Runs a call on an STA thread of its own, away from the test's synchronization context
+    /// (xunit waits at the end of a test for every operation started on that context).
     /// </summary>
     public static void OffTheTestContext(Action action)
     {
-        var thread = new Thread(() => action());
+        Exception failure = null;
+        var thread = new Thread(() =>
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception ex)
+            {
+                failure = ex;
+            }
+        });
+        thread.SetApartmentState(ApartmentState.STA);
         thread.Start();
         thread.Join();
+        if (failure != null)
+        {
+            throw new AggregateException(failure);
+        }
     }
 
     /// <summary>

@@ -7,10 +7,19 @@
  *  - SetWindowsHookEx(WH_KEYBOARD_LL) calls the hook procedure for every key pressed on the display,
  *    seen through the X RECORD extension; CallNextHookEx calls the next hook of the chain.
  *  - GetKeyState reports the keys held, as the hook has seen them.
+ *  - SetWindowsHookEx(WH_MOUSE_LL) does the same for the mouse's moves and clicks.
+ *  - The clipboard keeps what is set in this process (GlobalAlloc memory handed over by
+ *    SetClipboardData), so that it can be read back.
+ *  - CopyStgMedium (urlmon.dll) copies an HGLOBAL medium; ReleaseStgMedium (ole32.dll) frees it.
+ *  - CoCreateInstance (ole32.dll) makes the shell's drag image helper, which keeps the image it is
+ *    given and the drag's position but shows nothing.
+ *  - Foreground window, DPI awareness, monitor DPI (for shcore.dll) and console calls answer from
+ *    the X display, or as Windows does on a machine with one monitor and no console.
  *  - SetProcessWorkingSetSize hands the unused heap back to the system.
  */
 #include <X11/Xlib.h>
 #include <X11/XKBlib.h>
+#include <X11/Xatom.h>
 #include <X11/keysym.h>
 #include <X11/Xproto.h>
 #include <X11/extensions/record.h>
@@ -18,9 +27,12 @@
 #include <malloc.h>
 #include <poll.h>
 #include <pthread.h>
+#include <stddef.h>
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
+#include <unistd.h>
+#include <wctype.h>
 
 typedef int WINBOOL;
 typedef intptr_t (*HOOKPROC)(int code, intptr_t wParam, intptr_t lParam);
@@ -28,7 +40,13 @@ typedef intptr_t (*HOOKPROC)(int code, intptr_t wParam, intptr_t lParam);
 #define WM_KEYDOWN 0x0100
 #define WM_KEYUP 0x0101
 #define WM_HOTKEY 0x0312
+#define WM_MOUSEMOVE 0x0200
+#define WM_LBUTTONDOWN 0x0201
+#define WM_LBUTTONUP 0x0202
+#define WM_RBUTTONDOWN 0x0204
+#define WM_RBUTTONUP 0x0205
 #define WH_KEYBOARD_LL 13
+#define WH_MOUSE_LL 14
 #define MOD_ALT 1
 #define MOD_CONTROL 2
 #define MOD_SHIFT 4
@@ -38,6 +56,7 @@ typedef intptr_t (*HOOKPROC)(int code, intptr_t wParam, intptr_t lParam);
 #define ERROR_HOTKEY_NOT_REGISTERED 1419
 
 typedef struct { uint32_t vkCode, scanCode, flags, time; uintptr_t dwExtraInfo; } KBDLLHOOKSTRUCT;
+typedef struct { int32_t x, y; uint32_t mouseData, flags, time; uintptr_t dwExtraInfo; } MSLLHOOKSTRUCT;
 
 /* Windows virtual-key codes and the X keysyms they stand for. */
 static const struct { int vk; KeySym sym; } keymap[] = {
@@ -101,6 +120,21 @@ static int grab_error_handler(Display *d, XErrorEvent *e)
         return 0;
     }
     return previous_handler ? previous_handler(d, e) : 0;
+}
+
+/* Runs X calls with errors caught instead of ending the process; true when one failed. Call
+   with the lock held. */
+static void trap_errors(void)
+{
+    grab_failed = 0;
+    previous_handler = XSetErrorHandler(grab_error_handler);
+}
+
+static int trapped_error(void)
+{
+    XSync(display, False);
+    XSetErrorHandler(previous_handler);
+    return grab_failed;
 }
 
 /* The modifier states a grab must cover, so that Caps Lock or Num Lock do not stop a shortcut. */
@@ -179,12 +213,9 @@ WINBOOL RegisterHotKey(intptr_t hwnd, int id, unsigned mods, unsigned vk)
         taken = hotkeys[i].keycode == key.keycode && hotkeys[i].xmods == key.xmods;
     if (!taken) {
         /* A key grabbed by another X client answers BadAccess: Windows refuses it too. */
-        grab_failed = 0;
-        previous_handler = XSetErrorHandler(grab_error_handler);
+        trap_errors();
         grab(&key, 1);
-        XSync(display, False);
-        XSetErrorHandler(previous_handler);
-        taken = grab_failed;
+        taken = trapped_error();
         if (taken)
             grab(&key, 0);
         else
@@ -225,25 +256,47 @@ static volatile unsigned char key_down[256];
 static __thread hook **chain;            /* the hooks of the key being dispatched, and where it is */
 static __thread int chain_position;
 
+static __thread int chain_id;
+
 static intptr_t call_chain(int code, intptr_t wParam, intptr_t lParam)
 {
     while (chain && chain[chain_position]) {
         hook *h = chain[chain_position++];
-        if (h->id == WH_KEYBOARD_LL)
+        if (h->id == chain_id)
             return h->proc(code, wParam, lParam);
     }
     return 0;
 }
 
-typedef struct { hook **hooks; intptr_t message; KBDLLHOOKSTRUCT *data; } key_event;
+typedef struct { hook **hooks; int id; intptr_t message; void *data; } hook_event;
 
 static void *run_hooks(void *argument)
 {
-    key_event *event = argument;
+    hook_event *event = argument;
     chain = event->hooks;
     chain_position = 0;
+    chain_id = event->id;
     call_chain(0, event->message, (intptr_t)event->data);
     return NULL;
+}
+
+/* Hands one event to the hooks of its kind, newest first. Mono waits at exit for every thread that
+   has run managed code and not ended: each event runs on a thread of its own, which ends with it. */
+static void run_hook_chain(int id, intptr_t message, void *data)
+{
+    hook *snapshot[64];
+    int n = 0;
+    pthread_mutex_lock(&lock);
+    for (hook *h = hooks; h && n < 63; h = h->next)
+        if (h->id == id)
+            snapshot[n++] = h;
+    pthread_mutex_unlock(&lock);
+    snapshot[n] = NULL;
+
+    hook_event event = {snapshot, id, message, data};
+    pthread_t thread;
+    if (n > 0 && pthread_create(&thread, NULL, run_hooks, &event) == 0)
+        pthread_join(thread, NULL);
 }
 
 static void dispatch(int vk, int down, uint32_t scan, uint32_t time)
@@ -253,21 +306,21 @@ static void dispatch(int vk, int down, uint32_t scan, uint32_t time)
     if (vk >= 0xA0 && vk <= 0xA5)
         key_down[0x10 + (vk - 0xA0) / 2] = key_down[vk & ~1] || key_down[vk | 1];
 
-    hook *snapshot[64];
-    int n = 0;
-    pthread_mutex_lock(&lock);
-    for (hook *h = hooks; h && n < 63; h = h->next)
-        snapshot[n++] = h;
-    pthread_mutex_unlock(&lock);
-    snapshot[n] = NULL;
-
     KBDLLHOOKSTRUCT data = {(uint32_t)vk, scan, down ? 0 : 0x80, time, 0};
-    key_event event = {snapshot, down ? WM_KEYDOWN : WM_KEYUP, &data};
-    /* Mono waits at exit for every thread that has run managed code and not ended: each key is
-       handed to the hooks on a thread of its own, which ends with it. */
-    pthread_t thread;
-    if (n > 0 && pthread_create(&thread, NULL, run_hooks, &event) == 0)
-        pthread_join(thread, NULL);
+    run_hook_chain(WH_KEYBOARD_LL, down ? WM_KEYDOWN : WM_KEYUP, &data);
+}
+
+static void dispatch_mouse(int type, int button, int x, int y, uint32_t time)
+{
+    intptr_t message = WM_MOUSEMOVE;
+    if (type == ButtonPress && (button == 1 || button == 3))
+        message = button == 1 ? WM_LBUTTONDOWN : WM_RBUTTONDOWN;
+    else if (type == ButtonRelease && (button == 1 || button == 3))
+        message = button == 1 ? WM_LBUTTONUP : WM_RBUTTONUP;
+    else if (type != MotionNotify)
+        return;
+    MSLLHOOKSTRUCT data = {x, y, 0, 0, time, 0};
+    run_hook_chain(WH_MOUSE_LL, message, &data);
 }
 
 static void record_callback(XPointer closure, XRecordInterceptData *data)
@@ -280,6 +333,8 @@ static void record_callback(XPointer closure, XRecordInterceptData *data)
             int vk = keysym_to_vk(XkbKeycodeToKeysym((Display *)closure, keycode, 0, 0));
             if (vk)
                 dispatch(vk, type == KeyPress, keycode, (uint32_t)data->server_time);
+        } else if (type == ButtonPress || type == ButtonRelease || type == MotionNotify) {
+            dispatch_mouse(type, event->u.u.detail, event->u.keyButtonPointer.rootX, event->u.keyButtonPointer.rootY, (uint32_t)data->server_time);
         }
     }
     XRecordFreeData(data);
@@ -291,7 +346,7 @@ static void *record_loop(void *unused)
     XRecordClientSpec clients = XRecordAllClients;
     XRecordRange *range = XRecordAllocRange();
     range->device_events.first = KeyPress;
-    range->device_events.last = KeyRelease;
+    range->device_events.last = MotionNotify;
     XRecordContext context = XRecordCreateContext(record_display, 0, &clients, 1, &range, 1);
     XSync(record_display, False);
     XRecordEnableContext(data_display, context, record_callback, (XPointer)record_display);
@@ -313,7 +368,7 @@ intptr_t SetWindowsHookEx(int id, HOOKPROC proc, intptr_t module, unsigned threa
 {
     (void)module;
     (void)thread;
-    if (id == WH_KEYBOARD_LL)
+    if (id == WH_KEYBOARD_LL || id == WH_MOUSE_LL)
         pthread_once(&record_once, start_record);
     hook *h = malloc(sizeof *h);
     h->id = id;
@@ -354,7 +409,497 @@ short GetKeyState(int vk)
     return (vk >= 0 && vk < 256 && key_down[vk]) ? (short)0x8000 : 0;
 }
 
+/* ---- Windows and screens ---- */
+
+static Display *query_display(void)
+{
+    pthread_once(&once, open_display);
+    return display;
+}
+
+static Window active_window(void)
+{
+    Display *d = query_display();
+    Window window = 0;
+    Atom type;
+    int format;
+    unsigned long count, after;
+    unsigned char *value = NULL;
+    if (d == NULL)
+        return 0;
+    pthread_mutex_lock(&lock);
+    Atom active = XInternAtom(d, "_NET_ACTIVE_WINDOW", False);
+    if (XGetWindowProperty(d, DefaultRootWindow(d), active, 0, 1, False, XA_WINDOW, &type, &format, &count, &after, &value) == Success && value && count == 1)
+        window = *(Window *)value;
+    if (value)
+        XFree(value);
+    if (window == 0) {
+        int revert;
+        XGetInputFocus(d, &window, &revert);
+        if (window == PointerRoot || window == None)
+            window = 0;
+    }
+    pthread_mutex_unlock(&lock);
+    return window;
+}
+
+intptr_t GetForegroundWindow(void)
+{
+    return (intptr_t)active_window();
+}
+
+WINBOOL SetForegroundWindow(intptr_t hwnd)
+{
+    Display *d = query_display();
+    if (d == NULL || hwnd == 0)
+        return 0;
+    pthread_mutex_lock(&lock);
+    trap_errors();
+    XRaiseWindow(d, (Window)hwnd);
+    XSetInputFocus(d, (Window)hwnd, RevertToParent, CurrentTime);
+    int failed = trapped_error();
+    pthread_mutex_unlock(&lock);
+    if (failed)
+        errno = 1400; /* ERROR_INVALID_WINDOW_HANDLE */
+    return !failed;
+}
+
+/* The process of a window is its _NET_WM_PID; a window without one is taken as this process'. */
+unsigned GetWindowThreadProcessId(intptr_t hwnd, unsigned *process_id)
+{
+    Display *d = query_display();
+    unsigned pid = (unsigned)getpid();
+    Atom type;
+    int format;
+    unsigned long count, after;
+    unsigned char *value = NULL;
+    if (d != NULL && hwnd != 0) {
+        pthread_mutex_lock(&lock);
+        trap_errors();
+        Atom wm_pid = XInternAtom(d, "_NET_WM_PID", False);
+        if (XGetWindowProperty(d, (Window)hwnd, wm_pid, 0, 1, False, XA_CARDINAL, &type, &format, &count, &after, &value) == Success && value && count == 1)
+            pid = (unsigned)*(unsigned long *)value;
+        if (value)
+            XFree(value);
+        trapped_error();
+        pthread_mutex_unlock(&lock);
+    }
+    if (process_id)
+        *process_id = pid;
+    return pid;
+}
+
+WINBOOL AttachThreadInput(unsigned attach, unsigned attach_to, WINBOOL on)
+{
+    (void)attach;
+    (void)attach_to;
+    (void)on;
+    return 1;
+}
+
+/* DPI awareness of each thread, as the predefined DPI_AWARENESS_CONTEXT values (-1 to -4). */
+static __thread intptr_t dpi_context = -1;
+
+intptr_t GetThreadDpiAwarenessContext(void)
+{
+    return dpi_context;
+}
+
+intptr_t SetThreadDpiAwarenessContext(intptr_t context)
+{
+    if (context > -1 || context < -4) {
+        errno = 87; /* ERROR_INVALID_PARAMETER */
+        return 0;
+    }
+    intptr_t previous = dpi_context;
+    dpi_context = context;
+    return previous;
+}
+
+int GetAwarenessFromDpiAwarenessContext(intptr_t context)
+{
+    switch (context) {
+    case -1: return 0;
+    case -2: return 1;
+    case -3:
+    case -4: return 2;
+    default: return -1;
+    }
+}
+
+/* One X screen is one monitor. */
+intptr_t MonitorFromPoint(int64_t point, unsigned flags)
+{
+    (void)point;
+    (void)flags;
+    return 1;
+}
+
+int GetDpiForMonitor(intptr_t monitor, int type, unsigned *dpi_x, unsigned *dpi_y)
+{
+    Display *d = query_display();
+    (void)monitor;
+    (void)type;
+    if (d == NULL)
+        return (int)0x80004005; /* E_FAIL */
+    int screen = DefaultScreen(d);
+    *dpi_x = (unsigned)(DisplayWidth(d, screen) * 25.4 / DisplayWidthMM(d, screen) + 0.5);
+    *dpi_y = (unsigned)(DisplayHeight(d, screen) * 25.4 / DisplayHeightMM(d, screen) + 0.5);
+    return 0;
+}
+
+/* ---- Clipboard and global memory ---- */
+
+typedef struct { size_t size; int locks; } global_header;
+
+intptr_t GlobalAlloc(unsigned flags, size_t size)
+{
+    global_header *block = (flags & 0x40) ? calloc(1, sizeof(global_header) + size) : malloc(sizeof(global_header) + size);
+    if (block == NULL) {
+        errno = 8; /* ERROR_NOT_ENOUGH_MEMORY */
+        return 0;
+    }
+    block->size = size;
+    block->locks = 0;
+    return (intptr_t)block;
+}
+
+void *GlobalLock(intptr_t handle)
+{
+    if (handle == 0) {
+        errno = 6; /* ERROR_INVALID_HANDLE */
+        return NULL;
+    }
+    ((global_header *)handle)->locks++;
+    return (global_header *)handle + 1;
+}
+
+WINBOOL GlobalUnlock(intptr_t handle)
+{
+    if (handle == 0 || ((global_header *)handle)->locks == 0) {
+        errno = 158; /* ERROR_NOT_LOCKED */
+        return 0;
+    }
+    errno = 0;
+    return --((global_header *)handle)->locks > 0;
+}
+
+size_t GlobalSize(intptr_t handle)
+{
+    return handle ? ((global_header *)handle)->size : 0;
+}
+
+intptr_t GlobalFree(intptr_t handle)
+{
+    free((void *)handle);
+    return 0;
+}
+
+typedef struct { unsigned format; intptr_t data; } clip_entry;
+static clip_entry clipboard[64];
+static int clip_count;
+static int clip_open;
+static intptr_t clip_window;
+static uint16_t *format_names[256];
+static int format_count;
+
+WINBOOL OpenClipboard(intptr_t hwnd)
+{
+    pthread_mutex_lock(&lock);
+    WINBOOL opened = !clip_open;
+    if (opened) {
+        clip_open = 1;
+        clip_window = hwnd;
+    }
+    pthread_mutex_unlock(&lock);
+    if (!opened)
+        errno = 5; /* ERROR_ACCESS_DENIED */
+    return opened;
+}
+
+WINBOOL CloseClipboard(void)
+{
+    pthread_mutex_lock(&lock);
+    WINBOOL was_open = clip_open;
+    clip_open = 0;
+    clip_window = 0;
+    pthread_mutex_unlock(&lock);
+    if (!was_open)
+        errno = 1418; /* ERROR_CLIPBOARD_NOT_OPEN */
+    return was_open;
+}
+
+WINBOOL EmptyClipboard(void)
+{
+    pthread_mutex_lock(&lock);
+    WINBOOL was_open = clip_open;
+    if (was_open) {
+        for (int i = 0; i < clip_count; i++)
+            if (clipboard[i].format != 2) /* CF_BITMAP holds a GDI handle, not global memory */
+                GlobalFree(clipboard[i].data);
+        clip_count = 0;
+    }
+    pthread_mutex_unlock(&lock);
+    if (!was_open)
+        errno = 1418;
+    return was_open;
+}
+
+intptr_t SetClipboardData(unsigned format, intptr_t data)
+{
+    intptr_t result = 0;
+    pthread_mutex_lock(&lock);
+    if (clip_open && data != 0) {
+        int i = 0;
+        while (i < clip_count && clipboard[i].format != format)
+            i++;
+        if (i < 64) {
+            if (i == clip_count)
+                clip_count++;
+            else if (format != 2)
+                GlobalFree(clipboard[i].data);
+            clipboard[i].format = format;
+            clipboard[i].data = data;
+            result = data;
+        }
+    }
+    pthread_mutex_unlock(&lock);
+    if (!result)
+        errno = clip_open ? 87 : 1418;
+    return result;
+}
+
+intptr_t GetClipboardData(unsigned format)
+{
+    intptr_t result = 0;
+    pthread_mutex_lock(&lock);
+    for (int i = 0; i < clip_count; i++)
+        if (clipboard[i].format == format)
+            result = clipboard[i].data;
+    pthread_mutex_unlock(&lock);
+    return result;
+}
+
+intptr_t GetOpenClipboardWindow(void)
+{
+    return clip_open ? clip_window : 0;
+}
+
+/* Registered formats count from 0xC000; a name, compared without case, keeps its number. */
+unsigned RegisterClipboardFormat(const uint16_t *name)
+{
+    size_t length = 0;
+    while (name[length])
+        length++;
+    pthread_mutex_lock(&lock);
+    unsigned id = 0;
+    for (int i = 0; i < format_count && !id; i++) {
+        size_t j = 0;
+        while (j <= length && towlower(format_names[i][j]) == towlower(name[j]))
+            j++;
+        if (j > length)
+            id = 0xC000 + (unsigned)i;
+    }
+    if (!id && format_count < 256) {
+        format_names[format_count] = malloc((length + 1) * sizeof(uint16_t));
+        memcpy(format_names[format_count], name, (length + 1) * sizeof(uint16_t));
+        id = 0xC000 + (unsigned)format_count++;
+    }
+    pthread_mutex_unlock(&lock);
+    return id;
+}
+
+/* ---- gdi32: bitmap handles stay owned by the runtime that made them ---- */
+
+intptr_t CopyImage(intptr_t image, unsigned type, int cx, int cy, unsigned flags)
+{
+    (void)type;
+    (void)cx;
+    (void)cy;
+    (void)flags;
+    return image;
+}
+
+WINBOOL DeleteObject(intptr_t handle)
+{
+    return handle != 0;
+}
+
+/* ---- urlmon ---- */
+
+/* STGMEDIUM as Mono lays out System.Runtime.InteropServices.ComTypes.STGMEDIUM, which puts
+   pUnkForRelease first (Windows has tymed, the handle, then pUnkForRelease). */
+typedef struct { void *release; int tymed; void *data; } STGMEDIUM;
+
+/* Copies an HGLOBAL medium. The runtime's Marshal.AllocHGlobal blocks are malloc blocks here, so
+   the copy takes the block's whole usable size. */
+int CopyStgMedium(const STGMEDIUM *source, STGMEDIUM *target)
+{
+    if (source->tymed != 1 || source->data == NULL)
+        return (int)0x80040069; /* DV_E_TYMED */
+    size_t size = malloc_usable_size(source->data);
+    void *copy = malloc(size);
+    if (copy == NULL)
+        return (int)0x8007000E; /* E_OUTOFMEMORY */
+    memcpy(copy, source->data, size);
+    target->tymed = 1;
+    target->data = copy;
+    target->release = NULL;
+    return 0;
+}
+
+/* ---- ole32: the shell's drag image helper (CLSID_DragDropHelper) ---- */
+
+typedef struct { uint32_t a; uint16_t b, c; uint8_t d[8]; } GUID;
+
+static const GUID CLSID_DragDropHelper = {0x4657278A, 0x411B, 0x11D2, {0x83, 0x9A, 0x00, 0xC0, 0x4F, 0xD9, 0x18, 0xD0}};
+static const GUID IID_IUnknown = {0x00000000, 0x0000, 0x0000, {0xC0, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x46}};
+static const GUID IID_IDropTargetHelper = {0x4657278B, 0x411B, 0x11D2, {0x83, 0x9A, 0x00, 0xC0, 0x4F, 0xD9, 0x18, 0xD0}};
+static const GUID IID_IDragSourceHelper = {0xDE5BF786, 0x477A, 0x11D2, {0x83, 0x9D, 0x00, 0xC0, 0x4F, 0xD9, 0x18, 0xD0}};
+
+/* The helper shows no drag image here: it keeps the image it is given and where the drag over
+   a target stands. Both interfaces live in one object, as in the shell. */
+typedef struct {
+    const void *source_vtable;
+    const void *target_vtable;
+    int references;
+    intptr_t image;
+    intptr_t target;
+    int x, y, effect;
+} drag_helper;
+
+#define HELPER_OF(self, field) ((drag_helper *)((char *)(self) - offsetof(drag_helper, field)))
+
+static int helper_query(drag_helper *helper, const GUID *iid, void **object)
+{
+    if (!memcmp(iid, &IID_IUnknown, sizeof(GUID)) || !memcmp(iid, &IID_IDragSourceHelper, sizeof(GUID)))
+        *object = &helper->source_vtable;
+    else if (!memcmp(iid, &IID_IDropTargetHelper, sizeof(GUID)))
+        *object = &helper->target_vtable;
+    else {
+        *object = NULL;
+        return (int)0x80004002; /* E_NOINTERFACE */
+    }
+    __atomic_add_fetch(&helper->references, 1, __ATOMIC_SEQ_CST);
+    return 0;
+}
+
+static unsigned helper_release(drag_helper *helper)
+{
+    int left = __atomic_sub_fetch(&helper->references, 1, __ATOMIC_SEQ_CST);
+    if (left == 0)
+        free(helper);
+    return (unsigned)left;
+}
+
+static int source_query(void *self, const GUID *iid, void **object) { return helper_query(HELPER_OF(self, source_vtable), iid, object); }
+static unsigned source_add_ref(void *self) { return (unsigned)__atomic_add_fetch(&HELPER_OF(self, source_vtable)->references, 1, __ATOMIC_SEQ_CST); }
+static unsigned source_release(void *self) { return helper_release(HELPER_OF(self, source_vtable)); }
+static int target_query(void *self, const GUID *iid, void **object) { return helper_query(HELPER_OF(self, target_vtable), iid, object); }
+static unsigned target_add_ref(void *self) { return (unsigned)__atomic_add_fetch(&HELPER_OF(self, target_vtable)->references, 1, __ATOMIC_SEQ_CST); }
+static unsigned target_release(void *self) { return helper_release(HELPER_OF(self, target_vtable)); }
+
+typedef struct { int32_t cx, cy; int32_t x, y; intptr_t bitmap; int32_t color_key; } SHDRAGIMAGE;
+
+static int initialize_from_bitmap(void *self, SHDRAGIMAGE *image, void *data_object)
+{
+    (void)data_object;
+    HELPER_OF(self, source_vtable)->image = image->bitmap;
+    return 0;
+}
+
+static int initialize_from_window(void *self, intptr_t window, void *point, void *data_object)
+{
+    (void)self;
+    (void)window;
+    (void)point;
+    (void)data_object;
+    return (int)0x80004001; /* E_NOTIMPL */
+}
+
+static int drag_enter(void *self, intptr_t target, void *data_object, const int32_t *point, int effect)
+{
+    drag_helper *helper = HELPER_OF(self, target_vtable);
+    (void)data_object;
+    helper->target = target;
+    helper->x = point[0];
+    helper->y = point[1];
+    helper->effect = effect;
+    return 0;
+}
+
+static int drag_leave(void *self)
+{
+    HELPER_OF(self, target_vtable)->target = 0;
+    return 0;
+}
+
+static int drag_over(void *self, const int32_t *point, int effect)
+{
+    drag_helper *helper = HELPER_OF(self, target_vtable);
+    helper->x = point[0];
+    helper->y = point[1];
+    helper->effect = effect;
+    return 0;
+}
+
+static int drop(void *self, void *data_object, const int32_t *point, int effect)
+{
+    (void)data_object;
+    drag_over(self, point, effect);
+    return drag_leave(self);
+}
+
+static int show(void *self, int on)
+{
+    (void)self;
+    (void)on;
+    return 0;
+}
+
+static const void *source_vtable[] = {source_query, source_add_ref, source_release, initialize_from_bitmap, initialize_from_window};
+static const void *target_vtable[] = {target_query, target_add_ref, target_release, drag_enter, drag_leave, drag_over, drop, show};
+
+int CoCreateInstance(const GUID *clsid, void *outer, unsigned context, const GUID *iid, void **object)
+{
+    (void)outer;
+    (void)context;
+    *object = NULL;
+    if (memcmp(clsid, &CLSID_DragDropHelper, sizeof(GUID)))
+        return (int)0x80040154; /* REGDB_E_CLASSNOTREG */
+    drag_helper *helper = calloc(1, sizeof *helper);
+    helper->source_vtable = source_vtable;
+    helper->target_vtable = target_vtable;
+    int result = helper_query(helper, iid, object);
+    if (result != 0)
+        free(helper);
+    return result;
+}
+
+/* Frees an HGLOBAL medium (a malloc block here, see CopyStgMedium). */
+void ReleaseStgMedium(STGMEDIUM *medium)
+{
+    if (medium->tymed == 1)
+        free(medium->data);
+    medium->data = NULL;
+    medium->tymed = 0;
+}
+
 /* ---- kernel32 ---- */
+
+/* A program started from a shell on Linux has no Windows console to attach to. */
+WINBOOL AttachConsole(int process_id)
+{
+    (void)process_id;
+    errno = 6; /* ERROR_INVALID_HANDLE */
+    return 0;
+}
+
+WINBOOL FreeConsole(void)
+{
+    return 1;
+}
+
 
 intptr_t GetModuleHandle(const void *name)
 {
