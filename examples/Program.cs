@@ -27,6 +27,7 @@ public static class ExampleProgram
         tabs.TabPages.Add(ValuesPage());
         tabs.TabPages.Add(TimelinePage());
         form.Controls.Add(tabs);
+        tabs.BringToFront();
         return form;
     }
 
