@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Obrovio.Tests
+{
+public class TabControlTests
+{
+    private static void Pump(int milliseconds = 300)
+    {
+        var watch = Stopwatch.StartNew();
+        while (watch.ElapsedMilliseconds < milliseconds)
+        {
+            Application.DoEvents();
+            Thread.Sleep(10);
+        }
+    }
+
+    /// <summary>Clicks on the display at a point of the control.</summary>
+    private static void Click(Control control, Point point)
+    {
+        var screen = control.PointToScreen(point);
+        Process.Start(new ProcessStartInfo("xdotool", $"mousemove {screen.X} {screen.Y} click 1") { UseShellExecute = false }).WaitForExit();
+        Pump();
+    }
+
+    private static (Form, XTabControl) ShowTabs(int pages)
+    {
+        var form = new Form { Size = new Size(500, 300), StartPosition = FormStartPosition.Manual, Location = new Point(50, 50) };
+        var tabs = new XTabControl { Dock = DockStyle.Fill };
+        for (int i = 0; i < pages; i++)
+        {
+            tabs.TabPages.Add(new XTabPage { Text = "Page " + i });
+        }
+        form.Controls.Add(tabs);
+        form.Show();
+        Pump(500);
+        return (form, tabs);
+    }
+
+    private static Point Center(Rectangle rectangle) => new Point(rectangle.X + rectangle.Width / 2, rectangle.Y + rectangle.Height / 2);
+
+    [Fact]
+    public void ClickingATabSelectsItAndRaisesTheSelectionEvents()
+    {
+        var (form, tabs) = ShowTabs(3);
+        using (form)
+        {
+            var raised = new List<string>();
+            tabs.Selecting += (s, e) => raised.Add("Selecting " + e.TabPage.Text);
+            tabs.Selected += (s, e) => raised.Add("Selected " + e.TabPage.Text);
+            tabs.SelectedIndexChanged += (s, e) => raised.Add("SelectedIndexChanged " + tabs.SelectedIndex);
+
+            Click(tabs, Center(tabs.TabPages[2].TabInfo.ClientRectangle));
+
+            Assert.Equal(2, tabs.SelectedIndex);
+            Assert.Equal(new[] { "Selecting Page 2", "Selected Page 2", "SelectedIndexChanged 2" }, raised);
+        }
+    }
+
+    [Theory]
+    [InlineData(XTabAppearance.XP)]
+    [InlineData(XTabAppearance.VS2008)]
+    [InlineData(XTabAppearance.Ribbon)]
+    [InlineData(XTabAppearance.IE8)]
+    [InlineData(XTabAppearance.FF35)]
+    public void EachThemePaintsAndRaisesThemeChanged(XTabAppearance appearance)
+    {
+        var (form, tabs) = ShowTabs(2);
+        using (form)
+        {
+            var changed = 0;
+            tabs.ThemeChanged += (s, e) => changed++;
+            tabs.Appearance = appearance;
+            Pump();
+            using (var before = new Bitmap(tabs.Width, tabs.Height))
+            {
+                tabs.DrawToBitmap(before, new Rectangle(Point.Empty, tabs.Size));
+                var tab = tabs.TabPages[1].TabInfo.ClientRectangle;
+                Assert.Equal(1, changed);
+                Assert.Equal(appearance, tabs.Appearance);
+                // The tab is painted: its border, background and text give it several colors.
+                var colors = new HashSet<int>();
+                for (int x = tab.Left; x < tab.Right; x++)
+                {
+                    for (int y = tab.Top; y < tab.Bottom; y++)
+                    {
+                        colors.Add(before.GetPixel(x, y).ToArgb());
+                    }
+                }
+                Assert.True(colors.Count > 3, colors.Count + " colors");
+            }
+        }
+    }
+}
+}
