@@ -96,5 +96,48 @@ public class TabControlTests
             }
         }
     }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void CloseButtonRaisesTabCloseButtonClickedAndThePageGoesUnlessCancelled(bool cancel)
+    {
+        var (form, tabs) = ShowTabs(3);
+        using (form)
+        {
+            tabs.CloseButtonVisibleType = XTabCloseButtonVisibleType.Always;
+            Pump();
+            var page = tabs.TabPages[1];
+            XTabPage clicked = null;
+            tabs.TabCloseButtonClicked += (s, e) => { clicked = e.TabPage; e.Cancel = cancel; };
+
+            Click(tabs, Center(tabs.TabTheme.GetCloseButtonRectangle(page)));
+
+            Assert.Same(page, clicked);
+            Assert.Equal(cancel ? 3 : 2, tabs.TabPages.Count);
+            Assert.Equal(cancel, tabs.TabPages.Contains(page));
+        }
+    }
+
+    [Fact]
+    public void ScrollButtonsScrollTabsThatDoNotFit()
+    {
+        var (form, tabs) = ShowTabs(20);
+        using (form)
+        {
+            tabs.Multiline = false;
+            Pump();
+            var raised = new List<string>();
+            tabs.TabScrolling += (s, e) => raised.Add("TabScrolling " + e.ScrollType);
+            tabs.TabScrolled += (s, e) => raised.Add("TabScrolled " + e.ScrollType);
+            var firstTab = tabs.TabPages[0].TabInfo.ClientRectangle;
+
+            // A press scrolls once at once; the release comes before the repeat starts.
+            Click(tabs, Center(tabs.ScrollButton.ScrollRightButtonBounds));
+
+            Assert.Equal(new[] { "TabScrolling Right", "TabScrolled Right" }, raised);
+            Assert.True(tabs.TabPages[0].TabInfo.ClientRectangle.X < firstTab.X);
+        }
+    }
 }
 }
