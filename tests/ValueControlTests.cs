@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Obrovio.Tests
+{
+public class ValueControlTests
+{
+    private static void Pump(int milliseconds = 300)
+    {
+        var watch = Stopwatch.StartNew();
+        while (watch.ElapsedMilliseconds < milliseconds)
+        {
+            Application.DoEvents();
+            Thread.Sleep(10);
+        }
+    }
+
+    private static void Mouse(string actions)
+    {
+        Process.Start(new ProcessStartInfo("xdotool", actions) { UseShellExecute = false }).WaitForExit();
+        Pump();
+    }
+
+    private static Form Show(Control control)
+    {
+        var form = new Form { Size = new Size(500, 200), StartPosition = FormStartPosition.Manual, Location = new Point(60, 60) };
+        control.Location = new Point(10, 10);
+        form.Controls.Add(control);
+        form.Show();
+        Pump(500);
+        return form;
+    }
+
+    [Fact]
+    public void SliderClickAndDragChangeTheValueWithTheirCause()
+    {
+        var slider = new XSlider { Size = new Size(202, 30), Minimum = 0, Maximum = 100, Value = 0 };
+        using (Show(slider))
+        {
+            var causes = new List<XValueChangedCause>();
+            slider.ValueChanged += (s, e) => causes.Add(e.Cause);
+
+            var at = slider.PointToScreen(new Point(150, 15));
+            Mouse($"mousemove {at.X} {at.Y} click 1");
+            Assert.InRange(slider.Value, 70, 80);
+            Assert.Equal(XValueChangedCause.MouseClick, causes[causes.Count - 1]);
+
+            var thumb = slider.PointToScreen(new Point(slider.Value * 2, 15));
+            var end = slider.PointToScreen(new Point(30, 15));
+            Mouse($"mousemove {thumb.X} {thumb.Y} mousedown 1 mousemove {end.X} {end.Y} mouseup 1");
+            Assert.InRange(slider.Value, 10, 20);
+            Assert.Contains(XValueChangedCause.MouseDrag, causes);
+
+            var past = slider.PointToScreen(new Point(-40, 15));
+            Mouse($"mousemove {end.X} {end.Y} mousedown 1 mousemove {past.X} {past.Y} mouseup 1");
+            Assert.Equal(0, slider.Value);
+        }
+    }
+
+    [Fact]
+    public void TimelineCursorAndClipEdgeDragsRaiseTheirEvents()
+    {
+        var timeline = new TimelineControl { Size = new Size(602, 120) };
+        using (Show(timeline))
+        {
+            timeline.SetMedia(120, new TcClip { ClipStart = 20, ClipEnd = 80 });
+            Pump();
+            var raised = new List<string>();
+            timeline.CursorStartChange += () => { raised.Add("CursorStartChange"); return true; };
+            timeline.CursorChanging += position => raised.Add("CursorChanging");
+            timeline.CursorEndChange += () => raised.Add("CursorEndChange");
+            timeline.ClipChanging += (type, position) => { raised.Add("ClipChanging " + type); return position; };
+            timeline.MediaResize += (type, position) => { raised.Add($"MediaResize {type} {position:0}"); return true; };
+
+            var from = timeline.PointToScreen(new Point(300, 5));
+            var to = timeline.PointToScreen(new Point(250, 5));
+            Mouse($"mousemove {from.X} {from.Y} mousedown 1 mousemove {to.X} {to.Y} mouseup 1");
+            Pump(600);
+            Assert.Equal("CursorStartChange", raised[0]);
+            Assert.Contains("CursorChanging", raised);
+            Assert.Equal("CursorEndChange", raised[raised.Count - 1]);
+            Assert.InRange(timeline.CursorPosition, 45, 55);
+
+            raised.Clear();
+            var edge = timeline.PointToScreen(new Point(101, 80));
+            var moved = timeline.PointToScreen(new Point(151, 80));
+            Mouse($"mousemove {edge.X} {edge.Y} mousedown 1 mousemove {moved.X} {moved.Y} mouseup 1");
+            Assert.Contains("ClipChanging Left", raised);
+            Assert.Contains(raised, r => r.StartsWith("MediaResize Left "));
+        }
+    }
+}
+}
