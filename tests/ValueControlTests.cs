@@ -94,5 +94,26 @@ public class ValueControlTests
             Assert.Contains(raised, r => r.StartsWith("MediaResize Left "));
         }
     }
+
+    [Fact]
+    public void TrackBarButtonsStepTheValueAndItsEventComesFromTheTrackBar()
+    {
+        var track = new XTrackBar { Size = new Size(260, 30), Minimum = 0, Maximum = 200, Value = 50, SmallChange = 10 };
+        using (Show(track))
+        {
+            var senders = new List<object>();
+            track.ValueChanged += (s, e) => senders.Add(s);
+
+            var plus = track.PlusButton.PointToScreen(new Point(track.PlusButton.Width / 2, track.PlusButton.Height / 2));
+            Mouse($"mousemove {plus.X} {plus.Y} click 1");
+            Assert.Equal(60, track.Value);
+            Pump(800);
+            var minus = track.MinusButton.PointToScreen(new Point(track.MinusButton.Width / 2, track.MinusButton.Height / 2));
+            Mouse($"mousemove {minus.X} {minus.Y} click 1");
+            Assert.Equal(50, track.Value);
+            Assert.NotEmpty(senders);
+            Assert.All(senders, sender => Assert.Same(track, sender));
+        }
+    }
 }
 }
