@@ -115,5 +115,55 @@ public class ValueControlTests
             Assert.All(senders, sender => Assert.Same(track, sender));
         }
     }
+
+    [Fact]
+    public void FlasherTogglesItsItemsUntilTheLastIsRemoved()
+    {
+        using (var flasher = new XFlasher<string> { Frequency = 50 })
+        {
+            var states = new List<bool>();
+            flasher.ColorsChanged += (s, e) => states.Add(flasher.IsFlashed("tab"));
+            flasher.Add("tab");
+            Pump(400);
+            Assert.Contains(true, states);
+            Assert.Contains(false, states);
+            Assert.False(flasher.IsFlashed("other"));
+
+            flasher.Remove("tab");
+            var count = states.Count;
+            Pump(300);
+            Assert.Equal(count, states.Count);
+            Assert.False(flasher.Enabled);
+        }
+    }
+
+    [Fact]
+    public void ProgressBarPaintsItsValueWithinItsRange()
+    {
+        var bar = new XProgressBar { Size = new Size(200, 20), Minimum = 0, Maximum = 100, Value = 50 };
+        using (Show(bar))
+        {
+            using (var picture = new Bitmap(bar.Width, bar.Height))
+            {
+                bar.DrawToBitmap(picture, new Rectangle(Point.Empty, bar.Size));
+                // The filled half differs from the empty half.
+                Assert.NotEqual(picture.GetPixel(40, 10), picture.GetPixel(160, 10));
+            }
+            Assert.Throws<ArgumentOutOfRangeException>(() => bar.Value = 101);
+        }
+    }
+
+    [Fact]
+    public void TextBoxTakesTypedText()
+    {
+        var box = new XTextBox { Size = new Size(200, 24) };
+        using (var form = Show(box))
+        {
+            var at = box.PointToScreen(new Point(20, 10));
+            Mouse($"mousemove {at.X} {at.Y} click 1");
+            Mouse("type --delay 20 typed");
+            Assert.Equal("typed", box.Text);
+        }
+    }
 }
 }

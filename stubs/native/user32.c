@@ -443,6 +443,17 @@ static Window active_window(void)
     return window;
 }
 
+/* Messages are not carried between windows here: SendMessage answers 0, as for a message the
+   window leaves to DefWindowProc. */
+intptr_t SendMessage(intptr_t hwnd, unsigned message, intptr_t wParam, intptr_t lParam)
+{
+    (void)hwnd;
+    (void)message;
+    (void)wParam;
+    (void)lParam;
+    return 0;
+}
+
 intptr_t GetForegroundWindow(void)
 {
     return (intptr_t)active_window();
