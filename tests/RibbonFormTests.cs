@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
@@ -47,6 +48,33 @@ public class RibbonFormTests
             ClickAt(strip.PointToScreen(new Point(item.Bounds.X + item.Bounds.Width / 2, item.Bounds.Y + item.Bounds.Height / 2)));
             Assert.Equal("second.txt", clicked);
         }
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AutoCloseFormFadesAFormTheCursorLeftAndClosesOrHidesIt(bool onlyHide)
+    {
+        var form = new Form { Size = new Size(200, 150), StartPosition = FormStartPosition.Manual, Location = new Point(100, 100) };
+        form.Show();
+        Pump();
+        Process.Start(new ProcessStartInfo("xdotool", "mousemove 900 900") { UseShellExecute = false }).WaitForExit();
+        var raised = new List<string>();
+        using (var closer = new XAutoCloseForm(form, 100, 0) { OnlyHide = onlyHide })
+        {
+            closer.Leaving += (s, e) => raised.Add("Leaving");
+            closer.Closing += (s, e) => raised.Add("Closing");
+            closer.Closed += (s, e) => raised.Add("Closed");
+            closer.Start();
+            for (int i = 0; i < 50 && !raised.Contains("Closed"); i++)
+            {
+                Pump(100);
+            }
+        }
+        Assert.Equal(new[] { "Leaving", "Closing", "Closed" }, raised);
+        Assert.False(form.Visible);
+        Assert.Equal(!onlyHide, form.IsDisposed);
+        form.Dispose();
     }
 }
 }
