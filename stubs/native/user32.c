@@ -454,6 +454,19 @@ intptr_t SendMessage(intptr_t hwnd, unsigned message, intptr_t wParam, intptr_t 
     return 0;
 }
 
+/* Only SPI_GETACTIVEWINDOWTRACKING is asked: focus does not follow the mouse here. */
+WINBOOL SystemParametersInfo(unsigned action, unsigned parameter, int *value, unsigned update)
+{
+    (void)parameter;
+    (void)update;
+    if (action != 0x1000) {
+        errno = 87; /* ERROR_INVALID_PARAMETER */
+        return 0;
+    }
+    *value = 0;
+    return 1;
+}
+
 intptr_t GetForegroundWindow(void)
 {
     return (intptr_t)active_window();
