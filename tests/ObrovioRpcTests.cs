@@ -52,7 +52,7 @@ public class ObrovioRpcTests
         using (var session = new ParentSession())
         {
             session.Send("dispose", "exited ");
-            log = ParentSession.LogOf(session.RpcPid);
+            log = ParentSession.LogOf(session.RpcPid, session.LogStart);
         }
         Assert.Contains(log, l => l.Contains("|Program|Main2|0|args=ObrovioRpcCommands") && l.EndsWith(",ObrovioParent,True"));
         Assert.Contains(log, l => l.EndsWith("|Program|Main2|-1|=Shutdown"));

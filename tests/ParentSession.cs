@@ -21,6 +21,7 @@ internal sealed class ParentSession : IDisposable
 
     public ParentSession(bool legacyMode = true)
     {
+        LogStart = LogEnd();
         parent = Start("ObrovioParent.exe", "ObrovioRpc.exe " + legacyMode, redirect: true);
         parent.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
         parent.BeginOutputReadLine();
@@ -29,6 +30,8 @@ internal sealed class ParentSession : IDisposable
     }
 
     public int RpcPid { get; }
+
+    public long LogStart { get; }
 
     public Process Rpc => Process.GetProcessById(RpcPid);
 
@@ -49,12 +52,24 @@ internal sealed class ParentSession : IDisposable
         return Process.Start(startInfo);
     }
 
+    private static readonly string LogPath = Path.Combine(Path.GetTempPath(), "ObrovioRpcLog.txt");
+
     /// <summary>
-    /// The lines of ObrovioRpc's log written by the process with this id.
+    /// Where ObrovioRpc's log ends now: a later process id may be an earlier one's again.
     /// </summary>
-    public static string[] LogOf(int processId)
+    public static long LogEnd() => File.Exists(LogPath) ? new FileInfo(LogPath).Length : 0;
+
+    /// <summary>
+    /// The lines of ObrovioRpc's log written after the position given by the process with this id.
+    /// </summary>
+    public static string[] LogOf(int processId, long from)
     {
-        return File.ReadAllLines(Path.Combine(Path.GetTempPath(), "ObrovioRpcLog.txt")).Where(l => l.Contains("|" + processId + "|")).ToArray();
+        using (var stream = new FileStream(LogPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+        {
+            // A log that was rotated since is read from its start.
+            stream.Position = from <= stream.Length ? from : 0;
+            return new StreamReader(stream).ReadToEnd().Split('\n').Where(l => l.Contains("|" + processId + "|")).Select(l => l.TrimEnd('\r')).ToArray();
+        }
     }
 
     /// <summary>

@@ -83,7 +83,7 @@ public class ShortcutTests
         using (var session = new ParentSession(true))
         {
             Assert.Equal("answer True", session.Send("register 3 None"));
-            Assert.DoesNotContain(ParentSession.LogOf(session.RpcPid), l => l.Contains("Exception"));
+            Assert.DoesNotContain(ParentSession.LogOf(session.RpcPid, session.LogStart), l => l.Contains("Exception"));
         }
     }
 
@@ -113,6 +113,7 @@ public class ShortcutTests
         var configHome = Path.Combine(Path.GetTempPath(), "ObrovioDisables" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Path.Combine(configHome, "Quatetia", "Obrovio"));
         File.WriteAllText(Path.Combine(configHome, "Quatetia", "Obrovio", "obroviorpc_disables.txt"), disables);
+        var logStart = ParentSession.LogEnd();
         var rpc = ParentSession.Start("ObrovioRpc.exe", "NoCommands NoNotifications NoSuchParentProcess true", configHome: configHome);
         Assert.Equal(keepsRunning, !rpc.WaitForExit(15000));
         if (keepsRunning)
@@ -121,7 +122,7 @@ public class ShortcutTests
         }
         rpc.WaitForExit();
 
-        var log = ParentSession.LogOf(rpc.Id);
+        var log = ParentSession.LogOf(rpc.Id, logStart);
         var warned = disables.Split(' ').Where(feature => feature != "All").Select(feature => $"|Program|Main2|1|{feature}=False");
         Assert.All(warned, warning => Assert.Contains(log, l => l.EndsWith(warning)));
         Assert.Equal(disables == "All", log.Length == 0);
