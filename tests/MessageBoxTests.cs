@@ -30,7 +30,7 @@ public class MessageBoxTests
                 caption = box.Text;
                 var no = box.Controls.Cast<Control>().First(c => c is Button && c.Text.Contains("No"));
                 var at = no.PointToScreen(new Point(no.Width / 2, no.Height / 2));
-                Process.Start(new ProcessStartInfo("xdotool", $"mousemove {at.X} {at.Y} click 1") { UseShellExecute = false }).WaitForExit();
+                ParentSession.Xdotool($"mousemove {at.X} {at.Y} click 1");
             };
             timer.Start();
             var result = XMessageBox.Show(owner, "Keep the file?", "Obrovio", MessageBoxButtons.YesNo, MessageBoxIcon.Question);

@@ -185,7 +185,7 @@ public class NativeUtilityTests
         {
             using (new XInterceptMouse())
             {
-                Process.Start(new ProcessStartInfo("xdotool", "mousemove 40 50 click 1") { UseShellExecute = false }).WaitForExit();
+                ParentSession.Xdotool("mousemove 40 50 click 1");
                 for (int i = 0; i < 40 && downs.Count == 0; i++)
                 {
                     Thread.Sleep(50);

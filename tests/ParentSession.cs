@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -77,7 +79,42 @@ internal sealed class ParentSession : IDisposable
     /// </summary>
     public static void Press(string keys)
     {
-        Process.Start(new ProcessStartInfo("xdotool", "key " + keys) { UseShellExecute = false }).WaitForExit();
+        Xdotool("key " + keys);
+    }
+
+    /// <summary>
+    /// Runs xdotool's commands on the display, such as "mousemove 10 20 click 1".
+    /// </summary>
+    public static void Xdotool(string commands)
+    {
+        Process.Start(new ProcessStartInfo("xdotool", commands) { UseShellExecute = false }).WaitForExit();
+    }
+
+    /// <summary>
+    /// Runs xdotool's mouse commands, then lets this thread's windows handle what they caused.
+    /// </summary>
+    public static void Mouse(string commands)
+    {
+        Xdotool(commands);
+        Pump();
+    }
+
+    public static void ClickAt(Point screen)
+    {
+        Mouse($"mousemove {screen.X} {screen.Y} click 1");
+    }
+
+    /// <summary>
+    /// Handles this thread's window messages for a while.
+    /// </summary>
+    public static void Pump(int milliseconds = 400)
+    {
+        var watch = Stopwatch.StartNew();
+        while (watch.ElapsedMilliseconds < milliseconds)
+        {
+            Application.DoEvents();
+            Thread.Sleep(10);
+        }
     }
 
     /// <summary>

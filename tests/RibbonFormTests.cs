@@ -11,22 +11,6 @@ namespace Obrovio.Tests
 {
 public class RibbonFormTests
 {
-    private static void Pump(int milliseconds = 400)
-    {
-        var watch = Stopwatch.StartNew();
-        while (watch.ElapsedMilliseconds < milliseconds)
-        {
-            Application.DoEvents();
-            Thread.Sleep(10);
-        }
-    }
-
-    private static void ClickAt(Point screen)
-    {
-        Process.Start(new ProcessStartInfo("xdotool", $"mousemove {screen.X} {screen.Y} click 1") { UseShellExecute = false }).WaitForExit();
-        Pump();
-    }
-
     [Fact]
     public void TitleBarMenuOpensAndAClickOnARecentItemRaisesMruClick()
     {
@@ -37,15 +21,15 @@ public class RibbonFormTests
             string clicked = null;
             menu.MruClick += (s, e) => clicked = e.Text;
             form.Show();
-            Pump();
+            ParentSession.Pump();
 
             var button = form.Controls.Find("TitleBarMenuButton", true)[0];
-            ClickAt(button.PointToScreen(new Point(button.Width / 2, button.Height / 2)));
+            ParentSession.ClickAt(button.PointToScreen(new Point(button.Width / 2, button.Height / 2)));
             Assert.True(form.TitleBarMenuForm.Visible);
 
             var strip = menu.MostRecentUseToolStrip;
             var item = strip.Items.Cast<ToolStripItem>().First(i => i.Text == "second.txt");
-            ClickAt(strip.PointToScreen(new Point(item.Bounds.X + item.Bounds.Width / 2, item.Bounds.Y + item.Bounds.Height / 2)));
+            ParentSession.ClickAt(strip.PointToScreen(new Point(item.Bounds.X + item.Bounds.Width / 2, item.Bounds.Y + item.Bounds.Height / 2)));
             Assert.Equal("second.txt", clicked);
         }
     }
@@ -57,8 +41,8 @@ public class RibbonFormTests
     {
         var form = new Form { Size = new Size(200, 150), StartPosition = FormStartPosition.Manual, Location = new Point(100, 100) };
         form.Show();
-        Pump();
-        Process.Start(new ProcessStartInfo("xdotool", "mousemove 900 900") { UseShellExecute = false }).WaitForExit();
+        ParentSession.Pump();
+        ParentSession.Xdotool("mousemove 900 900");
         var raised = new List<string>();
         using (var closer = new XAutoCloseForm(form, 100, 0) { OnlyHide = onlyHide })
         {
@@ -68,7 +52,7 @@ public class RibbonFormTests
             closer.Start();
             for (int i = 0; i < 50 && !raised.Contains("Closed"); i++)
             {
-                Pump(100);
+                ParentSession.Pump(100);
             }
         }
         Assert.Equal(new[] { "Leaving", "Closing", "Closed" }, raised);

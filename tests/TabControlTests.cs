@@ -10,24 +10,6 @@ namespace Obrovio.Tests
 {
 public class TabControlTests
 {
-    private static void Pump(int milliseconds = 300)
-    {
-        var watch = Stopwatch.StartNew();
-        while (watch.ElapsedMilliseconds < milliseconds)
-        {
-            Application.DoEvents();
-            Thread.Sleep(10);
-        }
-    }
-
-    /// <summary>Clicks on the display at a point of the control.</summary>
-    private static void Click(Control control, Point point)
-    {
-        var screen = control.PointToScreen(point);
-        Process.Start(new ProcessStartInfo("xdotool", $"mousemove {screen.X} {screen.Y} click 1") { UseShellExecute = false }).WaitForExit();
-        Pump();
-    }
-
     private static (Form, XTabControl) ShowTabs(int pages)
     {
         var form = new Form { Size = new Size(500, 300), StartPosition = FormStartPosition.Manual, Location = new Point(50, 50) };
@@ -38,7 +20,7 @@ public class TabControlTests
         }
         form.Controls.Add(tabs);
         form.Show();
-        Pump(500);
+        ParentSession.Pump(500);
         return (form, tabs);
     }
 
@@ -55,7 +37,7 @@ public class TabControlTests
             tabs.Selected += (s, e) => raised.Add("Selected " + e.TabPage.Text);
             tabs.SelectedIndexChanged += (s, e) => raised.Add("SelectedIndexChanged " + tabs.SelectedIndex);
 
-            Click(tabs, Center(tabs.TabPages[2].TabInfo.ClientRectangle));
+            ParentSession.ClickAt(tabs.PointToScreen(Center(tabs.TabPages[2].TabInfo.ClientRectangle)));
 
             Assert.Equal(2, tabs.SelectedIndex);
             Assert.Equal(new[] { "Selecting Page 2", "Selected Page 2", "SelectedIndexChanged 2" }, raised);
@@ -76,7 +58,7 @@ public class TabControlTests
             var changed = 0;
             tabs.ThemeChanged += (s, e) => changed++;
             tabs.Appearance = appearance;
-            Pump();
+            ParentSession.Pump();
             using (var before = new Bitmap(tabs.Width, tabs.Height))
             {
                 tabs.DrawToBitmap(before, new Rectangle(Point.Empty, tabs.Size));
@@ -106,12 +88,12 @@ public class TabControlTests
         using (form)
         {
             tabs.CloseButtonVisibleType = XTabCloseButtonVisibleType.Always;
-            Pump();
+            ParentSession.Pump();
             var page = tabs.TabPages[1];
             XTabPage clicked = null;
             tabs.TabCloseButtonClicked += (s, e) => { clicked = e.TabPage; e.Cancel = cancel; };
 
-            Click(tabs, Center(tabs.TabTheme.GetCloseButtonRectangle(page)));
+            ParentSession.ClickAt(tabs.PointToScreen(Center(tabs.TabTheme.GetCloseButtonRectangle(page))));
 
             Assert.Same(page, clicked);
             Assert.Equal(cancel ? 3 : 2, tabs.TabPages.Count);
@@ -126,14 +108,14 @@ public class TabControlTests
         using (form)
         {
             tabs.Multiline = false;
-            Pump();
+            ParentSession.Pump();
             var raised = new List<string>();
             tabs.TabScrolling += (s, e) => raised.Add("TabScrolling " + e.ScrollType);
             tabs.TabScrolled += (s, e) => raised.Add("TabScrolled " + e.ScrollType);
             var firstTab = tabs.TabPages[0].TabInfo.ClientRectangle;
 
             // A press scrolls once at once; the release comes before the repeat starts.
-            Click(tabs, Center(tabs.ScrollButton.ScrollRightButtonBounds));
+            ParentSession.ClickAt(tabs.PointToScreen(Center(tabs.ScrollButton.ScrollRightButtonBounds)));
 
             Assert.Equal(new[] { "TabScrolling Right", "TabScrolled Right" }, raised);
             Assert.True(tabs.TabPages[0].TabInfo.ClientRectangle.X < firstTab.X);

@@ -10,29 +10,13 @@ namespace Obrovio.Tests
 {
 public class ValueControlTests
 {
-    private static void Pump(int milliseconds = 300)
-    {
-        var watch = Stopwatch.StartNew();
-        while (watch.ElapsedMilliseconds < milliseconds)
-        {
-            Application.DoEvents();
-            Thread.Sleep(10);
-        }
-    }
-
-    private static void Mouse(string actions)
-    {
-        Process.Start(new ProcessStartInfo("xdotool", actions) { UseShellExecute = false }).WaitForExit();
-        Pump();
-    }
-
     private static Form Show(Control control)
     {
         var form = new Form { Size = new Size(500, 200), StartPosition = FormStartPosition.Manual, Location = new Point(60, 60) };
         control.Location = new Point(10, 10);
         form.Controls.Add(control);
         form.Show();
-        Pump(500);
+        ParentSession.Pump(500);
         return form;
     }
 
@@ -46,18 +30,18 @@ public class ValueControlTests
             slider.ValueChanged += (s, e) => causes.Add(e.Cause);
 
             var at = slider.PointToScreen(new Point(150, 15));
-            Mouse($"mousemove {at.X} {at.Y} click 1");
+            ParentSession.Mouse($"mousemove {at.X} {at.Y} click 1");
             Assert.InRange(slider.Value, 70, 80);
             Assert.Equal(XValueChangedCause.MouseClick, causes[causes.Count - 1]);
 
             var thumb = slider.PointToScreen(new Point(slider.Value * 2, 15));
             var end = slider.PointToScreen(new Point(30, 15));
-            Mouse($"mousemove {thumb.X} {thumb.Y} mousedown 1 mousemove {end.X} {end.Y} mouseup 1");
+            ParentSession.Mouse($"mousemove {thumb.X} {thumb.Y} mousedown 1 mousemove {end.X} {end.Y} mouseup 1");
             Assert.InRange(slider.Value, 10, 20);
             Assert.Contains(XValueChangedCause.MouseDrag, causes);
 
             var past = slider.PointToScreen(new Point(-40, 15));
-            Mouse($"mousemove {end.X} {end.Y} mousedown 1 mousemove {past.X} {past.Y} mouseup 1");
+            ParentSession.Mouse($"mousemove {end.X} {end.Y} mousedown 1 mousemove {past.X} {past.Y} mouseup 1");
             Assert.Equal(0, slider.Value);
         }
     }
@@ -69,7 +53,7 @@ public class ValueControlTests
         using (Show(timeline))
         {
             timeline.SetMedia(120, new TcClip { ClipStart = 20, ClipEnd = 80 });
-            Pump();
+            ParentSession.Pump();
             var raised = new List<string>();
             timeline.CursorStartChange += () => { raised.Add("CursorStartChange"); return true; };
             timeline.CursorChanging += position => raised.Add("CursorChanging");
@@ -79,8 +63,8 @@ public class ValueControlTests
 
             var from = timeline.PointToScreen(new Point(300, 5));
             var to = timeline.PointToScreen(new Point(250, 5));
-            Mouse($"mousemove {from.X} {from.Y} mousedown 1 mousemove {to.X} {to.Y} mouseup 1");
-            Pump(600);
+            ParentSession.Mouse($"mousemove {from.X} {from.Y} mousedown 1 mousemove {to.X} {to.Y} mouseup 1");
+            ParentSession.Pump(600);
             Assert.Equal("CursorStartChange", raised[0]);
             Assert.Contains("CursorChanging", raised);
             Assert.Equal("CursorEndChange", raised[raised.Count - 1]);
@@ -89,7 +73,7 @@ public class ValueControlTests
             raised.Clear();
             var edge = timeline.PointToScreen(new Point(101, 80));
             var moved = timeline.PointToScreen(new Point(151, 80));
-            Mouse($"mousemove {edge.X} {edge.Y} mousedown 1 mousemove {moved.X} {moved.Y} mouseup 1");
+            ParentSession.Mouse($"mousemove {edge.X} {edge.Y} mousedown 1 mousemove {moved.X} {moved.Y} mouseup 1");
             Assert.Contains("ClipChanging Left", raised);
             Assert.Contains(raised, r => r.StartsWith("MediaResize Left "));
         }
@@ -105,11 +89,11 @@ public class ValueControlTests
             track.ValueChanged += (s, e) => senders.Add(s);
 
             var plus = track.PlusButton.PointToScreen(new Point(track.PlusButton.Width / 2, track.PlusButton.Height / 2));
-            Mouse($"mousemove {plus.X} {plus.Y} click 1");
+            ParentSession.Mouse($"mousemove {plus.X} {plus.Y} click 1");
             Assert.Equal(60, track.Value);
-            Pump(800);
+            ParentSession.Pump(800);
             var minus = track.MinusButton.PointToScreen(new Point(track.MinusButton.Width / 2, track.MinusButton.Height / 2));
-            Mouse($"mousemove {minus.X} {minus.Y} click 1");
+            ParentSession.Mouse($"mousemove {minus.X} {minus.Y} click 1");
             Assert.Equal(50, track.Value);
             Assert.NotEmpty(senders);
             Assert.All(senders, sender => Assert.Same(track, sender));
@@ -124,14 +108,14 @@ public class ValueControlTests
             var states = new List<bool>();
             flasher.ColorsChanged += (s, e) => states.Add(flasher.IsFlashed("tab"));
             flasher.Add("tab");
-            Pump(400);
+            ParentSession.Pump(400);
             Assert.Contains(true, states);
             Assert.Contains(false, states);
             Assert.False(flasher.IsFlashed("other"));
 
             flasher.Remove("tab");
             var count = states.Count;
-            Pump(300);
+            ParentSession.Pump(300);
             Assert.Equal(count, states.Count);
             Assert.False(flasher.Enabled);
         }
@@ -160,8 +144,8 @@ public class ValueControlTests
         using (var form = Show(box))
         {
             var at = box.PointToScreen(new Point(20, 10));
-            Mouse($"mousemove {at.X} {at.Y} click 1");
-            Mouse("type --delay 20 typed");
+            ParentSession.Mouse($"mousemove {at.X} {at.Y} click 1");
+            ParentSession.Mouse("type --delay 20 typed");
             Assert.Equal("typed", box.Text);
         }
     }
