@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -147,6 +148,35 @@ public class ValueControlTests
             ParentSession.Mouse($"mousemove {at.X} {at.Y} click 1");
             ParentSession.Mouse("type --delay 20 typed");
             Assert.Equal("typed", box.Text);
+        }
+    }
+
+    /// <summary>A 1x1 GIF of two frames: a black pixel, then a white one.</summary>
+    private static readonly byte[] TwoFrameGif =
+    {
+        0x47, 0x49, 0x46, 0x38, 0x39, 0x61, 1, 0, 1, 0, 0x80, 0, 0, 0, 0, 0, 0xFF, 0xFF, 0xFF,
+        0x21, 0xF9, 4, 0, 10, 0, 0, 0, 0x2C, 0, 0, 0, 0, 1, 0, 1, 0, 0, 2, 2, 0x44, 1, 0,
+        0x21, 0xF9, 4, 0, 10, 0, 0, 0, 0x2C, 0, 0, 0, 0, 1, 0, 1, 0, 0, 2, 2, 0x4C, 1, 0,
+        0x3B,
+    };
+
+    [Fact]
+    public void ImagesAnimatorAdvancesTheFramesOfAnAnimatedImage()
+    {
+        using (var image = new Bitmap(new System.IO.MemoryStream(TwoFrameGif)))
+        {
+            XImagesAnimator animator = null;
+            // The animator raises FrameChanged on the context it was built on.
+            ParentSession.OffTheTestContext(() => animator = new XImagesAnimator { Frequency = 30 });
+            var pixels = new HashSet<int>();
+            animator.FrameChanged += (s, e) => { lock (animator.Sync) pixels.Add(image.GetPixel(0, 0).ToArgb()); };
+            animator.Add(image);
+            ParentSession.Pump(500);
+            animator.Dispose();
+
+            Assert.True(XImagesAnimator.CanAnimate(image));
+            Assert.Equal(new[] { Color.Black.ToArgb(), Color.White.ToArgb() }.OrderBy(c => c), pixels.OrderBy(c => c));
+            Assert.Throws<ArgumentException>(() => animator.Add(new Bitmap(1, 1)));
         }
     }
 }
