@@ -179,5 +179,27 @@ public class ValueControlTests
             Assert.Throws<ArgumentException>(() => animator.Add(new Bitmap(1, 1)));
         }
     }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void PanelPaintsItsTitleBarOnlyWhenShown(bool showTitleBar)
+    {
+        var panel = new XPanel { Size = new Size(120, 60), Text = "Panel", ShowTitleBar = showTitleBar, TitleBarBackColor = Color.DarkBlue };
+        using (var form = Show(panel))
+        {
+            form.BackColor = Color.White;
+            ParentSession.Pump();
+            using (var picture = new Bitmap(panel.Width, panel.Height))
+            {
+                panel.DrawToBitmap(picture, new Rectangle(Point.Empty, panel.Size));
+                var bottom = picture.GetPixel(5, panel.Height - 8);
+                var top = picture.GetPixel(60, 20);
+                Assert.Equal(showTitleBar, bottom.B > bottom.R + 40);
+                Assert.Equal(showTitleBar ? 17 : 0, panel.Padding.Bottom);
+                Assert.True(top.R > 200 && top.G > 200, top.ToString());
+            }
+        }
+    }
 }
 }
