@@ -201,5 +201,25 @@ public class ValueControlTests
             }
         }
     }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void LabelTextWidensForLongTextOnlyWhenAlwaysAutoSized(bool autoSizeAlways)
+    {
+        var label = new XLabelText { Size = new Size(60, 24), AutoSizeAlways = autoSizeAlways };
+        using (Show(label))
+        {
+            const string text = "A label whose text is much longer than sixty pixels";
+            label.Text = text;
+            ParentSession.Pump();
+            int measured;
+            using (var graphics = label.CreateGraphics())
+            {
+                measured = (int)Math.Ceiling(graphics.MeasureString(text, label.Font).Width + 1f);
+            }
+            Assert.Equal(autoSizeAlways ? measured : 60, label.Width);
+        }
+    }
 }
 }
