@@ -62,7 +62,7 @@ public static class ExampleProgram
         var text = new XTextBox { Name = "Text", Text = "Type here", Size = new Size(200, 24) };
         var label = new XLabelText { Name = "Label", Text = "A label whose text is longer than its width", Size = new Size(200, 24) };
         var panel = new XPanel { Name = "Panel", Size = new Size(120, 60), BackColor = Color.LightSteelBlue };
-        return Page("Panels and values", progress, slider, track, text, label, panel);
+        return Page("Panels and values", progress, slider, track, text, label, panel, new XPictureBox { Name = "Picture", Size = new Size(60, 60) });
     }
 
     private static XTabPage TimelinePage()

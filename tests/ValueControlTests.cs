@@ -221,5 +221,30 @@ public class ValueControlTests
             Assert.Equal(autoSizeAlways ? measured : 60, label.Width);
         }
     }
+
+    [Fact]
+    public void PictureBoxKeepsItsImageWithoutXamlAndImageListAddsTheBitmap()
+    {
+        using (var picture = new Bitmap(20, 20))
+        {
+            using (var graphics = Graphics.FromImage(picture))
+            {
+                graphics.Clear(Color.Red);
+            }
+            var box = new XPictureBox { Size = new Size(20, 20), Image = picture, ImageKey = "NoSuchKey" };
+            using (Show(box))
+            using (var drawn = new Bitmap(20, 20))
+            {
+                box.DrawToBitmap(drawn, new Rectangle(0, 0, 20, 20));
+                Assert.Equal(Color.Red.ToArgb(), drawn.GetPixel(10, 10).ToArgb());
+            }
+
+            using (var list = new ImageList { ImageSize = new Size(20, 20) })
+            {
+                list.AddImage(picture, "NoSuchKey");
+                Assert.Equal(1, list.Images.Count);
+            }
+        }
+    }
 }
 }
