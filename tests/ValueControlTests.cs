@@ -55,6 +55,12 @@ public class ValueControlTests
         {
             timeline.SetMedia(120, new TcClip { ClipStart = 20, ClipEnd = 80 });
             ParentSession.Pump();
+            using (var picture = new Bitmap(timeline.Width, timeline.Height))
+            {
+                // The clip (20 s to 80 s of 120 s) shows on the track below the rule.
+                timeline.DrawToBitmap(picture, new Rectangle(Point.Empty, timeline.Size));
+                Assert.NotEqual(picture.GetPixel(50, 80), picture.GetPixel(300, 80));
+            }
             var raised = new List<string>();
             timeline.CursorStartChange += () => { raised.Add("CursorStartChange"); return true; };
             timeline.CursorChanging += position => raised.Add("CursorChanging");
@@ -223,7 +229,7 @@ public class ValueControlTests
     }
 
     [Fact]
-    public void PictureBoxKeepsItsImageWithoutXamlAndImageListAddsTheBitmap()
+    public void PictureBoxKeepsItsImageWithoutXamlAndImageListAddsTheBitmapUnderItsKey()
     {
         using (var picture = new Bitmap(20, 20))
         {
@@ -241,8 +247,8 @@ public class ValueControlTests
 
             using (var list = new ImageList { ImageSize = new Size(20, 20) })
             {
-                list.AddImage(picture, "NoSuchKey");
-                Assert.Equal(1, list.Images.Count);
+                list.AddImage(picture, "Logo");
+                Assert.True(list.Images.ContainsKey("Logo"));
             }
         }
     }

@@ -12,11 +12,11 @@ public static class XImageList
         var bmp = XamlRenderer.Get(key, imageList.ImageSize.Width, imageList.ImageSize.Height, 96, null);
         if (bmp != null)
         {
-            imageList.Images.Add(bmp);
+            imageList.Images.Add(key, bmp);
             return;
         }
         // Just add
-        imageList.Images.Add(bitmap);
+        imageList.Images.Add(key, bitmap);
     }
 }
 }
