@@ -44,6 +44,11 @@ public class ValueControlTests
             var past = slider.PointToScreen(new Point(-40, 15));
             ParentSession.Mouse($"mousemove {end.X} {end.Y} mousedown 1 mousemove {past.X} {past.Y} mouseup 1");
             Assert.Equal(0, slider.Value);
+
+            var start = slider.PointToScreen(new Point(3, 15));
+            var beyond = slider.PointToScreen(new Point(slider.Width + 40, 15));
+            ParentSession.Mouse($"mousemove {start.X} {start.Y} mousedown 1 mousemove {beyond.X} {beyond.Y} mouseup 1");
+            Assert.Equal(100, slider.Value);
         }
     }
 
