@@ -60,5 +60,77 @@ public class RibbonFormTests
         Assert.Equal(!onlyHide, form.IsDisposed);
         form.Dispose();
     }
+
+    private static Bitmap Picture(Control control)
+    {
+        var picture = new Bitmap(control.Width, control.Height);
+        control.DrawToBitmap(picture, new Rectangle(Point.Empty, control.Size));
+        return picture;
+    }
+
+    private static bool SamePicture(Bitmap a, Bitmap b)
+    {
+        for (int x = 0; x < a.Width; x++)
+        {
+            for (int y = 0; y < a.Height; y++)
+            {
+                if (a.GetPixel(x, y) != b.GetPixel(x, y))
+                {
+                    return false;
+                }
+            }
+        }
+        return true;
+    }
+
+    [Fact]
+    public void ButtonPaintsItsStatesImageAndTextAndRaisesClick()
+    {
+        using (var form = new Form { Size = new Size(300, 200), StartPosition = FormStartPosition.Manual, Location = new Point(40, 40) })
+        using (var image = new Bitmap(16, 16))
+        {
+            using (var graphics = Graphics.FromImage(image))
+            {
+                graphics.Clear(Color.Red);
+            }
+            var button = new XButton { Text = "Press", Image = image, Size = new Size(140, 40), Location = new Point(20, 20) };
+            form.Controls.Add(button);
+            var clicks = 0;
+            button.Click += (s, e) => clicks++;
+            form.Show();
+            ParentSession.Pump();
+
+            using (var normal = Picture(button))
+            {
+                var colors = Enumerable.Range(0, normal.Width).SelectMany(x => Enumerable.Range(0, normal.Height).Select(y => normal.GetPixel(x, y))).ToList();
+                Assert.Contains(colors, c => c.R > 200 && c.G < 60 && c.B < 60);
+                Assert.Contains(colors, c => c.R < 80 && c.G < 80 && c.B < 80);
+
+                var center = button.PointToScreen(new Point(button.Width / 2, button.Height / 2));
+                ParentSession.Xdotool($"mousemove {center.X} {center.Y}");
+                ParentSession.Pump(800);
+                using (var hot = Picture(button))
+                {
+                    Assert.False(SamePicture(normal, hot));
+                    ParentSession.Xdotool("mousedown 1");
+                    ParentSession.Pump(800);
+                    using (var pressed = Picture(button))
+                    {
+                        Assert.False(SamePicture(hot, pressed));
+                    }
+                    ParentSession.Mouse("mouseup 1");
+                    Assert.Equal(1, clicks);
+                }
+
+                ParentSession.Xdotool("mousemove 900 900");
+                button.Enabled = false;
+                ParentSession.Pump(800);
+                using (var disabled = Picture(button))
+                {
+                    Assert.False(SamePicture(normal, disabled));
+                }
+            }
+        }
+    }
 }
 }
