@@ -132,5 +132,39 @@ public class RibbonFormTests
             }
         }
     }
+
+    [Fact]
+    public void StripsPaintAndTheSplitContainersSplitterMoves()
+    {
+        using (var form = new Form { Size = new Size(400, 300), StartPosition = FormStartPosition.Manual, Location = new Point(40, 40) })
+        {
+            var split = new XSplitContainer { Dock = DockStyle.Fill };
+            var menu = new MenuStrip { Renderer = new XToolStripRenderer() };
+            var file = new XToolStripMenuItem { Text = "File" };
+            file.DropDownItems.Add(new XToolStripMenuItem { Text = "Checked", Checked = true });
+            menu.Items.Add(file);
+            var status = new XStatusStrip();
+            status.Items.Add(new ToolStripStatusLabel("Ready"));
+            form.Controls.Add(split);
+            form.Controls.Add(menu);
+            form.Controls.Add(status);
+            form.Show();
+            ParentSession.Pump();
+
+            foreach (Control strip in new Control[] { menu, status })
+            {
+                using (var picture = Picture(strip))
+                {
+                    var dark = Enumerable.Range(0, picture.Width).SelectMany(x => Enumerable.Range(0, picture.Height).Select(y => picture.GetPixel(x, y))).Count(c => c.R < 80 && c.G < 80 && c.B < 80);
+                    Assert.True(dark > 10, strip.GetType().Name + " shows no text");
+                }
+            }
+
+            var before = split.SplitterDistance;
+            var from = split.PointToScreen(new Point(before + split.SplitterWidth / 2, split.Height / 2));
+            ParentSession.Mouse($"mousemove {from.X} {from.Y} mousedown 1 mousemove {from.X - 60} {from.Y} mouseup 1");
+            Assert.InRange(split.SplitterDistance, before - 70, before - 50);
+        }
+    }
 }
 }

@@ -22,6 +22,10 @@ namespace Obrovio
             {
                 imageKey = value;
                 SetImage();
+                if (!IsDisposed)
+                {
+                    Invalidate();
+                }
             }
         }
 
@@ -42,8 +46,9 @@ namespace Obrovio
 
         /// <summary>
         /// Re-renders the icon from the XAML resource at the owning strip's ImageScalingSize, or at
-        /// the current image size when there is no parent. With neither, it returns before
-        /// Invalidate and the image stays as it is. A key missing from loaded resources throws.
+        /// the current image size when there is no parent. With neither, the image stays as it is.
+        /// It does not invalidate: it runs on every paint. A key missing from loaded resources
+        /// throws.
         /// </summary>
         void SetImage()
         {
@@ -52,7 +57,7 @@ namespace Obrovio
                 return;
             }
 
-            // Blank key or resources not yet loaded: only Invalidate runs.
+            // Blank key or resources not yet loaded: nothing to do.
             if (!string.IsNullOrWhiteSpace(imageKey) && XamlRenderer.IsLoaded)
             {
                 if (!XamlRenderer.Exists(imageKey))
@@ -76,11 +81,6 @@ namespace Obrovio
                 }
 
                 Image = (Image)XamlRenderer.Get(imageKey, itemSize.Width, itemSize.Height, 96, null);
-            }
-
-            if (!IsDisposed)
-            {
-                Invalidate();
             }
         }
 
