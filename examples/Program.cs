@@ -34,7 +34,7 @@ public static class ExampleProgram
     private static XTabPage Page(string text, params Control[] controls)
     {
         var page = new XTabPage { Text = text, Name = text };
-        var flow = new FlowLayoutPanel { Dock = DockStyle.Fill, Padding = new Padding(8) };
+        var flow = new FlowLayoutPanel { Dock = DockStyle.Fill, Padding = new Padding(8), ForeColor = Color.Black };
         flow.Controls.AddRange(controls);
         page.Controls.Add(flow);
         return page;
@@ -45,7 +45,7 @@ public static class ExampleProgram
         var message = new XButton { Text = "Message box", Name = "MessageBox", Size = new Size(120, 32) };
         message.Click += (s, e) => XMessageBox.Show(owner, "Hello from Obrovio", "Obrovio", MessageBoxButtons.OKCancel, MessageBoxIcon.Information);
         var popup = new XButton { Text = "Popup", Name = "Popup", Size = new Size(120, 32) };
-        popup.Click += (s, e) => new XPopupForm { Content = new Label { Text = "A popup" }, CloseInsteadOfHide = true }.Show(owner);
+        popup.Click += (s, e) => new XPopupForm { Content = new Label { Text = "A popup" }, CloseInsteadOfHide = true, Location = popup.PointToScreen(new Point(0, popup.Height)) }.Show(owner);
         var context = new XButton { Text = "Context form", Name = "Context", Size = new Size(120, 32) };
         context.Click += (s, e) => new XContextForm(context, XContextForm.XLocationStyle.Under, new Control[] { new Label { Text = "Item" } }, true).Show(owner);
         var autoClose = new XButton { Text = "Auto-close form", Name = "AutoClose", Size = new Size(120, 32) };

@@ -145,6 +145,27 @@ internal sealed class ParentSession : IDisposable
     }
 
     /// <summary>
+    /// Runs a call while Debian's openbox manages the display: minimizing, maximizing and
+    /// activating a window are a window manager's work on X.
+    /// </summary>
+    public static void WithWindowManager(Action action)
+    {
+        using (var openbox = Process.Start(new ProcessStartInfo("openbox", "--sm-disable") { UseShellExecute = false }))
+        {
+            try
+            {
+                Thread.Sleep(1500);
+                action();
+            }
+            finally
+            {
+                openbox.Kill();
+                openbox.WaitForExit();
+            }
+        }
+    }
+
+    /// <summary>
     /// The ids of the windows mapped on the display now.
     /// </summary>
     public static string[] VisibleWindows()
