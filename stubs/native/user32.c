@@ -417,22 +417,38 @@ static Display *query_display(void)
     return display;
 }
 
-static Window active_window(void)
+/* A window that the root window names under this property, or 0. Call with the lock held. */
+static Window root_window_property(Display *d, const char *name)
 {
-    Display *d = query_display();
     Window window = 0;
     Atom type;
     int format;
     unsigned long count, after;
     unsigned char *value = NULL;
-    if (d == NULL)
-        return 0;
-    pthread_mutex_lock(&lock);
-    Atom active = XInternAtom(d, "_NET_ACTIVE_WINDOW", False);
-    if (XGetWindowProperty(d, DefaultRootWindow(d), active, 0, 1, False, XA_WINDOW, &type, &format, &count, &after, &value) == Success && value && count == 1)
+    if (XGetWindowProperty(d, DefaultRootWindow(d), XInternAtom(d, name, False), 0, 1, False, XA_WINDOW, &type, &format, &count, &after, &value) == Success && value && count == 1)
         window = *(Window *)value;
     if (value)
         XFree(value);
+    return window;
+}
+
+/* The window manager's active window while one runs: one that has gone leaves its root
+   properties behind, but not its check window. Else the window with the input focus. */
+static Window active_window(void)
+{
+    Display *d = query_display();
+    Window window = 0;
+    if (d == NULL)
+        return 0;
+    pthread_mutex_lock(&lock);
+    Window check = root_window_property(d, "_NET_SUPPORTING_WM_CHECK");
+    if (check != 0) {
+        XWindowAttributes attributes;
+        trap_errors();
+        XGetWindowAttributes(d, check, &attributes);
+        if (!trapped_error())
+            window = root_window_property(d, "_NET_ACTIVE_WINDOW");
+    }
     if (window == 0) {
         int revert;
         XGetInputFocus(d, &window, &revert);
