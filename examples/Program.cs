@@ -45,7 +45,7 @@ public static class ExampleProgram
         var message = new XButton { Text = "Message box", Name = "MessageBox", Size = new Size(120, 32) };
         message.Click += (s, e) => XMessageBox.Show(owner, "Hello from Obrovio", "Obrovio", MessageBoxButtons.OKCancel, MessageBoxIcon.Information);
         var popup = new XButton { Text = "Popup", Name = "Popup", Size = new Size(120, 32) };
-        popup.Click += (s, e) => new XPopupForm { Content = new Label { Text = "A popup" }, CloseInsteadOfHide = true, Location = popup.PointToScreen(new Point(0, popup.Height)) }.Show(owner);
+        popup.Click += (s, e) => new XPopupForm { Content = new Label { Text = "A popup", ForeColor = Color.White }, CloseInsteadOfHide = true, Location = popup.PointToScreen(new Point(0, popup.Height)) }.Show(owner);
         var context = new XButton { Text = "Context form", Name = "Context", Size = new Size(120, 32) };
         context.Click += (s, e) => new XContextForm(context, XContextForm.XLocationStyle.Under, new Control[] { new Label { Text = "Item" } }, true).Show(owner);
         var autoClose = new XButton { Text = "Auto-close form", Name = "AutoClose", Size = new Size(120, 32) };
