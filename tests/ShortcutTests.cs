@@ -49,6 +49,26 @@ public class ShortcutTests
         }
     }
 
+    [Fact]
+    public void MixerModeHookSeesAKeyOfBothIdsFirstAndTheFormGetsItOnceTheHookLetsGo()
+    {
+        using (var session = new ParentSession(false))
+        {
+            Assert.Equal("answer True", session.Send("register 1 Control, F6"));
+            Assert.Equal("answer True", session.Send("register 2 Control, F6"));
+            ParentSession.Press("ctrl+F6");
+            ParentSession.Press("ctrl+F6");
+            Assert.Equal("hotkey 2", session.Expect("hotkey "));
+            Assert.Equal("hotkey 2", session.Expect("hotkey "));
+            Assert.False(session.Prints("hotkey ", 1500));
+            Assert.Equal("answer True", session.Send("test"));
+            Assert.Equal("answer True", session.Send("unregister 2"));
+            ParentSession.Press("ctrl+F6");
+            Assert.Equal("hotkey 1", session.Expect("hotkey "));
+            Assert.Equal("exited 0", session.Send("dispose", "exited "));
+        }
+    }
+
     [Theory]
     [InlineData(true)]
     [InlineData(false)]

@@ -5,7 +5,9 @@
  *  - RegisterHotKey / UnregisterHotKey grab the key on the root window and deliver WM_HOTKEY to the
  *    window through the ClientMessage that Mono's Windows Forms takes for PostMessage.
  *  - SetWindowsHookEx(WH_KEYBOARD_LL) calls the hook procedure for every key pressed on the display,
- *    seen through the X RECORD extension; CallNextHookEx calls the next hook of the chain.
+ *    seen through the X RECORD extension; CallNextHookEx calls the next hook of the chain. As on
+ *    Windows, a registered hotkey's press goes through the hooks first, once, and becomes WM_HOTKEY
+ *    only when the chain answers 0.
  *  - GetKeyState reports the keys held, as the hook has seen them.
  *  - SetWindowsHookEx(WH_MOUSE_LL) does the same for the mouse's moves and clicks.
  *  - The clipboard keeps what is set in this process (GlobalAlloc memory handed over by
@@ -140,6 +142,35 @@ static int trapped_error(void)
 /* The modifier states a grab must cover, so that Caps Lock or Num Lock do not stop a shortcut. */
 static const unsigned lock_variants[] = {0, LockMask, Mod2Mask, LockMask | Mod2Mask};
 
+static volatile int record_running;
+
+/* The hotkey that a press of this key with these modifiers sets off, or NULL. Call with the lock held. */
+static hotkey *find_hotkey(unsigned keycode, unsigned state)
+{
+    state &= ShiftMask | ControlMask | Mod1Mask | Mod4Mask;
+    for (int i = 0; i < hotkey_count; i++)
+        if (hotkeys[i].keycode == keycode && hotkeys[i].xmods == state)
+            return &hotkeys[i];
+    return NULL;
+}
+
+/* Posts WM_HOTKEY to the hotkey's window. Call with the lock held. */
+static void post_hotkey(const hotkey *key)
+{
+    XEvent message;
+    memset(&message, 0, sizeof message);
+    message.xclient.type = ClientMessage;
+    message.xclient.window = (Window)key->hwnd;
+    message.xclient.message_type = post_message_atom;
+    message.xclient.format = 32;
+    message.xclient.data.l[0] = key->hwnd;
+    message.xclient.data.l[1] = WM_HOTKEY;
+    message.xclient.data.l[2] = key->id;
+    message.xclient.data.l[3] = (long)(key->mods | (key->vk << 16));
+    XSendEvent(display, (Window)key->hwnd, False, NoEventMask, &message);
+    XFlush(display);
+}
+
 static void *hotkey_loop(void *unused)
 {
     struct pollfd fd = {ConnectionNumber(display), POLLIN, 0};
@@ -151,23 +182,10 @@ static void *hotkey_loop(void *unused)
             XNextEvent(display, &event);
             if (event.type != KeyPress)
                 continue;
-            unsigned state = event.xkey.state & (ShiftMask | ControlMask | Mod1Mask | Mod4Mask);
-            for (int i = 0; i < hotkey_count; i++) {
-                if (hotkeys[i].keycode == event.xkey.keycode && hotkeys[i].xmods == state) {
-                    XEvent message;
-                    memset(&message, 0, sizeof message);
-                    message.xclient.type = ClientMessage;
-                    message.xclient.window = (Window)hotkeys[i].hwnd;
-                    message.xclient.message_type = post_message_atom;
-                    message.xclient.format = 32;
-                    message.xclient.data.l[0] = hotkeys[i].hwnd;
-                    message.xclient.data.l[1] = WM_HOTKEY;
-                    message.xclient.data.l[2] = hotkeys[i].id;
-                    message.xclient.data.l[3] = (long)(hotkeys[i].mods | (hotkeys[i].vk << 16));
-                    XSendEvent(display, (Window)hotkeys[i].hwnd, False, NoEventMask, &message);
-                    XFlush(display);
-                }
-            }
+            /* While the keyboard hooks watch the display, they see the press first (record_callback). */
+            hotkey *key = record_running ? NULL : find_hotkey(event.xkey.keycode, event.xkey.state);
+            if (key)
+                post_hotkey(key);
         }
         pthread_mutex_unlock(&lock);
     }
@@ -268,7 +286,7 @@ static intptr_t call_chain(int code, intptr_t wParam, intptr_t lParam)
     return 0;
 }
 
-typedef struct { hook **hooks; int id; intptr_t message; void *data; } hook_event;
+typedef struct { hook **hooks; int id; intptr_t message; void *data; intptr_t result; } hook_event;
 
 static void *run_hooks(void *argument)
 {
@@ -276,13 +294,14 @@ static void *run_hooks(void *argument)
     chain = event->hooks;
     chain_position = 0;
     chain_id = event->id;
-    call_chain(0, event->message, (intptr_t)event->data);
+    event->result = call_chain(0, event->message, (intptr_t)event->data);
     return NULL;
 }
 
 /* Hands one event to the hooks of its kind, newest first. Mono waits at exit for every thread that
-   has run managed code and not ended: each event runs on a thread of its own, which ends with it. */
-static void run_hook_chain(int id, intptr_t message, void *data)
+   has run managed code and not ended: each event runs on a thread of its own, which ends with it.
+   Answers what the chain answers: nonzero when a hook handled the event. */
+static intptr_t run_hook_chain(int id, intptr_t message, void *data)
 {
     hook *snapshot[64];
     int n = 0;
@@ -293,13 +312,14 @@ static void run_hook_chain(int id, intptr_t message, void *data)
     pthread_mutex_unlock(&lock);
     snapshot[n] = NULL;
 
-    hook_event event = {snapshot, id, message, data};
+    hook_event event = {snapshot, id, message, data, 0};
     pthread_t thread;
     if (n > 0 && pthread_create(&thread, NULL, run_hooks, &event) == 0)
         pthread_join(thread, NULL);
+    return event.result;
 }
 
-static void dispatch(int vk, int down, uint32_t scan, uint32_t time)
+static intptr_t dispatch(int vk, int down, uint32_t scan, uint32_t time)
 {
     key_down[vk] = (unsigned char)down;
     /* The generic Shift, Control and Alt keys follow their left and right keys. */
@@ -307,7 +327,7 @@ static void dispatch(int vk, int down, uint32_t scan, uint32_t time)
         key_down[0x10 + (vk - 0xA0) / 2] = key_down[vk & ~1] || key_down[vk | 1];
 
     KBDLLHOOKSTRUCT data = {(uint32_t)vk, scan, down ? 0 : 0x80, time, 0};
-    run_hook_chain(WH_KEYBOARD_LL, down ? WM_KEYDOWN : WM_KEYUP, &data);
+    return run_hook_chain(WH_KEYBOARD_LL, down ? WM_KEYDOWN : WM_KEYUP, &data);
 }
 
 static void dispatch_mouse(int type, int button, int x, int y, uint32_t time)
@@ -331,8 +351,13 @@ static void record_callback(XPointer closure, XRecordInterceptData *data)
         if (type == KeyPress || type == KeyRelease) {
             KeyCode keycode = event->u.u.detail;
             int vk = keysym_to_vk(XkbKeycodeToKeysym((Display *)closure, keycode, 0, 0));
-            if (vk)
-                dispatch(vk, type == KeyPress, keycode, (uint32_t)data->server_time);
+            intptr_t handled = vk ? dispatch(vk, type == KeyPress, keycode, (uint32_t)data->server_time) : 0;
+            /* As on Windows, a hotkey's press reaches WM_HOTKEY only when no hook handled it. */
+            pthread_mutex_lock(&lock);
+            hotkey *key = type == KeyPress && !handled ? find_hotkey(keycode, event->u.keyButtonPointer.state) : NULL;
+            if (key)
+                post_hotkey(key);
+            pthread_mutex_unlock(&lock);
         } else if (type == ButtonPress || type == ButtonRelease || type == MotionNotify) {
             dispatch_mouse(type, event->u.u.detail, event->u.keyButtonPointer.rootX, event->u.keyButtonPointer.rootY, (uint32_t)data->server_time);
         }
@@ -349,6 +374,7 @@ static void *record_loop(void *unused)
     range->device_events.last = MotionNotify;
     XRecordContext context = XRecordCreateContext(record_display, 0, &clients, 1, &range, 1);
     XSync(record_display, False);
+    record_running = context != 0;
     XRecordEnableContext(data_display, context, record_callback, (XPointer)record_display);
     return unused;
 }
