@@ -49,7 +49,15 @@ public static class ExampleProgram
         var context = new XButton { Text = "Context form", Name = "Context", Size = new Size(120, 32) };
         context.Click += (s, e) => new XContextForm(context, XContextForm.XLocationStyle.Under, new Control[] { new Label { Text = "Item" } }, true).Show(owner);
         var autoClose = new XButton { Text = "Auto-close form", Name = "AutoClose", Size = new Size(120, 32) };
-        autoClose.Click += (s, e) => new XAutoCloseForm(new Form { Text = "Closes by itself", Owner = owner }, 2000, 0.2).Start();
+        autoClose.Click += (s, e) =>
+        {
+            // Shown by its caller, then watched: away from the cursor it fades down to 0 and closes.
+            var closing = new Form { Text = "Closes by itself", Size = new Size(300, 150) };
+            closing.Show(owner);
+            var watcher = new XAutoCloseForm(closing, 2000, 0);
+            closing.FormClosed += (_, _) => watcher.Dispose();
+            watcher.Start();
+        };
         var color = new XColorPickerButton { Name = "Color", Size = new Size(120, 32) };
         return Page("Buttons", message, popup, context, autoClose, color);
     }

@@ -93,6 +93,45 @@ public class FormTests
         });
     }
 
+    [Fact]
+    public void ShortcutClicksItsControlButNotWhileATextBoxHasFocusWithoutAllThreeModifiers()
+    {
+        ParentSession.WithWindowManager(() =>
+        {
+            // Shortcut keys come through the message loop's preprocessing, which DoEvents skips.
+            var form = new XForm { Text = "Shortcuts", Size = new Size(400, 300), StartPosition = FormStartPosition.Manual, Location = new Point(50, 50) };
+            var text = new TextBox { Location = new Point(20, 120) };
+            var clicks = 0;
+            var shown = new ManualResetEventSlim();
+            var loop = new Thread(() =>
+            {
+                var button = new XButton { Text = "Save", Location = new Point(20, 60), Size = new Size(100, 30) };
+                form.Controls.Add(button);
+                form.Controls.Add(text);
+                form.SetShortcut(button, Keys.Control | Keys.S);
+                button.Click += (s, e) => Interlocked.Increment(ref clicks);
+                form.Shown += (s, e) => shown.Set();
+                Application.Run(form);
+            });
+            loop.SetApartmentState(ApartmentState.STA);
+            loop.Start();
+            Assert.True(shown.Wait(10000));
+            Thread.Sleep(800);
+
+            ParentSession.Press("ctrl+s");
+            Thread.Sleep(400);
+            Assert.Equal(1, Volatile.Read(ref clicks));
+
+            form.Invoke((Action)(() => text.Focus()));
+            Thread.Sleep(300);
+            ParentSession.Press("ctrl+s");
+            Thread.Sleep(400);
+            Assert.Equal(1, Volatile.Read(ref clicks));
+            form.Invoke((Action)form.Close);
+            loop.Join();
+        });
+    }
+
     [Theory]
     [InlineData(false)]
     [InlineData(true)]

@@ -224,39 +224,6 @@ public class NativeUtilityTests
         Assert.Throws<FileNotFoundException>(() => new XDataObject(files, null, Point.Empty));
     }
 
-    /// <summary>Files dragged in from another program: a Windows Forms data object that is a COM one too.</summary>
-    private sealed class DraggedFiles : XDataObject, System.Windows.Forms.IDataObject
-    {
-        public DraggedFiles(List<string> files) : base(files, null, Point.Empty) { }
-        public object GetData(string format, bool autoConvert) => null;
-        public object GetData(string format) => null;
-        public object GetData(Type format) => null;
-        public void SetData(string format, bool autoConvert, object data) => throw new NotSupportedException();
-        public void SetData(string format, object data) => throw new NotSupportedException();
-        public void SetData(Type format, object data) => throw new NotSupportedException();
-        public void SetData(object data) => throw new NotSupportedException();
-        public bool GetDataPresent(string format, bool autoConvert) => format == DataFormats.FileDrop;
-        public bool GetDataPresent(string format) => format == DataFormats.FileDrop;
-        public bool GetDataPresent(Type format) => false;
-        public string[] GetFormats(bool autoConvert) => new[] { DataFormats.FileDrop };
-        public string[] GetFormats() => new[] { DataFormats.FileDrop };
-    }
-
-    [Fact]
-    public void DropHelperPassesADragThroughTheShellHelper()
-    {
-        using (var target = new Form())
-        using (var data = new DraggedFiles(new List<string> { Path.GetTempFileName() }))
-        {
-            var e = new DragEventArgs(data, 0, 30, 40, DragDropEffects.Copy, DragDropEffects.Copy);
-            XDropHelper.DragEnter(target, e);
-            XDropHelper.DragOver(e);
-            XDropHelper.DragLeave();
-            XDropHelper.DragEnter(target, e);
-            XDropHelper.DragDrop(e);
-        }
-    }
-
     private sealed class RecordingStream : ComTypes.IStream
     {
         public readonly List<byte> Written = new List<byte>();

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -121,7 +122,21 @@ public class ShortcutTests
     [Fact]
     public void MemoryCleanerCollectsMemory()
     {
+        // Tracked through its finalization, the object is gone only once its finalizer has run
+        // and the heap has been collected again.
+        var weak = Unreachable();
         NativeMethods.CollectMemory();
+        Assert.False(weak.IsAlive);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static WeakReference Unreachable() => new WeakReference(new Finalizable(), true);
+
+    private sealed class Finalizable
+    {
+        ~Finalizable()
+        {
+        }
     }
 
     [Theory]
