@@ -80,6 +80,40 @@ public class NativeUtilityTests
         }
     }
 
+    private static string PastedElsewhere()
+    {
+        var xclip = Process.Start(new ProcessStartInfo("xclip", "-o -selection clipboard") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+        var text = xclip.StandardOutput.ReadToEnd();
+        xclip.WaitForExit();
+        return text;
+    }
+
+    [Fact]
+    public void ClipboardTextReachesAnotherProgramUntilClearedOrTakenByIt()
+    {
+        ParentSession.OffTheTestContext(() =>
+        {
+            using (var owner = new Form())
+            {
+                XClipboard.SetText(owner, "pasted elsewhere", true);
+                Assert.Equal("pasted elsewhere", PastedElsewhere());
+                XClipboard.Clear(owner, true);
+                Assert.Equal(string.Empty, PastedElsewhere());
+
+                XClipboard.SetText(owner, "ours", true);
+                var other = Process.Start(new ProcessStartInfo("xclip", "-i -selection clipboard") { UseShellExecute = false, RedirectStandardInput = true });
+                other.StandardInput.Write("theirs");
+                other.StandardInput.Close();
+                other.WaitForExit();
+                Thread.Sleep(500);
+                Assert.Equal("theirs", PastedElsewhere());
+                Assert.Null(ClipboardBytes((uint)NativeMethods.ClipboardContentType.CF_TEXT));
+                // Taken back, so that xclip, which serves until it loses the selection, ends.
+                XClipboard.Clear(owner, true);
+            }
+        });
+    }
+
     [Fact]
     public void ClipboardHeldOpenNamesTheLockingProcessAndRefusesAWriter()
     {

@@ -11,7 +11,10 @@
  *  - GetKeyState reports the keys held, as the hook has seen them.
  *  - SetWindowsHookEx(WH_MOUSE_LL) does the same for the mouse's moves and clicks.
  *  - The clipboard keeps what is set in this process (GlobalAlloc memory handed over by
- *    SetClipboardData), so that it can be read back.
+ *    SetClipboardData), so that it can be read back. From EmptyClipboard on, this process owns the
+ *    display's CLIPBOARD selection and answers other programs from what it holds: TARGETS, text
+ *    (UTF8_STRING, STRING, text/plain), image/png from the "PNG" format, text/uri-list from
+ *    CF_HDROP. Another program that takes the selection ends what this process held.
  *  - CopyStgMedium (urlmon.dll) copies an HGLOBAL medium; ReleaseStgMedium (ole32.dll) frees it.
  *  - CoCreateInstance (ole32.dll) makes the shell's drag image helper, which keeps the image it is
  *    given and the drag's position but shows nothing.
@@ -25,12 +28,14 @@
 #include <X11/keysym.h>
 #include <X11/Xproto.h>
 #include <X11/extensions/record.h>
+#include <ctype.h>
 #include <errno.h>
 #include <malloc.h>
 #include <poll.h>
 #include <pthread.h>
 #include <stddef.h>
 #include <stdint.h>
+#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <unistd.h>
@@ -143,6 +148,10 @@ static int trapped_error(void)
 static const unsigned lock_variants[] = {0, LockMask, Mod2Mask, LockMask | Mod2Mask};
 
 static volatile int record_running;
+static Window clipboard_window;         /* owns the CLIPBOARD selection while this process holds data */
+static Atom clipboard_atom;
+static void serve_selection(XSelectionRequestEvent *request);
+static void selection_lost(void);
 
 /* The hotkey that a press of this key with these modifiers sets off, or NULL. Call with the lock held. */
 static hotkey *find_hotkey(unsigned keycode, unsigned state)
@@ -180,6 +189,10 @@ static void *hotkey_loop(void *unused)
         while (XPending(display)) {
             XEvent event;
             XNextEvent(display, &event);
+            if (event.type == SelectionRequest)
+                serve_selection(&event.xselectionrequest);
+            else if (event.type == SelectionClear)
+                selection_lost();
             if (event.type != KeyPress)
                 continue;
             /* While the keyboard hooks watch the display, they see the press first (record_callback). */
@@ -199,6 +212,8 @@ static void open_display(void)
     if (display == NULL)
         return;
     post_message_atom = XInternAtom(display, "_SWF_PostMessageAtom", False);
+    clipboard_atom = XInternAtom(display, "CLIPBOARD", False);
+    clipboard_window = XCreateSimpleWindow(display, DefaultRootWindow(display), 0, 0, 1, 1, 0, 0, 0);
     pthread_t thread;
     pthread_create(&thread, NULL, hotkey_loop, NULL);
 }
@@ -695,15 +710,28 @@ WINBOOL CloseClipboard(void)
     return was_open;
 }
 
+/* Frees what the clipboard holds. Call with the lock held. */
+static void clear_clipboard(void)
+{
+    for (int i = 0; i < clip_count; i++)
+        if (clipboard[i].format != 2) /* CF_BITMAP holds a GDI handle, not global memory */
+            GlobalFree(clipboard[i].data);
+    clip_count = 0;
+}
+
+/* As on Windows, emptying the clipboard takes it from every other program: this process owns the
+   display's CLIPBOARD selection from then on, until another program takes it. */
 WINBOOL EmptyClipboard(void)
 {
+    pthread_once(&once, open_display);
     pthread_mutex_lock(&lock);
     WINBOOL was_open = clip_open;
     if (was_open) {
-        for (int i = 0; i < clip_count; i++)
-            if (clipboard[i].format != 2) /* CF_BITMAP holds a GDI handle, not global memory */
-                GlobalFree(clipboard[i].data);
-        clip_count = 0;
+        clear_clipboard();
+        if (display != NULL) {
+            XSetSelectionOwner(display, clipboard_atom, clipboard_window, CurrentTime);
+            XFlush(display);
+        }
     }
     pthread_mutex_unlock(&lock);
     if (!was_open)
@@ -773,6 +801,179 @@ unsigned RegisterClipboardFormat(const uint16_t *name)
     }
     pthread_mutex_unlock(&lock);
     return id;
+}
+
+/* ---- The clipboard for other programs: the CLIPBOARD selection, served by hotkey_loop ---- */
+
+/* What the clipboard holds in this format, and its size; NULL when it holds none. Call with the
+   lock held. */
+static const unsigned char *clip_bytes(unsigned format, size_t *size)
+{
+    intptr_t data = 0;
+    for (int i = 0; i < clip_count; i++)
+        if (clipboard[i].format == format && format != 2)
+            data = clipboard[i].data;
+    *size = GlobalSize(data);
+    return data ? (const unsigned char *)((global_header *)data + 1) : NULL;
+}
+
+/* The number of a registered format, 0 when none has this name. Call with the lock held. */
+static unsigned registered_format(const char *name)
+{
+    for (int i = 0; i < format_count; i++) {
+        size_t j = 0;
+        while (name[j] && towlower(format_names[i][j]) == (wint_t)tolower((unsigned char)name[j]))
+            j++;
+        if (!name[j] && !format_names[i][j])
+            return 0xC000 + (unsigned)i;
+    }
+    return 0;
+}
+
+/* Reads one character of a NUL-ended UTF-16 (wide) or UTF-8 string, moving on; 0 at its end. */
+static uint32_t next_char(const unsigned char **p, int wide)
+{
+    uint32_t c;
+    if (wide) {
+        c = (*p)[0] | (*p)[1] << 8;
+        *p += 2;
+        if (c >= 0xD800 && c < 0xDC00) {
+            c = 0x10000 + ((c - 0xD800) << 10) + (((*p)[0] | (*p)[1] << 8) - 0xDC00);
+            *p += 2;
+        }
+        return c;
+    }
+    c = *(*p)++;
+    int more = c >= 0xF0 ? 3 : c >= 0xE0 ? 2 : c >= 0xC0 ? 1 : 0;
+    if (more)
+        c &= 0x3F >> more;
+    while (more-- && (**p & 0xC0) == 0x80)
+        c = c << 6 | (*(*p)++ & 0x3F);
+    return c;
+}
+
+/* Writes a character as UTF-8, or as Latin-1 ('?' past it); answers how many bytes. */
+static size_t put_char(unsigned char *out, uint32_t c, int latin1)
+{
+    if (latin1 || c < 0x80) {
+        out[0] = (unsigned char)(latin1 && c > 0xFF ? '?' : c);
+        return 1;
+    }
+    int n = c < 0x800 ? 2 : c < 0x10000 ? 3 : 4;
+    for (int i = n - 1; i > 0; i--, c >>= 6)
+        out[i] = (unsigned char)(0x80 | (c & 0x3F));
+    out[0] = (unsigned char)((0xF00 >> n) | c);
+    return (size_t)n;
+}
+
+/* The clipboard's text (CF_UNICODETEXT, else CF_TEXT, read as UTF-8)
+   as UTF-8, or as Latin-1 for STRING; malloc'd, NULL when it holds none. Call with the lock held. */
+static unsigned char *clip_text(int latin1, size_t *length)
+{
+    size_t size;
+    int wide = 1;
+    const unsigned char *p = clip_bytes(13, &size);
+    if (p == NULL) {
+        wide = 0;
+        p = clip_bytes(1, &size);
+    }
+    if (p == NULL)
+        return NULL;
+    const unsigned char *end = p + size;
+    unsigned char *text = malloc(size * 2 + 1);
+    *length = 0;
+    uint32_t c;
+    while (p < end && (c = next_char(&p, wide)) != 0)
+        *length += put_char(text + *length, c, latin1);
+    return text;
+}
+
+/* The files of CF_HDROP as text/uri-list: a file:// URI a line, its bytes outside the unreserved
+   ones and '/' escaped; malloc'd, NULL when it holds none. Call with the lock held. */
+static unsigned char *clip_uri_list(size_t *length)
+{
+    size_t size;
+    const unsigned char *drop = clip_bytes(15, &size);
+    if (drop == NULL || size < 20)
+        return NULL;
+    int wide = drop[16] != 0; /* DROPFILES: pFiles, pt, fNC, fWide */
+    const unsigned char *p = drop + (drop[0] | drop[1] << 8 | drop[2] << 16 | (uint32_t)drop[3] << 24);
+    const unsigned char *end = drop + size;
+    unsigned char *list = malloc(size * 12 + 1), utf8[4];
+    *length = 0;
+    uint32_t c;
+    while (p < end && (c = next_char(&p, wide)) != 0) {
+        *length += (size_t)sprintf((char *)list + *length, "file://");
+        do {
+            size_t n = put_char(utf8, c, 0);
+            for (size_t i = 0; i < n; i++)
+                *length += (size_t)(isalnum(utf8[i]) || strchr("-._~/", utf8[i])
+                    ? sprintf((char *)list + *length, "%c", utf8[i]) : sprintf((char *)list + *length, "%%%02X", utf8[i]));
+        } while (p < end && (c = next_char(&p, wide)) != 0);
+        *length += (size_t)sprintf((char *)list + *length, "\r\n");
+    }
+    return list;
+}
+
+/* Answers another program's request for the CLIPBOARD selection from what the clipboard holds:
+   TARGETS, text (UTF8_STRING, STRING, text/plain), image/png and text/uri-list. Called by
+   hotkey_loop with the lock held. */
+static void serve_selection(XSelectionRequestEvent *request)
+{
+    const char *names[] = {"TARGETS", "UTF8_STRING", "STRING", "text/plain", "text/plain;charset=utf-8", "image/png", "text/uri-list"};
+    Atom atoms[7];
+    XInternAtoms(display, (char **)names, 7, False, atoms);
+    Atom property = request->property != None ? request->property : request->target;
+    unsigned char *data = NULL;
+    size_t length = 0, image_size = 0;
+    const unsigned char *image = clip_bytes(registered_format("PNG"), &image_size);
+    if (request->selection == clipboard_atom && request->target == atoms[0]) {
+        size_t text_length, uri_length;
+        unsigned char *text = clip_text(0, &text_length), *uris = clip_uri_list(&uri_length);
+        Atom targets[7];
+        int count = 0;
+        for (int i = 0; i < 7; i++)
+            if (i == 0 || (i <= 4 && text) || (i == 5 && image) || (i == 6 && uris))
+                targets[count++] = atoms[i];
+        free(text);
+        free(uris);
+        XChangeProperty(display, request->requestor, property, XA_ATOM, 32, PropModeReplace, (unsigned char *)targets, count);
+    } else if (request->selection == clipboard_atom) {
+        if (request->target == atoms[5] && image) {
+            data = malloc(image_size);
+            memcpy(data, image, image_size);
+            length = image_size;
+        } else if (request->target == atoms[6])
+            data = clip_uri_list(&length);
+        else if (request->target == atoms[1] || request->target == atoms[2] || request->target == atoms[3] || request->target == atoms[4])
+            data = clip_text(request->target == atoms[2], &length);
+        if (data)
+            XChangeProperty(display, request->requestor, property, request->target, 8, PropModeReplace, data, (int)length);
+        else
+            property = None;
+        free(data);
+    } else
+        property = None;
+
+    XEvent reply;
+    memset(&reply, 0, sizeof reply);
+    reply.xselection.type = SelectionNotify;
+    reply.xselection.requestor = request->requestor;
+    reply.xselection.selection = request->selection;
+    reply.xselection.target = request->target;
+    reply.xselection.property = property;
+    reply.xselection.time = request->time;
+    XSendEvent(display, request->requestor, False, NoEventMask, &reply);
+    XFlush(display);
+}
+
+/* Another program took the selection: as when another program empties the clipboard on Windows,
+   what this process held is gone. A notice that comes after this process took it back is stale.
+   Called by hotkey_loop with the lock held. */
+static void selection_lost(void)
+{
+    if (XGetSelectionOwner(display, clipboard_atom) != clipboard_window)
+        clear_clipboard();
 }
 
 /* ---- gdi32: bitmap handles stay owned by the runtime that made them ---- */
