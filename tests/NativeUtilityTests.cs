@@ -253,9 +253,37 @@ public class NativeUtilityTests
             Assert.NotEqual(NativeMethods.S_OK, Query(com, NativeMethods.FILECONTENTS, TYMED.TYMED_ISTREAM, 2));
             Assert.Equal(NativeMethods.DV_E_FORMATETC, Query(com, 1, TYMED.TYMED_HGLOBAL));
             Assert.Equal(NativeMethods.DV_E_DVASPECT, Query(com, 15, TYMED.TYMED_HGLOBAL, -1, DVASPECT.DVASPECT_ICON));
+
+            var offered = new FORMATETC[8];
+            var count = new int[1];
+            com.EnumFormatEtc(DATADIR.DATADIR_GET).Next(offered.Length, offered, count);
+            Assert.Equal(new[] { "15/-1", NativeMethods.FILEDESCRIPTORW + "/-1", NativeMethods.FILECONTENTS + "/0", NativeMethods.FILECONTENTS + "/1" }, offered.Take(count[0]).Select(f => f.cfFormat + "/" + f.lindex));
+
+            File.WriteAllText(files[1], "the second file");
+            var contents = new FORMATETC { cfFormat = NativeMethods.FILECONTENTS, dwAspect = DVASPECT.DVASPECT_CONTENT, lindex = 1, tymed = TYMED.TYMED_ISTREAM };
+            com.GetData(ref contents, out var medium);
+            var stream = (ComTypes.IStream)Marshal.GetObjectForIUnknown(medium.unionmember);
+            stream.Stat(out var status, 0);
+            var bytes = new byte[status.cbSize];
+            stream.Seek(0, 0, IntPtr.Zero);
+            stream.Read(bytes, bytes.Length, IntPtr.Zero);
+            Assert.Equal("the second file", Encoding.UTF8.GetString(bytes));
         }
         files.Add("/no/such/file");
         Assert.Throws<FileNotFoundException>(() => new XDataObject(files, null, Point.Empty));
+    }
+
+    [Fact]
+    public void FileDataObjectNamesItsFileOnTheDropListAndAMissingPathThrows()
+    {
+        var file = Path.GetTempFileName();
+        var data = XDataObject.GetFileDataObject(file, new Bitmap(4, 4));
+        var drop = new FORMATETC { cfFormat = 15, dwAspect = DVASPECT.DVASPECT_CONTENT, lindex = -1, tymed = TYMED.TYMED_HGLOBAL };
+        data.GetData(ref drop, out var medium);
+        var offset = Marshal.ReadInt32(medium.unionmember);
+        Assert.Equal(file, Marshal.PtrToStringUni(medium.unionmember + offset));
+        NativeMethods.ReleaseStgMedium(ref medium);
+        Assert.Throws<FileNotFoundException>(() => XDataObject.GetFileDataObject("/no/such/file", new Bitmap(4, 4)));
     }
 
     private sealed class RecordingStream : ComTypes.IStream

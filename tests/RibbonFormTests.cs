@@ -134,6 +134,19 @@ public class RibbonFormTests
     }
 
     [Fact]
+    public void UacShieldBecomesTheButtonsImageAndMakesRoomBesideItsText()
+    {
+        using (var plain = new XButton { Text = "Admin", Size = new Size(140, 40) })
+        using (var shielded = new XButton { Text = "Admin", Size = new Size(140, 40), ShowUacShield = true })
+        using (var withoutShield = Picture(plain))
+        using (var withShield = Picture(shielded))
+        {
+            Assert.Equal(new Size(16, 16), shielded.ImageToUse.Size);
+            Assert.False(SamePicture(withoutShield, withShield));
+        }
+    }
+
+    [Fact]
     public void StripsPaintAndTheSplitContainersSplitterMoves()
     {
         using (var form = new Form { Size = new Size(400, 300), StartPosition = FormStartPosition.Manual, Location = new Point(40, 40) })

@@ -1,7 +1,7 @@
 /*
- * Stand-in for the Win32 functions (user32.dll, kernel32.dll) that NativeMethods declares, built as
- * libuser32.so (and libkernel32.so, the same file) for Mono, which loads it when this folder is on
- * LD_LIBRARY_PATH. It does the work on the X display:
+ * Stand-in for the Win32 functions (user32.dll, kernel32.dll, shell32.dll, ...) that NativeMethods
+ * declares, built as libuser32.so (and libkernel32.so, libshell32.so, ..., the same file) for Mono,
+ * which loads it when this folder is on LD_LIBRARY_PATH. It does the work on the X display:
  *  - RegisterHotKey / UnregisterHotKey grab the key on the root window and deliver WM_HOTKEY to the
  *    window through the ClientMessage that Mono's Windows Forms takes for PostMessage.
  *  - SetWindowsHookEx(WH_KEYBOARD_LL) calls the hook procedure for every key pressed on the display,
@@ -18,8 +18,13 @@
  *  - CopyStgMedium (urlmon.dll) copies an HGLOBAL medium; ReleaseStgMedium (ole32.dll) frees it.
  *  - CoCreateInstance (ole32.dll) makes the shell's drag image helper, which keeps the image it is
  *    given and the drag's position but shows nothing.
- *  - Foreground window, DPI awareness, monitor DPI (for shcore.dll) and console calls answer from
- *    the X display, or as Windows does on a machine with one monitor and no console.
+ *  - shell32.dll: a shell item of an existing file gives a data object offering CF_HDROP with its
+ *    path; SHCreateStdEnumFmtEtc enumerates formats; CreateStreamOnHGlobal (ole32.dll) streams
+ *    over global memory; SHGetStockIconInfo gives blank placeholder icons (GDI+ bitmaps), which
+ *    DestroyIcon frees.
+ *  - Foreground window, DPI awareness and monitor DPI (for shcore.dll) answer from the X display, as
+ *    Windows does on a machine with one monitor; AttachConsole attaches the terminal the process was
+ *    started from.
  *  - SetProcessWorkingSetSize hands the unused heap back to the system.
  */
 #include <X11/Xlib.h>
@@ -29,6 +34,7 @@
 #include <X11/Xproto.h>
 #include <X11/extensions/record.h>
 #include <ctype.h>
+#include <dlfcn.h>
 #include <errno.h>
 #include <malloc.h>
 #include <poll.h>
@@ -38,6 +44,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <sys/stat.h>
 #include <unistd.h>
 #include <wctype.h>
 
@@ -631,18 +638,37 @@ int GetDpiForMonitor(intptr_t monitor, int type, unsigned *dpi_x, unsigned *dpi_
 
 /* ---- Clipboard and global memory ---- */
 
-typedef struct { size_t size; int locks; } global_header;
+/* A handle to movable memory: the memory may move as it grows, the handle stays. */
+typedef struct { size_t size; int locks; unsigned char *data; } global_header;
 
 intptr_t GlobalAlloc(unsigned flags, size_t size)
 {
-    global_header *block = (flags & 0x40) ? calloc(1, sizeof(global_header) + size) : malloc(sizeof(global_header) + size);
-    if (block == NULL) {
+    global_header *block = malloc(sizeof(global_header));
+    unsigned char *data = (flags & 0x40) ? calloc(1, size + 1) : malloc(size + 1);
+    if (block == NULL || data == NULL) {
+        free(block);
+        free(data);
         errno = 8; /* ERROR_NOT_ENOUGH_MEMORY */
         return 0;
     }
     block->size = size;
     block->locks = 0;
+    block->data = data;
     return (intptr_t)block;
+}
+
+/* Grows or shrinks the memory of a handle, zeroing what is added, as GlobalReAlloc does. */
+static int global_resize(intptr_t handle, size_t size)
+{
+    global_header *block = (global_header *)handle;
+    unsigned char *data = realloc(block->data, size + 1);
+    if (data == NULL)
+        return 0;
+    if (size > block->size)
+        memset(data + block->size, 0, size - block->size);
+    block->data = data;
+    block->size = size;
+    return 1;
 }
 
 void *GlobalLock(intptr_t handle)
@@ -652,7 +678,7 @@ void *GlobalLock(intptr_t handle)
         return NULL;
     }
     ((global_header *)handle)->locks++;
-    return (global_header *)handle + 1;
+    return ((global_header *)handle)->data;
 }
 
 WINBOOL GlobalUnlock(intptr_t handle)
@@ -672,6 +698,8 @@ size_t GlobalSize(intptr_t handle)
 
 intptr_t GlobalFree(intptr_t handle)
 {
+    if (handle)
+        free(((global_header *)handle)->data);
     free((void *)handle);
     return 0;
 }
@@ -814,7 +842,7 @@ static const unsigned char *clip_bytes(unsigned format, size_t *size)
         if (clipboard[i].format == format && format != 2)
             data = clipboard[i].data;
     *size = GlobalSize(data);
-    return data ? (const unsigned char *)((global_header *)data + 1) : NULL;
+    return data ? ((global_header *)data)->data : NULL;
 }
 
 /* The number of a registered format, 0 when none has this name. Call with the lock held. */
@@ -1152,18 +1180,308 @@ void ReleaseStgMedium(STGMEDIUM *medium)
     medium->tymed = 0;
 }
 
+/* ---- shell32 and ole32: shell items, data objects, format lists and streams on global memory ---- */
+
+#define E_NOTIMPL ((int)0x80004001)
+#define E_INVALIDARG ((int)0x80070057)
+#define E_OUTOFMEMORY ((int)0x8007000E)
+
+static const GUID IID_IShellItem = {0x43826D1E, 0xE718, 0x42EE, {0xBC, 0x55, 0xA1, 0xE2, 0x61, 0xC3, 0x7B, 0xFE}};
+static const GUID IID_IDataObject = {0x0000010E, 0x0000, 0x0000, {0xC0, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x46}};
+static const GUID IID_IEnumFORMATETC = {0x00000103, 0x0000, 0x0000, {0xC0, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x46}};
+static const GUID IID_IStream = {0x0000000C, 0x0000, 0x0000, {0xC0, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x46}};
+static const GUID IID_ISequentialStream = {0x0C733A30, 0x2A1C, 0x11CE, {0xAD, 0xE5, 0x00, 0xAA, 0x00, 0x44, 0x77, 0x3D}};
+static const GUID BHID_DataObject = {0xB8C0BD9F, 0xED24, 0x455C, {0x83, 0xE6, 0xD5, 0x39, 0x0C, 0x4F, 0xE8, 0xC4}};
+
+/* A COM object of one interface (and IUnknown); objects of the kinds below start with it. */
+typedef struct com_object {
+    const void *const *vtable;
+    int references;
+    const GUID *iid, *iid2;
+    void (*destroy)(struct com_object *self);
+} com_object;
+
+static int com_query(com_object *self, const GUID *iid, void **object)
+{
+    if (memcmp(iid, &IID_IUnknown, sizeof(GUID)) && memcmp(iid, self->iid, sizeof(GUID))
+        && (self->iid2 == NULL || memcmp(iid, self->iid2, sizeof(GUID)))) {
+        *object = NULL;
+        return (int)0x80004002; /* E_NOINTERFACE */
+    }
+    *object = self;
+    __atomic_add_fetch(&self->references, 1, __ATOMIC_SEQ_CST);
+    return 0;
+}
+
+static unsigned com_add_ref(com_object *self)
+{
+    return (unsigned)__atomic_add_fetch(&self->references, 1, __ATOMIC_SEQ_CST);
+}
+
+static unsigned com_release(com_object *self)
+{
+    int left = __atomic_sub_fetch(&self->references, 1, __ATOMIC_SEQ_CST);
+    if (left == 0) {
+        if (self->destroy)
+            self->destroy(self);
+        free(self);
+    }
+    return (unsigned)left;
+}
+
+static void *com_new(size_t size, const void *const *vtable, const GUID *iid, const GUID *iid2, void (*destroy)(com_object *))
+{
+    com_object *object = calloc(1, size);
+    if (object != NULL)
+        *object = (com_object){vtable, 1, iid, iid2, destroy};
+    return object;
+}
+
+/* What the members that no caller here uses answer. */
+static int not_implemented(void *self)
+{
+    (void)self;
+    return E_NOTIMPL;
+}
+
+/* FORMATETC, IDataObject and IEnumFORMATETC as Mono lays out System.Runtime.InteropServices.ComTypes'
+   ones: fields and methods in the order of its metadata (FORMATETC puts ptd after lindex; the
+   interfaces' methods come in alphabetical order). IStream keeps Windows' order. */
+typedef struct { uint16_t format; int32_t aspect, index; void *target_device; int32_t tymed; } FORMATETC;
+
+/* IEnumFORMATETC over a copy of the formats given (SHCreateStdEnumFmtEtc). */
+typedef struct { com_object com; unsigned count, position; FORMATETC formats[]; } format_list;
+
+static int format_list_next(format_list *self, unsigned wanted, FORMATETC *formats, unsigned *fetched)
+{
+    unsigned n = 0;
+    while (n < wanted && self->position < self->count)
+        formats[n++] = self->formats[self->position++];
+    if (fetched)
+        *fetched = n;
+    return n == wanted ? 0 : 1; /* S_OK, S_FALSE */
+}
+
+/* Clone, Next, Reset, Skip: only Next is called here. */
+static const void *const format_list_vtable[] = {com_query, com_add_ref, com_release, not_implemented, format_list_next};
+
+int SHCreateStdEnumFmtEtc(unsigned count, const FORMATETC *formats, void **list)
+{
+    format_list *self = com_new(sizeof(format_list) + count * sizeof(FORMATETC), format_list_vtable, &IID_IEnumFORMATETC, NULL, NULL);
+    *list = self;
+    if (self == NULL)
+        return E_OUTOFMEMORY;
+    self->count = count;
+    memcpy(self->formats, formats, count * sizeof(FORMATETC));
+    return 0;
+}
+
+/* The data object of one file or folder (IShellItem::BindToHandler with BHID_DataObject): it offers
+   CF_HDROP naming its path. */
+typedef struct { com_object com; size_t size; unsigned char drop[]; } file_data_object;
+
+static int file_data_query_get_data(file_data_object *self, const FORMATETC *format)
+{
+    (void)self;
+    if (format->format != 15) /* CF_HDROP */
+        return (int)0x80040064; /* DV_E_FORMATETC */
+    if (!(format->tymed & 1)) /* TYMED_HGLOBAL */
+        return (int)0x80040069; /* DV_E_TYMED */
+    return format->aspect == 1 ? 0 : (int)0x8004006A; /* DVASPECT_CONTENT, else DV_E_DVASPECT */
+}
+
+/* The medium is the caller's: an HGLOBAL medium is a malloc block here (see CopyStgMedium). */
+static int file_data_get_data(file_data_object *self, const FORMATETC *format, STGMEDIUM *medium)
+{
+    int result = file_data_query_get_data(self, format);
+    if (result != 0)
+        return result;
+    medium->data = malloc(self->size);
+    if (medium->data == NULL)
+        return E_OUTOFMEMORY;
+    memcpy(medium->data, self->drop, self->size);
+    medium->tymed = 1;
+    medium->release = NULL;
+    return 0;
+}
+
+/* DAdvise, DUnadvise, EnumDAdvise, EnumFormatEtc, GetCanonicalFormatEtc, GetData, GetDataHere, QueryGetData, SetData */
+static const void *const file_data_vtable[] = {com_query, com_add_ref, com_release, not_implemented, not_implemented, not_implemented,
+    not_implemented, not_implemented, file_data_get_data, not_implemented, file_data_query_get_data};
+
+/* A shell item of an existing file or folder (SHCreateItemFromParsingName). */
+typedef struct { com_object com; size_t length; uint16_t path[]; } shell_item;
+
+static int shell_item_bind(shell_item *self, void *bind_context, const GUID *handler, const GUID *iid, void **object)
+{
+    (void)bind_context;
+    *object = NULL;
+    if (memcmp(handler, &BHID_DataObject, sizeof(GUID)))
+        return (int)0x800401EF; /* MK_E_NOOBJECT */
+    if (memcmp(iid, &IID_IDataObject, sizeof(GUID)) && memcmp(iid, &IID_IUnknown, sizeof(GUID)))
+        return (int)0x80004002; /* E_NOINTERFACE */
+    /* DROPFILES (pFiles, pt, fNC, fWide), then the path and two terminating NULs. */
+    size_t size = 20 + (self->length + 2) * sizeof(uint16_t);
+    file_data_object *data = com_new(sizeof(file_data_object) + size, file_data_vtable, &IID_IDataObject, NULL, NULL);
+    if (data == NULL)
+        return E_OUTOFMEMORY;
+    data->size = size;
+    data->drop[0] = 20;
+    data->drop[16] = 1;
+    memcpy(data->drop + 20, self->path, self->length * sizeof(uint16_t));
+    *object = data;
+    return 0;
+}
+
+static const void *const shell_item_vtable[] = {com_query, com_add_ref, com_release, shell_item_bind};
+
+int SHCreateItemFromParsingName(const uint16_t *path, void *bind_context, const GUID *iid, void **item)
+{
+    (void)bind_context;
+    *item = NULL;
+    size_t length = 0;
+    while (path[length])
+        length++;
+    unsigned char *utf8 = malloc(length * 3 + 1), *end = utf8;
+    for (const unsigned char *p = (const unsigned char *)path; *(const uint16_t *)p;)
+        end += put_char(end, next_char(&p, 1), 0);
+    *end = 0;
+    struct stat status;
+    int exists = stat((char *)utf8, &status) == 0;
+    free(utf8);
+    if (!exists)
+        return (int)0x80070002; /* HRESULT_FROM_WIN32(ERROR_FILE_NOT_FOUND) */
+    if (memcmp(iid, &IID_IShellItem, sizeof(GUID)) && memcmp(iid, &IID_IUnknown, sizeof(GUID)))
+        return (int)0x80004002; /* E_NOINTERFACE */
+    shell_item *self = com_new(sizeof(shell_item) + length * sizeof(uint16_t), shell_item_vtable, &IID_IShellItem, NULL, NULL);
+    if (self == NULL)
+        return E_OUTOFMEMORY;
+    self->length = length;
+    memcpy(self->path, path, length * sizeof(uint16_t));
+    *item = self;
+    return 0;
+}
+
+/* IStream over global memory (CreateStreamOnHGlobal): writes grow the memory, reads and seeks
+   stay within it. */
+typedef struct { com_object com; intptr_t memory; int free_on_release; uint64_t position; } memory_stream;
+
+static void memory_stream_destroy(com_object *self)
+{
+    if (((memory_stream *)self)->free_on_release)
+        GlobalFree(((memory_stream *)self)->memory);
+}
+
+static int memory_stream_read(memory_stream *self, void *buffer, unsigned count, unsigned *done)
+{
+    uint64_t size = GlobalSize(self->memory);
+    unsigned n = self->position >= size ? 0 : (unsigned)(size - self->position < count ? size - self->position : count);
+    memcpy(buffer, ((global_header *)self->memory)->data + self->position, n);
+    self->position += n;
+    if (done)
+        *done = n;
+    return n == count ? 0 : 1; /* S_OK, S_FALSE at the end */
+}
+
+static int memory_stream_write(memory_stream *self, const void *buffer, unsigned count, unsigned *done)
+{
+    if (self->position + count > GlobalSize(self->memory) && !global_resize(self->memory, (size_t)(self->position + count)))
+        return (int)0x80030008; /* STG_E_INSUFFICIENTMEMORY */
+    memcpy(((global_header *)self->memory)->data + self->position, buffer, count);
+    self->position += count;
+    if (done)
+        *done = count;
+    return 0;
+}
+
+static int memory_stream_seek(memory_stream *self, int64_t move, unsigned origin, uint64_t *position)
+{
+    int64_t from = origin == 0 ? 0 : origin == 1 ? (int64_t)self->position : (int64_t)GlobalSize(self->memory);
+    if (origin > 2 || from + move < 0)
+        return (int)0x80030001; /* STG_E_INVALIDFUNCTION */
+    self->position = (uint64_t)(from + move);
+    if (position)
+        *position = self->position;
+    return 0;
+}
+
+/* STATSTG: pwcsName, type, cbSize, three FILETIMEs, grfMode, grfLocksSupported, clsid, grfStateBits. */
+typedef struct { void *name; uint32_t type; uint64_t size; uint64_t times[3]; uint32_t mode, locks; GUID clsid; uint32_t state, reserved; } STATSTG;
+
+static int memory_stream_stat(memory_stream *self, STATSTG *status, unsigned flags)
+{
+    (void)flags;
+    memset(status, 0, sizeof *status);
+    status->type = 2; /* STGTY_STREAM; a memory stream has no name */
+    status->size = GlobalSize(self->memory);
+    status->mode = 2; /* STGM_READWRITE */
+    return 0;
+}
+
+/* Read, Write, Seek, SetSize, CopyTo, Commit, Revert, LockRegion, UnlockRegion, Stat, Clone */
+static const void *const memory_stream_vtable[] = {com_query, com_add_ref, com_release, memory_stream_read, memory_stream_write,
+    memory_stream_seek, not_implemented, not_implemented, not_implemented, not_implemented, not_implemented,
+    not_implemented, memory_stream_stat};
+
+/* Mono calls this declaration (PreserveSig = false) without its HRESULT: the stream is the return
+   value, NULL when there is no memory for it. */
+void *CreateStreamOnHGlobal(intptr_t memory, WINBOOL free_on_release)
+{
+    memory_stream *self = com_new(sizeof(memory_stream), memory_stream_vtable, &IID_IStream, &IID_ISequentialStream, memory_stream_destroy);
+    if (self == NULL || (memory == 0 && (memory = GlobalAlloc(0x42, 0)) == 0)) { /* GMEM_MOVEABLE | GMEM_ZEROINIT */
+        free(self);
+        return NULL;
+    }
+    self->memory = memory;
+    self->free_on_release = free_on_release;
+    return self;
+}
+
+/* The stock icons' art is the system's and isn't here: each is a blank placeholder of the size
+   asked, a GDI+ bitmap as Mono's Icon.FromHandle takes it. */
+typedef struct { uint32_t size; intptr_t icon; int32_t system_index, index; uint16_t path[260]; } SHSTOCKICONINFO;
+
+int SHGetStockIconInfo(unsigned id, unsigned flags, SHSTOCKICONINFO *info)
+{
+    if (info->size != sizeof *info || id >= 181) /* SIID_MAX_ICONS */
+        return E_INVALIDARG;
+    if (flags & 0x100) { /* SHGSI_ICON */
+        void *gdiplus = dlopen("libgdiplus.so.0", RTLD_LAZY);
+        int (*create)(int, int, int, int, void *, intptr_t *) = gdiplus ? (int (*)(int, int, int, int, void *, intptr_t *))dlsym(gdiplus, "GdipCreateBitmapFromScan0") : NULL;
+        int side = (flags & 0x1) ? 16 : 32; /* SHGSI_SMALLICON */
+        if (create == NULL || create(side, side, 0, 0x26200A, NULL, &info->icon) != 0) /* PixelFormat32bppARGB */
+            return (int)0x80004005; /* E_FAIL */
+    }
+    return 0;
+}
+
+WINBOOL DestroyIcon(intptr_t icon)
+{
+    void *gdiplus = dlopen("libgdiplus.so.0", RTLD_LAZY);
+    int (*dispose)(intptr_t) = gdiplus ? (int (*)(intptr_t))dlsym(gdiplus, "GdipDisposeImage") : NULL;
+    return icon != 0 && dispose != NULL && dispose(icon) == 0;
+}
+
 /* ---- kernel32 ---- */
 
-/* A program started from a shell on Linux has no Windows console to attach to. */
+/* The console of the parent process is the terminal this process was started from: one can be
+   attached while standard output or error is a terminal, and once at a time. */
+static int console_attached;
+
 WINBOOL AttachConsole(int process_id)
 {
     (void)process_id;
-    errno = 6; /* ERROR_INVALID_HANDLE */
-    return 0;
+    if (console_attached || (!isatty(1) && !isatty(2))) {
+        errno = console_attached ? 5 : 6; /* ERROR_ACCESS_DENIED, ERROR_INVALID_HANDLE */
+        return 0;
+    }
+    console_attached = 1;
+    return 1;
 }
 
 WINBOOL FreeConsole(void)
 {
+    console_attached = 0;
     return 1;
 }
 
