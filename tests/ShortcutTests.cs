@@ -66,6 +66,12 @@ public class ShortcutTests
             Assert.Equal("answer True", session.Send("unregister 2"));
             ParentSession.Press("ctrl+F6");
             Assert.Equal("hotkey 1", session.Expect("hotkey "));
+            // With neither id left the key is not grabbed: this press reaches the display's windows,
+            // so Mono in this process, which missed Control's release while ObrovioRpc held the
+            // keyboard, sees it again (a later test types into a text box).
+            Assert.Equal("answer True", session.Send("unregister 1"));
+            ParentSession.Press("ctrl+F6");
+            Assert.False(session.Prints("hotkey ", 1500));
             Assert.Equal("exited 0", session.Send("dispose", "exited "));
         }
     }
