@@ -155,7 +155,7 @@ static int trapped_error(void)
 static const unsigned lock_variants[] = {0, LockMask, Mod2Mask, LockMask | Mod2Mask};
 
 static volatile int record_running;
-static Window clipboard_window;         /* owns the CLIPBOARD selection while this process holds data */
+static Window clipboard_window;         /* owns the CLIPBOARD selection from EmptyClipboard on */
 static Atom clipboard_atom;
 static void serve_selection(XSelectionRequestEvent *request);
 static void selection_lost(void);
