@@ -1190,21 +1190,19 @@ static const GUID IID_IShellItem = {0x43826D1E, 0xE718, 0x42EE, {0xBC, 0x55, 0xA
 static const GUID IID_IDataObject = {0x0000010E, 0x0000, 0x0000, {0xC0, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x46}};
 static const GUID IID_IEnumFORMATETC = {0x00000103, 0x0000, 0x0000, {0xC0, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x46}};
 static const GUID IID_IStream = {0x0000000C, 0x0000, 0x0000, {0xC0, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x46}};
-static const GUID IID_ISequentialStream = {0x0C733A30, 0x2A1C, 0x11CE, {0xAD, 0xE5, 0x00, 0xAA, 0x00, 0x44, 0x77, 0x3D}};
 static const GUID BHID_DataObject = {0xB8C0BD9F, 0xED24, 0x455C, {0x83, 0xE6, 0xD5, 0x39, 0x0C, 0x4F, 0xE8, 0xC4}};
 
 /* A COM object of one interface (and IUnknown); objects of the kinds below start with it. */
 typedef struct com_object {
     const void *const *vtable;
     int references;
-    const GUID *iid, *iid2;
+    const GUID *iid;
     void (*destroy)(struct com_object *self);
 } com_object;
 
 static int com_query(com_object *self, const GUID *iid, void **object)
 {
-    if (memcmp(iid, &IID_IUnknown, sizeof(GUID)) && memcmp(iid, self->iid, sizeof(GUID))
-        && (self->iid2 == NULL || memcmp(iid, self->iid2, sizeof(GUID)))) {
+    if (memcmp(iid, &IID_IUnknown, sizeof(GUID)) && memcmp(iid, self->iid, sizeof(GUID))) {
         *object = NULL;
         return (int)0x80004002; /* E_NOINTERFACE */
     }
@@ -1229,11 +1227,11 @@ static unsigned com_release(com_object *self)
     return (unsigned)left;
 }
 
-static void *com_new(size_t size, const void *const *vtable, const GUID *iid, const GUID *iid2, void (*destroy)(com_object *))
+static void *com_new(size_t size, const void *const *vtable, const GUID *iid, void (*destroy)(com_object *))
 {
     com_object *object = calloc(1, size);
     if (object != NULL)
-        *object = (com_object){vtable, 1, iid, iid2, destroy};
+        *object = (com_object){vtable, 1, iid, destroy};
     return object;
 }
 
@@ -1267,7 +1265,7 @@ static const void *const format_list_vtable[] = {com_query, com_add_ref, com_rel
 
 int SHCreateStdEnumFmtEtc(unsigned count, const FORMATETC *formats, void **list)
 {
-    format_list *self = com_new(sizeof(format_list) + count * sizeof(FORMATETC), format_list_vtable, &IID_IEnumFORMATETC, NULL, NULL);
+    format_list *self = com_new(sizeof(format_list) + count * sizeof(FORMATETC), format_list_vtable, &IID_IEnumFORMATETC, NULL);
     *list = self;
     if (self == NULL)
         return E_OUTOFMEMORY;
@@ -1322,7 +1320,7 @@ static int shell_item_bind(shell_item *self, void *bind_context, const GUID *han
         return (int)0x80004002; /* E_NOINTERFACE */
     /* DROPFILES (pFiles, pt, fNC, fWide), then the path and two terminating NULs. */
     size_t size = 20 + (self->length + 2) * sizeof(uint16_t);
-    file_data_object *data = com_new(sizeof(file_data_object) + size, file_data_vtable, &IID_IDataObject, NULL, NULL);
+    file_data_object *data = com_new(sizeof(file_data_object) + size, file_data_vtable, &IID_IDataObject, NULL);
     if (data == NULL)
         return E_OUTOFMEMORY;
     data->size = size;
@@ -1353,7 +1351,7 @@ int SHCreateItemFromParsingName(const uint16_t *path, void *bind_context, const 
         return (int)0x80070002; /* HRESULT_FROM_WIN32(ERROR_FILE_NOT_FOUND) */
     if (memcmp(iid, &IID_IShellItem, sizeof(GUID)) && memcmp(iid, &IID_IUnknown, sizeof(GUID)))
         return (int)0x80004002; /* E_NOINTERFACE */
-    shell_item *self = com_new(sizeof(shell_item) + length * sizeof(uint16_t), shell_item_vtable, &IID_IShellItem, NULL, NULL);
+    shell_item *self = com_new(sizeof(shell_item) + length * sizeof(uint16_t), shell_item_vtable, &IID_IShellItem, NULL);
     if (self == NULL)
         return E_OUTOFMEMORY;
     self->length = length;
@@ -1427,7 +1425,7 @@ static const void *const memory_stream_vtable[] = {com_query, com_add_ref, com_r
    value, NULL when there is no memory for it. */
 void *CreateStreamOnHGlobal(intptr_t memory, WINBOOL free_on_release)
 {
-    memory_stream *self = com_new(sizeof(memory_stream), memory_stream_vtable, &IID_IStream, &IID_ISequentialStream, memory_stream_destroy);
+    memory_stream *self = com_new(sizeof(memory_stream), memory_stream_vtable, &IID_IStream, memory_stream_destroy);
     if (self == NULL || (memory == 0 && (memory = GlobalAlloc(0x42, 0)) == 0)) { /* GMEM_MOVEABLE | GMEM_ZEROINIT */
         free(self);
         return NULL;
