@@ -147,6 +147,8 @@ public class NativeUtilityTests
                 Assert.Equal(2, Marshal.ReadInt32(pointer, 4));
                 Assert.Equal(3, Marshal.ReadInt32(pointer, 8));
                 Assert.Equal(32, Marshal.ReadInt16(pointer, 14));
+                // BI_BITFIELDS, so that the alpha mask counts.
+                Assert.Equal(3, Marshal.ReadInt32(pointer, 16));
                 // The image's top row is the DIB's last.
                 Assert.Equal(Color.FromArgb(255, 10, 20, 30).ToArgb(), Marshal.ReadInt32(pointer, 124 + 2 * 2 * 4));
             }

@@ -28,13 +28,14 @@ namespace ClipboardImaging
             IntPtr destBase = Native.GlobalLock(dib);
 
             // GHND zero-fills the block, so reading the header back gives all-zero fields. Only
-            // the fields set below differ from zero, and bV5Compression stays zero.
+            // the fields set below differ from zero.
             Native.BITMAPV5HEADER h = Marshal.PtrToStructure<Native.BITMAPV5HEADER>(destBase);
             h.bV5Size = structSize;
             h.bV5Width = bitmapData.Width;
             h.bV5Height = bitmapData.Height;
             h.bV5BitCount = 32;
             h.bV5Planes = 1;
+            h.bV5Compression = 3; // BI_BITFIELDS
             // These masks describe the little-endian BGRA byte order that the 32bpp ARGB data
             // already has.
             h.bV5BlueMask = 0x000000FF;
@@ -43,7 +44,7 @@ namespace ClipboardImaging
             h.bV5AlphaMask = 0xFF000000;
             // A positive height makes this a bottom-up DIB, which is why the rows are copied in
             // reverse order below.
-            h.bV5CSType = 2;
+            h.bV5CSType = 0x73524742; // LCS_sRGB
             h.bV5Intent = 4; // LCS_GM_IMAGES
             h.bV5SizeImage = imageSize;
 
