@@ -411,15 +411,15 @@ internal class TcCursor : TcBase
         if (position < media.ClipStart)
         {
             position = media.ClipStart;
-            posX = (int)(position * timelineControl.TotalDuration / timelineControl.Width - BufferCoordinates.Width / 2.0);
+            posX = (int)(position * timelineControl.Width / timelineControl.TotalDuration - BufferCoordinates.Width / 2.0);
         }
         else if (position > media.ClipEnd)
         {
             position = media.ClipEnd;
-            posX = (int)(position * timelineControl.TotalDuration / timelineControl.Width - BufferCoordinates.Width / 2.0);
+            posX = (int)(position * timelineControl.Width / timelineControl.TotalDuration - BufferCoordinates.Width / 2.0);
         }
 
-        posX = (int)(position * timelineControl.TotalDuration / timelineControl.Width - BufferCoordinates.Width / 2.0);
+        posX = (int)(position * timelineControl.Width / timelineControl.TotalDuration - BufferCoordinates.Width / 2.0);
 
         if (BufferCoordinates.X == posX)
         {
