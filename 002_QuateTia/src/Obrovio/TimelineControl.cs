@@ -216,10 +216,11 @@ public class TimelineControl : UserControl
 
     protected override void OnClientSizeChanged(EventArgs e)
     {
-        // Layout refresh is skipped while hidden; a size change made while hidden is not refreshed
-        // here.
+        // Layout refresh is skipped while hidden; a size change made while hidden is refreshed
+        // when the control is shown again.
         if (!this.Visible)
         {
+            base.OnClientSizeChanged(e);
             return;
         }
 
@@ -234,6 +235,25 @@ public class TimelineControl : UserControl
             this.media.Refresh(); // VideoTrackY can be changed
 
         base.OnClientSizeChanged(e);
+    }
+
+    protected override void OnVisibleChanged(EventArgs e)
+    {
+        base.OnVisibleChanged(e);
+
+        if (!this.Visible)
+        {
+            return;
+        }
+
+        if (this.rule != null)
+            this.rule.Refresh();
+
+        if (this.cursor != null)
+            this.cursor.Refresh();
+
+        if (this.media != null)
+            this.media.Refresh();
     }
 
     protected override void OnPaint(PaintEventArgs e)

@@ -180,11 +180,19 @@ public partial class TimelineControl : UserControl {
     }
   
   protected override void OnClientSizeChanged(EventArgs e) {
-    if(!Visible) return;
+    if(!Visible) { base.OnClientSizeChanged(e); return; }
     if(rule != null) rule.Refresh();
     if(cursor != null) cursor.Refresh();
     if(media != null) media.Refresh();
     base.OnClientSizeChanged(e);
+    }
+  
+  protected override void OnVisibleChanged(EventArgs e) {
+    base.OnVisibleChanged(e);
+    if(!Visible) return;
+    if(rule != null) rule.Refresh();
+    if(cursor != null) cursor.Refresh();
+    if(media != null) media.Refresh();
     }
   
   protected override void OnPaint(PaintEventArgs e) {
