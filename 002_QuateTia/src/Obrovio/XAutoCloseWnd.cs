@@ -153,11 +153,13 @@ public sealed class XAutoCloseWnd : IDisposable
             if (this.parent is null)
                 return;
 
-            // Window coordinates are device-independent units, truncated to integers and compared
-            // with the cursor position in screen pixels. At DPI scaling other than 100% the two
-            // may not line up.
-            System.Drawing.Rectangle activeWindowRect = new((Int32)this.parent.Left, (Int32)this.parent.Top,
-                (Int32)this.parent.Width, (Int32)this.parent.Height);
+            // Window coordinates are device-independent units; they are scaled to screen pixels
+            // before being compared with the cursor position.
+            var toDevice = PresentationSource.FromVisual(this.parent)?.CompositionTarget?.TransformToDevice;
+            Double scaleX = toDevice?.M11 ?? 1.0;
+            Double scaleY = toDevice?.M22 ?? 1.0;
+            System.Drawing.Rectangle activeWindowRect = new((Int32)(this.parent.Left * scaleX), (Int32)(this.parent.Top * scaleY),
+                (Int32)(this.parent.Width * scaleX), (Int32)(this.parent.Height * scaleY));
             activeWindowRect.Inflate(20, 20);
             var leftButtonDown = (Control.MouseButtons & MouseButtons.Left) == MouseButtons.Left;
 
