@@ -143,6 +143,12 @@ public class RibbonFormTests
         {
             Assert.Equal(new Size(16, 16), shielded.ImageToUse.Size);
             Assert.False(SamePicture(withoutShield, withShield));
+
+            shielded.ShowUacShield = false;
+            using (var turnedOff = Picture(shielded))
+            {
+                Assert.True(SamePicture(withoutShield, turnedOff));
+            }
         }
     }
 

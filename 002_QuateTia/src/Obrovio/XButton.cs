@@ -400,9 +400,8 @@ public class XButton : XButtonBase, IButtonControl
         {
             showUacShield = value;
 
-            // Setting this to false does not restore the normal image; the shield stays cached
-            // until Image or ImageKey is set. If GetUacShield returns null, nothing changes except
-            // the flag.
+            // Setting this to false clears the cache so the normal image is rebuilt. If
+            // GetUacShield returns null, nothing changes except the flag.
             if (showUacShield)
             {
                 var bmp = XForm.GetUacShield();
@@ -414,6 +413,13 @@ public class XButton : XButtonBase, IButtonControl
                     if (!IsDisposed && Created)
                         Invalidate();
                 }
+            }
+            else
+            {
+                imageToUse = null;
+
+                if (!IsDisposed && Created)
+                    Invalidate();
             }
         }
     }
@@ -1279,10 +1285,12 @@ public class XButton : XButtonBase, IButtonControl
             if (imageToUse != null)
                 return;
 
+            if (showUacShield)
+                imageToUse = XForm.GetUacShield();
+
             // A XAML key takes priority over the plain image. image96Dpi supplies the target size,
-            // so a key set without an Image hits a null reference here. That exception is caught
-            // and reported by Trace.Fail, and imageToUse stays null.
-            if (!string.IsNullOrWhiteSpace(imageKey) && XamlRenderer.IsLoaded)
+            // so a key set without an Image is not rendered and imageToUse stays null.
+            if (imageToUse == null && !string.IsNullOrWhiteSpace(imageKey) && XamlRenderer.IsLoaded && image96Dpi != null)
             {
                 var width = image96Dpi.Width;
                 var height = image96Dpi.Height;
