@@ -21,6 +21,7 @@ public class XButtonBase : Control
     protected const int MaxAlpha = 160;
 
     private System.Windows.Forms.Timer fadeTimer;
+    private System.Windows.Forms.Timer hitTestTimer;
     private Pen borderPen;
     private float borderWidth;
 
@@ -745,6 +746,12 @@ public class XButtonBase : Control
                 this.fadeTimer.Dispose();
                 this.fadeTimer = null;
             }
+
+            if (this.hitTestTimer != null)
+            {
+                this.hitTestTimer.Dispose();
+                this.hitTestTimer = null;
+            }
         }
     }
 
@@ -779,19 +786,28 @@ public class XButtonBase : Control
             switch (m.Msg)
             {
                 case NativeMethods.WM.NCHITTEST:
-                    // Each hit test starts a new 200 ms poll that keeps refreshing the state and
-                    // only disposes itself once the state reads Normal, so hover and press visuals
-                    // follow the cursor even though no client mouse messages arrive.
-                    Timer t = new Timer() { Interval = 200 };
-                    t.Tick += (sender, args) =>
+                    // A hit test starts a 200 ms poll, unless one is already running, that keeps
+                    // refreshing the state and only disposes itself once the state reads Normal,
+                    // so hover and press visuals follow the cursor even though no client mouse
+                    // messages arrive.
+                    if (this.hitTestTimer == null)
                     {
-                        this.RefreshState();
-                        if (this.State == XButtonState.Normal)
+                        Timer t = new Timer() { Interval = 200 };
+                        t.Tick += (sender, args) =>
                         {
-                            t.Dispose();
-                        }
-                    };
-                    t.Start();
+                            this.RefreshState();
+                            if (this.State == XButtonState.Normal)
+                            {
+                                t.Dispose();
+                                if (this.hitTestTimer == t)
+                                {
+                                    this.hitTestTimer = null;
+                                }
+                            }
+                        };
+                        this.hitTestTimer = t;
+                        t.Start();
+                    }
 
                     this.FindForm().Cursor = Cursors.Default;
                     // Returning the hit-test code instead of calling the base handler is what
