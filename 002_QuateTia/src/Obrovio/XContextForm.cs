@@ -348,8 +348,8 @@ namespace Obrovio
 
             if (rectangleShape)
             {
-                // Only Under puts the tip above the body. Every other style, Left and Right
-                // included, draws the tip below the bottom edge.
+                // Under puts the tip above the body, Left and Right put it beside the body, and
+                // Above draws it below the bottom edge.
                 if (locationStyle == XLocationStyle.Under)
                 {
                     Point[] points = new Point[]
@@ -361,6 +361,38 @@ namespace Obrovio
                         new Point(width,    top),
                         new Point(width,    height),
                         new Point(left,     height),
+                        new Point(left,     top)
+                    };
+
+                    gp.AddPolygon(points);
+                }
+                else if (locationStyle == XLocationStyle.Left)
+                {
+                    Point[] points = new Point[]
+                    {
+                        new Point(left,     top),
+                        new Point(width,    top),
+                        new Point(width,    height / 2 - curve + cursorOffset),
+                        new Point(width + margeWithParent, height / 2 + cursorOffset),
+                        new Point(width,    height / 2 + curve + cursorOffset),
+                        new Point(width,    height),
+                        new Point(left,     height),
+                        new Point(left,     top)
+                    };
+
+                    gp.AddPolygon(points);
+                }
+                else if (locationStyle == XLocationStyle.Right)
+                {
+                    Point[] points = new Point[]
+                    {
+                        new Point(left,     top),
+                        new Point(width,    top),
+                        new Point(width,    height),
+                        new Point(left,     height),
+                        new Point(left,     height / 2 + curve + cursorOffset),
+                        new Point(left - margeWithParent, height / 2 + cursorOffset),
+                        new Point(left,     height / 2 - curve + cursorOffset),
                         new Point(left,     top)
                     };
 
@@ -621,15 +653,26 @@ namespace Obrovio
                 Left = wa.Right - Width;
             }
 
+            bool verticalArrow = locationStyle == XLocationStyle.Left || locationStyle == XLocationStyle.Right;
+            bool overflowsBottom = false;
             if (Top < wa.Top)
             {
-                diffScreenLocationY = Top - wa.Top;
+                if (verticalArrow)
+                {
+                    diffScreenLocationY = Top - wa.Top;
+                }
+
                 Top = wa.Top;
             }
 
             if (Bottom > wa.Bottom)
             {
-                diffScreenLocationY = Bottom - wa.Bottom;
+                overflowsBottom = true;
+                if (verticalArrow)
+                {
+                    diffScreenLocationY = Bottom - wa.Bottom;
+                }
+
                 Top = wa.Bottom - Height;
             }
 
@@ -644,7 +687,7 @@ namespace Obrovio
 
             // If an Under popup overflows the bottom and fits above the target, layout runs again
             // as Above. This recursion happens at most once because the style changes.
-            if (Bottom > wa.Bottom && targetBounds.Top - Height > wa.Top && locationStyle == XLocationStyle.Under)
+            if (overflowsBottom && targetBounds.Top - Height > wa.Top && locationStyle == XLocationStyle.Under)
             {
                 locationStyle = XLocationStyle.Above;
                 UpdateAll();
