@@ -15,6 +15,7 @@ namespace Obrovio
 		private readonly Dictionary<T, T> items;
 		private Timer timer;
 		private bool flashIsActivated;
+		private bool enabled = true;
 
 		public XFlasher()
 		{
@@ -52,6 +53,8 @@ namespace Obrovio
 				{
 					return;
 				}
+
+				enabled = value;
 
 				if (value)
 				{
@@ -136,7 +139,7 @@ namespace Obrovio
 
 			if (items.ContainsKey(item)) return;
 			items.Add(item, item);
-			timer.Enabled = items.Count > 0;
+			timer.Enabled = enabled && items.Count > 0;
 		}
 
 		public void Clear()
@@ -160,7 +163,7 @@ namespace Obrovio
 			if (items.Remove(item))
 			{
 				// The timer stops as soon as the last item is removed.
-				timer.Enabled = items.Count > 0;
+				timer.Enabled = enabled && items.Count > 0;
 				return true;
 			}
 

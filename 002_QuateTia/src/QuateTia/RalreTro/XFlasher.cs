@@ -13,6 +13,7 @@ namespace QuateTia.RalreTro {
         readonly Dictionary<T, T> items;
         Timer timer;
         bool on;
+        bool enabled = true;
         EventHandler ColorsChangedEvent;
         public XFlasher() {
             items = new Dictionary<T, T>();
@@ -60,6 +61,8 @@ namespace QuateTia.RalreTro {
                 if (timer == null) {
                     return;
                 }
+
+                enabled = value;
 
                 if (value) {
                     if (items.Count > 0) {
@@ -116,8 +119,8 @@ namespace QuateTia.RalreTro {
             }
 
         	items.Add(item, item);
-            // Adding an item always starts the timer, even if Enabled was set to false before.
-            timer.Enabled = items.Count > 0;
+            // Adding an item starts the timer, unless Enabled was set to false before.
+            timer.Enabled = enabled && items.Count > 0;
         }
         public void Clear() {
             if (timer != null) {
@@ -138,7 +141,7 @@ namespace QuateTia.RalreTro {
                 return false;
             }
 
-            timer.Enabled = items.Count > 0;
+            timer.Enabled = enabled && items.Count > 0;
             return true;
         }
         public IEnumerator<T> GetEnumerator() {
