@@ -8,7 +8,7 @@
  *    seen through the X RECORD extension; CallNextHookEx calls the next hook of the chain. As on
  *    Windows, a registered hotkey's press goes through the hooks first, once, and becomes WM_HOTKEY
  *    only when the chain answers 0.
- *  - GetKeyState reports the keys held, as the hook has seen them.
+ *  - GetAsyncKeyState reports the keys held, as the hook has seen them.
  *  - SetWindowsHookEx(WH_MOUSE_LL) does the same for the mouse's moves and clicks.
  *  - The clipboard keeps what is set in this process (GlobalAlloc memory handed over by
  *    SetClipboardData), so that it can be read back. From EmptyClipboard on, this process owns the
@@ -452,7 +452,7 @@ intptr_t CallNextHookEx(intptr_t handle, int code, intptr_t wParam, intptr_t lPa
     return call_chain(code, wParam, lParam);
 }
 
-short GetKeyState(int vk)
+short GetAsyncKeyState(int vk)
 {
     return (vk >= 0 && vk < 256 && key_down[vk]) ? (short)0x8000 : 0;
 }

@@ -121,16 +121,16 @@ public sealed class XKeyInterceptorViaHook : IKeyInterceptor
     private static Keys GetModifierKey()
     {
         Keys modifier = Keys.None;
-        // GetKeyState is negative while the key is held down.
-        if (NativeMethods.GetKeyState((int)Keys.ShiftKey) < 0)
+        // GetAsyncKeyState is negative while the key is held down.
+        if (NativeMethods.GetAsyncKeyState((int)Keys.ShiftKey) < 0)
         {
             modifier |= Keys.Shift;
         }
-        if (NativeMethods.GetKeyState((int)Keys.ControlKey) < 0)
+        if (NativeMethods.GetAsyncKeyState((int)Keys.ControlKey) < 0)
         {
             modifier |= Keys.Control;
         }
-        if (NativeMethods.GetKeyState((int)Keys.Menu) < 0)
+        if (NativeMethods.GetAsyncKeyState((int)Keys.Menu) < 0)
         {
             modifier |= Keys.Alt;
         }
@@ -139,11 +139,11 @@ public sealed class XKeyInterceptorViaHook : IKeyInterceptor
 
     private static bool GetModifierWinKey()
     {
-        if (NativeMethods.GetKeyState((int)Keys.LWin) < 0)
+        if (NativeMethods.GetAsyncKeyState((int)Keys.LWin) < 0)
         {
             return true;
         }
-        if (NativeMethods.GetKeyState((int)Keys.RWin) < 0)
+        if (NativeMethods.GetAsyncKeyState((int)Keys.RWin) < 0)
         {
             return true;
         }
