@@ -345,7 +345,17 @@ public class XLogger
         {
             // Waits at most 100 ms for the cross-process mutex; without force the action is
             // skipped and the cache keeps its lines.
-            if (LoggerMutex.WaitOne(100))
+            bool acquired;
+            try
+            {
+                acquired = LoggerMutex.WaitOne(100);
+            }
+            catch (AbandonedMutexException)
+            {
+                // The wait still grants ownership when the previous owner ended without releasing.
+                acquired = true;
+            }
+            if (acquired)
             {
                 try
                 {
@@ -664,7 +674,7 @@ public class XLogger
 
     private void Log(string level, string methodName, int step, params object[] values)
     {
-        if (disposed || (Filter != null && !ClassName.Contains(Filter)))
+        if (disposed || logCache == null || (Filter != null && !ClassName.Contains(Filter)))
         {
             return;
         }

@@ -46,7 +46,8 @@ public class XLogger(string className, bool flushOnEveryMessages = false)
 
     /// <summary>
     /// Every static field is assigned only after the entry assembly check, so without an entry
-    /// assembly the mutex, timer and buffer stay null and later calls that touch them throw.
+    /// assembly the mutex, timer and buffer stay null: logging then does nothing, and other calls
+    /// that touch them throw.
     /// </summary>
     static XLogger()
     {
@@ -720,7 +721,7 @@ public class XLogger(string className, bool flushOnEveryMessages = false)
     // Will store output in memory until buffer is full
     private void LogToBuffer(string level, string methodName, int step, params object[] values)
     {
-        if (_shutDown) return;
+        if (_shutDown || _output is null) return;
 
         var threadName = Thread.CurrentThread.Name is null
             ? Environment.CurrentManagedThreadId.ToString()
