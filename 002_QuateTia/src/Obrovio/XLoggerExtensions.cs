@@ -23,6 +23,10 @@ public static class XLoggerExtensions
         // property's default, and empty strings; byte arrays show their length.
         string text = obj.GetType().GetProperties().Aggregate(string.Empty, delegate (string agg, PropertyInfo propertyInfo)
         {
+            if (propertyInfo.GetIndexParameters().Length > 0)
+            {
+                return agg;
+            }
             object value = propertyInfo.GetValue(obj, BindingFlags.Instance, null, null, null);
             if (value == null)
             {
