@@ -134,6 +134,8 @@ public class XNamedPipeServer : XPipeBase
                 if (!PipeStream.IsConnected)
                 {
                     Logger.Debug(nameof(ProcessIncomingRequestAsync), 4, "IsConnected", PipeStream.IsConnected);
+                    Disconnect();
+                    BeginProcessIncomingRequest();
                     return;
                 }
                 // A dispose that started during the read stops the cycle before anything is
