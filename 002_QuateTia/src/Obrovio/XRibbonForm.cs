@@ -159,8 +159,8 @@ public class XRibbonForm: XForm, IXGrayedForm
     /// <param name="disposing"></param>
     protected override void                    Dispose(bool disposing) {
         // The popup is a separate top-level form and not a child control, so it has to be disposed
-        // here. This is done whether or not disposing is true.
-        if(titleBarMenuForm != null) {
+        // here. This is done only when disposing is true.
+        if(disposing && titleBarMenuForm != null) {
             titleBarMenuForm.                  Dispose();
             titleBarMenuForm                   = null;
         }

@@ -151,7 +151,7 @@ public class XRibbonForm: XForm, IXGrayedForm
 
 	protected override void Dispose(bool disposing)
 	{
-		if (_titleBarMenuForm != null)
+		if (disposing && _titleBarMenuForm != null)
 		{
 			_titleBarMenuForm.Dispose();
 			_titleBarMenuForm = null;
