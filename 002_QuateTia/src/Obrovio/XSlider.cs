@@ -211,7 +211,7 @@ namespace Obrovio
 		}
 
 		[Category("Behavior")]
-		[DefaultValue(0)]
+		[DefaultValue(50)]
 		public int Value
 		{
 			get
