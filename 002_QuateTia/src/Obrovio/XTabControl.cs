@@ -414,7 +414,7 @@ namespace Obrovio
 			// must not be used elsewhere afterwards.
 			set
 			{
-				if (this.selectedTabFont != null)
+				if (this.selectedTabFont != null && this.selectedTabFont != value)
 				{
 					this.selectedTabFont.Dispose();
 				}
@@ -2551,7 +2551,7 @@ namespace Obrovio
 					{
 						this.SelectedTab = this.tabPages[0];
 					}
-					else if (index2 >= this.tabPages.Count)
+					else if (index2 >= this.tabPages.Count || this.tabPages[index2].TabPageType != XTabPageType.Normal)
 					{
 						this.SelectedTab = this.tabPages[index2 - 1];
 					}
