@@ -43,17 +43,17 @@ namespace Obrovio
 				ygdNAAAAAElFTkSuQmCC";
 
             // The three images are decoded once for all instances and shared, and each stream is
-            // closed right after its image is read.
-            using (var stream = new MemoryStream(Convert.FromBase64String(closeButton)))
+            // kept open for as long as its image lives, as GDI+ requires.
             {
+                var stream = new MemoryStream(Convert.FromBase64String(closeButton));
                 DefaultCloseButtonImageStatic = Image.FromStream(stream);
             }
-            using (var stream = new MemoryStream(Convert.FromBase64String(closeButtonHot)))
             {
+                var stream = new MemoryStream(Convert.FromBase64String(closeButtonHot));
                 DefaultCloseButtonHotImageStatic = Image.FromStream(stream);
             }
-            using (var stream = new MemoryStream(Convert.FromBase64String(closeButtonPressed)))
             {
+                var stream = new MemoryStream(Convert.FromBase64String(closeButtonPressed));
                 DefaultCloseButtonPressedImageStatic = Image.FromStream(stream);
             }
         }
