@@ -82,8 +82,7 @@ namespace Obrovio
 		
 		/// <summary>
 		/// Decodes the embedded PNGs once per process. Image.FromStream needs its stream kept alive
-		/// for the image's lifetime, yet each stream is disposed right after loading, so changing
-		/// these images or the load order may surface later GDI+ errors when they are drawn.
+		/// for the image's lifetime, so each image is copied before its stream is disposed.
 		/// </summary>
 		static XTabThemeFF35()
 		{
@@ -99,7 +98,7 @@ l7dsFdbscWZzdEw2k0AwaCm8rfKtI4Eudh9bhTV7nNkcHZNJXyPoN5VyycFiPsFehFAEwpo9zmyOjkmn
 4hiIRJxsQi8iHPmoVnIKa/Y4szk6Jp2My05yVKFWycPNJvXZl89ADns2R8ckE5dydjnqP6Bj6jUXzfsq
 np+CSDBLR39qr+riKn4RCWbp/ALDFVhe+B9UPwAAAABJRU5ErkJggg==")))
 			{
-				DefaultCloseButtonImageStatic = Image.FromStream(ms);
+				using (var img = Image.FromStream(ms)) DefaultCloseButtonImageStatic = new Bitmap(img);
 			}
 
 			// Close Button (For selected tab)
@@ -114,7 +113,7 @@ O3dkqgeHTkan+MntFuo2l70eruULImOw44ZM9eDQcWiifbi2w9IfIm7IlAiHisNj/Oz1CiWPl5vVavtL
 6su4IVM9OHQwOMINv18o9Gki3RcPuaL5BOwYZKoHh/aDBr/qunAVGOAjf0CeDfsddN5UDw7t9Q/xm2F0
 BRyq7GzzYyTKH4mEI9CFIz+1md7iXS3oCHTh/AIXdN4Dw97w1wAAAABJRU5ErkJggg==")))
 			{
-				DefaultCloseButtonImageForSelectedTabStatic = Image.FromStream(ms);
+				using (var img = Image.FromStream(ms)) DefaultCloseButtonImageForSelectedTabStatic = new Bitmap(img);
 			}
 			
 			// Close Button Hot
@@ -129,7 +128,7 @@ sOdO5+hIYW4Jba9X8eB242J8HE3LUjKLPWfc6RwdOTAX+oMbw0DF4fgjcsadFunIvmcebdNUVJxOdGq1
 /k36Zs640zk6kp2exbPPpzi023+lXA6XLpeCPYs7naMje5MmXgIBxVXvHYXee3g++f2KwZnO0ZG0y4NO
 MDgSdOQ0kcDd+gbe0+mhYJaO+tQn8Ti2J6aGglk6P5E48Ek95wKwAAAAAElFTkSuQmCC")))
 			{
-				DefaultCloseButtonHotImageStatic = Image.FromStream(ms);
+				using (var img = Image.FromStream(ms)) DefaultCloseButtonHotImageStatic = new Bitmap(img);
 			}
 			
 			// Close Button Pressed
@@ -144,7 +143,7 @@ pPhi3wAzMuxUDw6tx3S+8vuFts/HDY+HH8plEQBmZNipHhwytPhPcOb18oHL9UdEhp0S4VAlOsXXgYCw
 73Zzr9kcPqlSETAjw0714NDaZIw7waCw7XQOJfvzHNlPAJiRYad6cGg1ovF9OCwc2++xY78P7k4oJPzO
 VA8OlcJRftS0sYBDp5bJ54tp7uXzI4EuHPmpT6obvDIRGQl04XwDbhmlV55aGBIAAAAASUVORK5CYII=")))
 			{
-				DefaultCloseButtonPressedImageStatic = Image.FromStream(ms);
+				using (var img = Image.FromStream(ms)) DefaultCloseButtonPressedImageStatic = new Bitmap(img);
 			}
 
 			// New Tab Button
@@ -156,7 +155,7 @@ wCAURJ3UFVzA1soVbLSydwGHCKQNZpALJwg2wWiaFBEefL73j/sqxH+GLyClBBkK7wTWWpBlgxACyJQB
 IyulYIxBSqnCmr1H62it4ZxDjBE55wpr9ng3TFOODY2WoO8NDXqB9x5kaqgXv/6Fs+wgywm+P3gBy+Fo
 MxKgxjoAAAAASUVORK5CYII=")))
 			{
-				DefaultNewTabButtonImageStatic = Image.FromStream(ms);
+				using (var img = Image.FromStream(ms)) DefaultNewTabButtonImageStatic = new Bitmap(img);
 			}
 		}
 

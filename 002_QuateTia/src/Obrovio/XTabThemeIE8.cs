@@ -52,9 +52,8 @@ namespace Obrovio
         static readonly Image DefaultNewTabButtonImageStatic;
         
         /// <summary>
-        /// Each image is decoded once per process and its stream is disposed after loading.
-        /// Image.FromStream expects the stream to stay open, so keep this in mind before changing
-        /// how these images are loaded or drawn.
+        /// Each image is decoded once per process. Image.FromStream expects the stream to stay
+        /// open, so each image is copied before its stream is disposed.
         /// </summary>
         static XTabThemeIE8()
         {
@@ -67,7 +66,7 @@ xCAMRbv/BQhCoRb0owXBDbiHUnABglAfP+oGMigolIE+vmeEQIjeE7zJMPzPlwMIIWjRLtd17TVjDFza
 FkKAeZ6rgFIKUsqaY4xh3/drcSNrrWEcx961ALZteyZuEGttByil3okbpHnhvX8HiDECIeT0heM4nkFy
 zsA5r+JpmkAIUfPiSfHmdnGXZemdnXOQUgLGWK2V6ZQp3UJ+7MEH+rGcykPKl9cAAAAASUVORK5CYII=")))
             {
-                DefaultCloseButtonImageStatic = Image.FromStream(ms);
+                using (var img = Image.FromStream(ms)) DefaultCloseButtonImageStatic = new Bitmap(img);
             }
 
 
@@ -85,7 +84,7 @@ qplMJjsBeZ9er8dYnQ4eNY03P+RyaN3csF0/PkaX3j2pk9dRV5jTVIUQ+CB+XV2pk7vNBoyXFzQuLjim
 n53h72ML4kNgPB6nBWzbhsSyLMX/YjJv2xZGNBPVgZyoaZgwCNMwYJhkm8m6jXGckCsxGGwFCoUCZjRR
 h55mH+QQ6/U6+Pet1Wool8t7UalUePMX2P4xTZsYoLoAAAAASUVORK5CYII=")))
             {
-                DefaultCloseButtonHotImageStatic = Image.FromStream(ms);
+                using (var img = Image.FromStream(ms)) DefaultCloseButtonHotImageStatic = new Bitmap(img);
             }
 
             // Close Button Pressed
@@ -103,7 +102,7 @@ wM1SBkEwwXQ6xde1dbGyfargihj48up1dCsrz2GfnWEyncDz/MTAsizMZjNOOAvvhekC2ono4K5BbDRv
 djeeMigUCvRp6ghDuvIcN+ENYuZznuehXq9Darfbj1grlUrlv6hWq2g2mw//ADEQM7vBmtMlAAAAAElF
 TkSuQmCC")))
             {
-                DefaultCloseButtonPressedImageStatic = Image.FromStream(ms);
+                using (var img = Image.FromStream(ms)) DefaultCloseButtonPressedImageStatic = new Bitmap(img);
             }
 
             // New Tab Button
@@ -118,7 +117,7 @@ ywv+Gui6TslFkRGEQB2krirI84wK148b/k5omkYd8zSh5DzL95zQv0bhas0HqKpKC5gmMWRZOkB6J/0/
 Pwj5AEVRCJDEDSDtII2Lsmid9AA8I9zDJMsyJcZRBHEStU7SdipovQc8OC4fIEkSsLwB7HbfkDhpIT8A
 eDK5DkRRpG3HTlNCkCJf8wFniwWczue/ShCE6Qv119v9BW1KDYtW4Hc5AAAAAElFTkSuQmCC")))
             {
-                DefaultNewTabButtonImageStatic = Image.FromStream(ms);
+                using (var img = Image.FromStream(ms)) DefaultNewTabButtonImageStatic = new Bitmap(img);
             }
         }
 
