@@ -64,6 +64,7 @@ namespace Obrovio
                 // again.
                 if (emptyTextRemoved)
                 {
+                    base.OnGotFocus(e);
                     return;
                 }
                 ForeColor = oldForeColor;
