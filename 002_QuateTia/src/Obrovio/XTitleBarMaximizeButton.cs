@@ -80,9 +80,9 @@ namespace Obrovio
 
             int width = (ClientSize.Width - 1);
             int height = (ClientSize.Height - 1);
-            // parentForm is set only once the control is created or clicked; painting before then
-            // would dereference null.
-            switch (parentForm.WindowState)
+            // parentForm is set only once the control is created or clicked; without an owning
+            // form the normal-state icon is drawn.
+            switch (parentForm != null ? parentForm.WindowState : FormWindowState.Normal)
             {
                 case FormWindowState.Maximized:
                     // In the maximized state two offset rectangles form the "restore" icon. The

@@ -65,9 +65,9 @@ public class XTitleBarMaximizeButton : XButtonBase
 		var scaledMargin = (int)(margin * XForm.ScaleFactor.Width);
 		var controlWidth = ClientSize.Width - 1;
 		var controlHeight = ClientSize.Height - 1;
-		// Assumes OnCreateControl found a form; states other than Maximized and Normal draw no
-		// glyph.
-		switch (form!.WindowState) {
+		// Without a form the normal-state glyph is drawn; states other than Maximized and Normal
+		// draw no glyph.
+		switch (form?.WindowState ?? FormWindowState.Normal) {
 			case FormWindowState.Maximized:
 				var form2Rect = new Rectangle(scaledMargin, scaledMargin + 4,
 									controlWidth - 2 - scaledMargin * 2,
