@@ -10,6 +10,7 @@ namespace Obrovio
     public class XToolStripMenuItem : ToolStripMenuItem
     {
         string imageKey;
+        Size renderedSize;
 
         #region "PROPERTIES"
 
@@ -34,9 +35,13 @@ namespace Obrovio
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            // Rebuilding on every paint makes the icon follow the parent's current
-            // ImageScalingSize.
-            SetImage();
+            // Rebuilding when the parent's ImageScalingSize differs from the rendered size makes
+            // the icon follow the parent's current ImageScalingSize.
+            if (Parent != null && !string.IsNullOrWhiteSpace(imageKey) && XamlRenderer.IsLoaded
+                && Parent.ImageScalingSize != renderedSize)
+            {
+                SetImage();
+            }
 
             base.OnPaint(e);
         }
@@ -81,6 +86,7 @@ namespace Obrovio
                 }
 
                 Image = (Image)XamlRenderer.Get(imageKey, itemSize.Width, itemSize.Height, 96, null);
+                renderedSize = itemSize;
             }
         }
 
