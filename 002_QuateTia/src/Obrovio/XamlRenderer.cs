@@ -48,7 +48,8 @@ public static partial class XamlRenderer
     {
         resourceDictionary = (ResourceDictionary)XamlReader.Parse(xaml);
         // Cached bitmaps came from the previous dictionary, so they are dropped.
-        Cache.Clear();
+        lock (Cache)
+            Cache.Clear();
     }
 
     /// <summary>
@@ -61,7 +62,8 @@ public static partial class XamlRenderer
 
         Dpi = newDpi;
         // The cache key does not include DPI, so the cache is cleared whenever the DPI changes.
-        Cache.Clear();
+        lock (Cache)
+            Cache.Clear();
     }
 
     /// <summary>
@@ -95,8 +97,11 @@ public static partial class XamlRenderer
         if (text is not null)
             keyWithSizeDpi = keyWithSizeDpi + "_" + text.Replace(" ", String.Empty).Replace("\n", String.Empty);
 
-        if (Cache.TryGetValue(keyWithSizeDpi, out var value))
-            return value;
+        lock (Cache)
+        {
+            if (Cache.TryGetValue(keyWithSizeDpi, out var value))
+                return value;
+        }
 
         // A missing key makes the indexer return null, which the check below reports.
         var element = (UIElement)resourceDictionary![key];
@@ -106,28 +111,33 @@ public static partial class XamlRenderer
             return null;
         }
 
-        // Set the text of the KeyLabel
-        if (text is not null)
-        {
-            (FindByTag<TextBlock>(element, "KeyLabel") ?? throw new InvalidOperationException("No element with Tag 'KeyLabel' found."))
-                .Text = text;
-
-            element.UpdateLayout();
-        }
-
         Bitmap? bitmap = null;
 
         // WPF elements may only be touched on their dispatcher thread, so other callers are
         // marshalled with a blocking Invoke.
-        if (element.Dispatcher.CheckAccess())
+        Action render = () =>
+        {
+            // Set the text of the KeyLabel
+            if (text is not null)
+            {
+                (FindByTag<TextBlock>(element, "KeyLabel") ?? throw new InvalidOperationException("No element with Tag 'KeyLabel' found."))
+                    .Text = text;
+
+                element.UpdateLayout();
+            }
+
             bitmap = XamlRenderer.RenderBitmap(element, width, height, imageDpi);
+        };
+
+        if (element.Dispatcher.CheckAccess())
+            render();
         else
         {
-            element.Dispatcher.Invoke(new Action(() =>
-                bitmap = XamlRenderer.RenderBitmap(element, width, height, imageDpi)), DispatcherPriority.ContextIdle);
+            element.Dispatcher.Invoke(render, DispatcherPriority.ContextIdle);
         }
 
-        Cache.Add(keyWithSizeDpi, bitmap!);
+        lock (Cache)
+            Cache[keyWithSizeDpi] = bitmap!;
 
         return bitmap;
     }
