@@ -130,14 +130,28 @@ public class XAsync
 
     private void FireStatusChanged(Object? result)
     {
-        this.ao.Post(this.FireStatusChangedThreadSafe,
+        this.ao.Post(this.EndCallback(),
             new XStatusChangedEventArgs(false, this.cancellationPending, result, this.tag));
     }
 
     private void FireStatusChanged(Exception ex)
     {
-        this.ao.Post(this.FireStatusChangedThreadSafe,
+        this.ao.Post(this.EndCallback(),
             new XStatusChangedEventArgs(ex, this.cancellationPending, this.tag));
+    }
+
+    private SendOrPostCallback EndCallback()
+    {
+        // A notice from a worker that a newer run has replaced only reports; it leaves that run's
+        // state alone.
+        var owner = Thread.CurrentThread;
+        return state =>
+        {
+            if (this.thread == owner)
+                this.FireStatusChangedThreadSafe(state!);
+            else
+                this.StatusChanged?.Invoke(this, (XStatusChangedEventArgs)state!);
+        };
     }
 
     private void FireStatusChangedThreadSafe(Object state)

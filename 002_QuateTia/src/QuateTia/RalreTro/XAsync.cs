@@ -156,16 +156,24 @@ public class XAsync {
   /// </summary>
   private void FireStatusChangedOnMainThreadEnd(object result) {
     aop.Post(
-      StatusChangedEndOnMainThread,
+      EndCallback(),
       new XStatusChangedEventArgs(false,cancelling,result,tag)
       );
     }
 
   private void FireStatusChangedOnMainThreadEnd(Exception ex) {
     aop.Post(
-      StatusChangedEndOnMainThread,
+      EndCallback(),
       new XStatusChangedEventArgs(ex,cancelling,tag)
       );
+    }
+
+  private SendOrPostCallback EndCallback() {
+    Thread owner = Thread.CurrentThread;
+    return s => {
+      if(thread == owner) StatusChangedEndOnMainThread(s);
+      else FireStatusChangedOnMainThread(s);
+      };
     }
 
   //---------------------------------------------------------------------
