@@ -257,7 +257,10 @@ public sealed class XAutoCloseForm : IDisposable
                     this.Closed?.Invoke(this, null!);
 
                     if (this.onlyHide)
+                    {
                         this.parent.Visible = false;
+                        this.parent.Opacity = 1;
+                    }
                     else
                         this.parent.Close();
                 }

@@ -377,6 +377,7 @@ namespace QuateTia.RalreTro
                         if (onlyHide == true)
                         {
                             form.Visible = false;
+                            form.Opacity = 1.0;
                         }
                         else
                         {
