@@ -239,8 +239,16 @@ namespace QuateTia.RalreTro
 
                 // The WPF double coordinates are truncated to int. The same area, inflated by 20
                 // px, serves for both the inside test and the leave test.
-                Rectangle area = new Rectangle((int)window.Left, (int)window.Top,
-                    (int)window.Width, (int)window.Height);
+                double scaleX = 1.0;
+                double scaleY = 1.0;
+                PresentationSource source = PresentationSource.FromVisual(window);
+                if (source != null && source.CompositionTarget != null)
+                {
+                    scaleX = source.CompositionTarget.TransformToDevice.M11;
+                    scaleY = source.CompositionTarget.TransformToDevice.M22;
+                }
+                Rectangle area = new Rectangle((int)(window.Left * scaleX), (int)(window.Top * scaleY),
+                    (int)(window.Width * scaleX), (int)(window.Height * scaleY));
                 area.Inflate(20, 20);
 
                 // While the left button is held, leaving is never started.
