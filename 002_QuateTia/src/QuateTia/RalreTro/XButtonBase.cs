@@ -25,6 +25,7 @@ namespace QuateTia.RalreTro
         #region Private Fields
 
         private Timer animationTimer;
+        private Timer hitTestTimer;
         private Pen borderPen;
         private float borderWidth;
         private Pen borderShadowPen;
@@ -807,6 +808,12 @@ namespace QuateTia.RalreTro
                     this.animationTimer.Dispose();
                     this.animationTimer = null;
                 }
+
+                if (this.hitTestTimer != null)
+                {
+                    this.hitTestTimer.Dispose();
+                    this.hitTestTimer = null;
+                }
             }
         }
 
@@ -853,17 +860,22 @@ namespace QuateTia.RalreTro
 
                 case 0x0084: // WM_NCHITTEST
                     // Non-client hit testing delivers no MouseLeave, so this timer polls the
-                    // cursor every 200 ms until the state returns to Normal. A new timer is
-                    // created on every WM_NCHITTEST.
-                    var timer = new Timer { Interval = 200 };
-                    timer.Tick += delegate (object sender, EventArgs e)
+                    // cursor every 200 ms until the state returns to Normal. One timer is
+                    // created once and restarted on each WM_NCHITTEST.
+                    var timer = this.hitTestTimer;
+                    if (timer == null)
                     {
-                        RefreshState();
-                        if (State == XButtonState.Normal)
+                        timer = new Timer { Interval = 200 };
+                        timer.Tick += delegate (object sender, EventArgs e)
                         {
-                            timer.Dispose();
-                        }
-                    };
+                            RefreshState();
+                            if (State == XButtonState.Normal || base.IsDisposed)
+                            {
+                                timer.Stop();
+                            }
+                        };
+                        this.hitTestTimer = timer;
+                    }
                     timer.Start();
 
                     ((Form)FindForm()).Cursor = Cursors.Default;
