@@ -439,6 +439,7 @@ public static class XClipboard
                                                     {
                                                         var e = new System.ComponentModel.Win32Exception("Failed to empty the clipboard2. " + NativeMethods.GetLastErrorMessage());
                                                         lb.Exception(nameof(OpenClipboard) + "2", e);
+                                                        CloseClipboard();
                                                         throw e;
                                                     }
                                                     lb.Info(nameof(OpenClipboard), 23);
@@ -455,6 +456,7 @@ public static class XClipboard
                                                     {
                                                         var e = new System.ComponentModel.Win32Exception("Failed to empty the clipboard2. " + NativeMethods.GetLastErrorMessage());
                                                         lb.Exception(nameof(OpenClipboard) + "1", e);
+                                                        CloseClipboard();
                                                         throw e;
                                                     }
                                                     lb.Info(nameof(OpenClipboard), 13);
