@@ -385,7 +385,7 @@ namespace QuateTia.RalreTro
             {
                 c.Click -= ControlClick;
             }
-            controls.Clear();
+            controls?.Clear();
 
             if (disposing && (components != null))
             {
@@ -556,12 +556,13 @@ namespace QuateTia.RalreTro
             }
             if (Top < workingArea.Top)
             {
-                cursorOffset = Top - workingArea.Top;
+                cursorOffset = (locationStyle == XLocationStyle.Left || locationStyle == XLocationStyle.Right) ? Top - workingArea.Top : cursorOffset;
                 Top = workingArea.Top;
             }
-            if (Bottom > workingArea.Bottom)
+            var exceedsBottom = Bottom > workingArea.Bottom;
+            if (exceedsBottom)
             {
-                cursorOffset = Bottom - workingArea.Bottom;
+                cursorOffset = (locationStyle == XLocationStyle.Left || locationStyle == XLocationStyle.Right) ? Bottom - workingArea.Bottom : cursorOffset;
                 Top = workingArea.Bottom - Height;
             }
 
@@ -574,7 +575,7 @@ namespace QuateTia.RalreTro
             path = CreatePath(true, cursorOffset);
 
             // Automatic change the style if menu goes beyond the bottom working area, and that way it's going to fit
-            if (Bottom > workingArea.Bottom && controlRectangle.Top - Height > workingArea.Top && locationStyle == XLocationStyle.Under)
+            if (exceedsBottom && controlRectangle.Top - Height > workingArea.Top && locationStyle == XLocationStyle.Under)
             {
                 locationStyle = XLocationStyle.Above;
                 // Recalculates with Above. This recurses at most once, because the condition
