@@ -166,6 +166,7 @@ public partial class XDataObject : IDataObject, IDisposable
         {
             byte[] bytes = File.ReadAllBytes(filePath);
             iStream.Write(bytes, bytes.Length, IntPtr.Zero);
+            iStream.Seek(0, 0, IntPtr.Zero); // STREAM_SEEK_SET
             return Marshal.GetComInterfaceForObject(iStream, typeof(IStream));
         }
         finally
