@@ -94,7 +94,7 @@ public class FormTests
     }
 
     [Fact]
-    public void ShortcutClicksItsControlButNotWhileATextBoxHasFocusWithoutAllThreeModifiers()
+    public void ShortcutClicksItsControlButAKeyWithoutControlOrAltNotWhileATextBoxHasFocus()
     {
         ParentSession.WithWindowManager(() =>
         {
@@ -102,14 +102,19 @@ public class FormTests
             var form = new XForm { Text = "Shortcuts", Size = new Size(400, 300), StartPosition = FormStartPosition.Manual, Location = new Point(50, 50) };
             var text = new TextBox { Location = new Point(20, 120) };
             var clicks = 0;
+            var renames = 0;
             var shown = new ManualResetEventSlim();
             var loop = new Thread(() =>
             {
                 var button = new XButton { Text = "Save", Location = new Point(20, 60), Size = new Size(100, 30) };
+                var rename = new XButton { Text = "Rename", Location = new Point(140, 60), Size = new Size(100, 30) };
                 form.Controls.Add(button);
+                form.Controls.Add(rename);
                 form.Controls.Add(text);
                 form.SetShortcut(button, Keys.Control | Keys.S);
+                form.SetShortcut(rename, Keys.F2);
                 button.Click += (s, e) => Interlocked.Increment(ref clicks);
+                rename.Click += (s, e) => Interlocked.Increment(ref renames);
                 form.Shown += (s, e) => shown.Set();
                 Application.Run(form);
             });
@@ -119,14 +124,18 @@ public class FormTests
             Thread.Sleep(800);
 
             ParentSession.Press("ctrl+s");
+            ParentSession.Press("F2");
             Thread.Sleep(400);
             Assert.Equal(1, Volatile.Read(ref clicks));
+            Assert.Equal(1, Volatile.Read(ref renames));
 
             form.Invoke((Action)(() => text.Focus()));
             Thread.Sleep(300);
             ParentSession.Press("ctrl+s");
+            ParentSession.Press("F2");
             Thread.Sleep(400);
-            Assert.Equal(1, Volatile.Read(ref clicks));
+            Assert.Equal(2, Volatile.Read(ref clicks));
+            Assert.Equal(1, Volatile.Read(ref renames));
             form.Invoke((Action)form.Close);
             loop.Join();
         });

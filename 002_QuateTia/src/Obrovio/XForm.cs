@@ -696,9 +696,9 @@ namespace Obrovio
                 if ((control != null) && control.Enabled)
                 {
                     Control activeControl = ActiveControl;
-                    // While a TextBox has focus, a shortcut fires only when the Shift, Control and
-                    // Alt bits are all set in keyData, so ordinary typing keeps its meaning.
-                    if ((activeControl == null) || !(activeControl is TextBox) || ((keyData & Keys.Modifiers) == Keys.Modifiers))
+                    // While a TextBox has focus, a shortcut fires only when Control or Alt is held,
+                    // so ordinary typing keeps its meaning.
+                    if ((activeControl == null) || !(activeControl is TextBox) || ((keyData & (Keys.Control | Keys.Alt)) != Keys.None))
                     {
                         var onClickMethodInfo = control.GetType().GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
                         if (onClickMethodInfo != null)

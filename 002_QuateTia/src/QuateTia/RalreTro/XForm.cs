@@ -766,9 +766,8 @@ namespace QuateTia.RalreTro
                 {
                     // do not invoke buttons when focus is in text box
                     Control focused = this.ActiveControl;
-                    // (keyData & Keys.Modifiers) == Keys.Modifiers is true only when all three
-                    // modifiers are held.
-                    if (focused == null || !(focused is TextBox) || (keyData & Keys.Modifiers) == Keys.Modifiers)
+                    // In a text box the shortcut still fires when Control or Alt is held.
+                    if (focused == null || !(focused is TextBox) || (keyData & (Keys.Control | Keys.Alt)) != Keys.None)
                     {
                         // perform click
                         MethodInfo method = shortcutControl.GetType().GetMethod("OnClick",
