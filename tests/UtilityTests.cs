@@ -56,13 +56,14 @@ public class UtilityTests
     }
 
     [Fact]
-    public void HttpServerLeavesAnUnknownRouteUnanswered()
+    public void HttpServerAnswersAnUnknownRouteWithNotFound()
     {
         using (StartServer(18762, new List<string>()))
         {
             var request = (HttpWebRequest)WebRequest.Create("http://localhost:18762/unknown");
             request.Timeout = 1500;
-            Assert.Throws<WebException>(() => request.GetResponse().Dispose());
+            var error = Assert.Throws<WebException>(() => request.GetResponse().Dispose());
+            Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)error.Response).StatusCode);
             // The server still answers a known route afterwards.
             Assert.Equal("GET /get", Ask("GET", "http://localhost:18762/get"));
         }

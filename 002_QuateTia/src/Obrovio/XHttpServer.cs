@@ -117,8 +117,7 @@ public class XHttpServer : IDisposable
                 var request = new Request(context.Request);
                 Dictionary<string, Action<Request, Response>> routes = routeRepository.GetRoutes(request.Method);
 
-                // An unmatched request is never answered or closed, so the client waits until it
-                // times out.
+                // An unmatched request gets a 404 reply with no body.
                 if (routes != null && routes.ContainsKey(request.Endpoint))
                 {
                     // Invoke action handler in main UI thread
@@ -127,6 +126,11 @@ public class XHttpServer : IDisposable
                         {
                             routes[request.Endpoint](request, new Response(context.Response));
                         }, null);
+                }
+                else
+                {
+                    context.Response.StatusCode = 404;
+                    context.Response.Close();
                 }
                 // Listening goes on only if everything above succeeded; an exception stops the
                 // accept loop for good.

@@ -123,8 +123,7 @@ namespace QuateTia.RalreTro
 					HttpListenerContext context = httpListener.EndGetContext(ar);
 					XHttpServer.Request request = new XHttpServer.Request(context.Request);
 					Dictionary<string, Action<XHttpServer.Request, XHttpServer.Response>> dictionary = routes.GetRoutesForMethod(request.Method);
-					// Unmatched methods or endpoints get no reply and their response is never
-					// closed.
+					// Unmatched methods or endpoints get a 404 reply with no body.
 					if (dictionary != null && dictionary.ContainsKey(request.Endpoint))
 					{
 						asyncOperation.Post(delegate(object state)
@@ -133,6 +132,11 @@ namespace QuateTia.RalreTro
 							// response.
 							dictionary[request.Endpoint](request, new XHttpServer.Response(context.Response));
 						}, null);
+					}
+					else
+					{
+						context.Response.StatusCode = 404;
+						context.Response.Close();
 					}
 					// The next receive is queued only after this one is handled; an exception
 					// skips it and the listener stops accepting.
