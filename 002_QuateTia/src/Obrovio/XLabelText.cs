@@ -338,7 +338,7 @@ public class XLabelText : Control
         }
         if (AutoSized)
         {
-            if (AutoSizeAlways)
+            if (AutoSize && AutoSizeAlways)
             {
                 using Graphics graphics = CreateGraphics();
                 SizeF sizeF = graphics.MeasureString(Text, Font);

@@ -396,7 +396,7 @@ public class XLabelText : Control
             return;
         if (CanAutoSize)
         {
-            if (AutoSizeAlways)
+            if (AutoSize && AutoSizeAlways)
             {
                 // Only in AutoSizeAlways mode is the width measured from the text; the height
                 // follows the text box, which is single line at this point.
