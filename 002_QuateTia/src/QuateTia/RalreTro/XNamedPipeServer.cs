@@ -154,6 +154,8 @@ public class XNamedPipeServer : XPipeBase
                 {
                     sq.Debug(nameof(ProcessIncomingRequestAsync), 4,
                         nameof(sr.IsConnected), sr.IsConnected);
+                    Disconnect();
+                    BeginProcessIncomingRequest();
                     return;
                 }
 
