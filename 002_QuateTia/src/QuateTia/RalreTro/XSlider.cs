@@ -151,7 +151,7 @@ namespace QuateTia.RalreTro
         }
 
         [Category("Behavior")]
-        [DefaultValue(0)]
+        [DefaultValue(50)]
         public int Value
         {
             get { return _value; }
