@@ -24,7 +24,7 @@ namespace QuateTia.RalreTro
                             {
                                 // The message point is converted to this strip's coordinates, then
                                 // to screen coordinates, then to the form's client coordinates.
-                                Point loc = NativeMethods.GetPoint(m.LParam);
+                                Point loc = PointToClient(NativeMethods.GetPoint(m.LParam));
                                 if (SizeGripBounds.Contains(loc))
                                 {
                                     loc = PointToScreen(loc);
