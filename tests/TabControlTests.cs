@@ -41,6 +41,11 @@ public class TabControlTests
 
             Assert.Equal(2, tabs.SelectedIndex);
             Assert.Equal(new[] { "Selecting Page 2", "Selected Page 2", "SelectedIndexChanged 2" }, raised);
+
+            // A Selecting handler that cancels keeps the selection where it is.
+            tabs.Selecting += (s, e) => e.Cancel = true;
+            ParentSession.ClickAt(tabs.PointToScreen(Center(tabs.TabPages[0].TabInfo.ClientRectangle)));
+            Assert.Equal(2, tabs.SelectedIndex);
         }
     }
 

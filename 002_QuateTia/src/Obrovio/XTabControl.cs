@@ -284,11 +284,15 @@ namespace Obrovio
 					this.lastSelectedTabPage = this.selectedTab;
 				}
 				int arg = (value == null) ? -1 : this.tabPages.IndexOf(value);
-				// The event args carry a Cancel flag, but it is never read here, so Selecting
-				// cannot stop the change.
+				// A Selecting handler can cancel the change.
 				if (this.Selecting != null && value != null && value.TabPageType == XTabPageType.Normal)
 				{
-					this.Selecting(this, new XTabControlCancelEventArgs(value, arg, false, TabControlAction.Selecting));
+					XTabControlCancelEventArgs selectingArgs = new XTabControlCancelEventArgs(value, arg, false, TabControlAction.Selecting);
+					this.Selecting(this, selectingArgs);
+					if (selectingArgs.Cancel)
+					{
+						return;
+					}
 				}
 				// In virtual mode pages are not shown or hidden. Only the strip is repainted, and
 				// the caller shows the content.

@@ -180,7 +180,9 @@ namespace QuateTia.RalreTro
                 {
                     // Raised before any state changes, so handlers still see the old page in
                     // SelectedTab. It is not raised when clearing to null.
-                    xq(this, new XTabControlCancelEventArgs(value, num, false, TabControlAction.Selecting));
+                    XTabControlCancelEventArgs selectingArgs = new XTabControlCancelEventArgs(value, num, false, TabControlAction.Selecting);
+                    xq(this, selectingArgs);
+                    if (selectingArgs.Cancel) return;
                 }
                 // The old page is hidden before the field is reassigned, because after the
                 // assignment the reference to it is gone.
