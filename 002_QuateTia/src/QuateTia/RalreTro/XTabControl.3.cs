@@ -75,7 +75,7 @@ public partial class XTabControl : Control
 		{
 			for (; ; )
 			{
-				if (wh != null)
+				if ((wh != null) && (wh != value))
 				{
 					wh.Dispose();
 				}
