@@ -1959,7 +1959,12 @@ namespace Obrovio
 			{
 				if (this.Deselecting != null)
 				{
-					this.Deselecting(this, new XTabControlCancelEventArgs(this.tabPages[index], index, false, TabControlAction.Deselecting));
+					XTabControlCancelEventArgs cancelArgs = new XTabControlCancelEventArgs(this.tabPages[index], index, false, TabControlAction.Deselecting);
+					this.Deselecting(this, cancelArgs);
+					if (cancelArgs.Cancel)
+					{
+						return;
+					}
 				}
 				this.SelectTab(num);
 				if (this.Deselected != null)

@@ -46,9 +46,15 @@ public partial class XTabControl : Control
         {
             if (Deselecting != null)
             {
-                // Deselecting is raised before the change, but its cancel flag is not checked, so
-                // the selection changes anyway.
-                Deselecting(this, new XTabControlCancelEventArgs(tabProperties[index], index, false, TabControlAction.Deselecting));
+                // Deselecting is raised before the change; a handler can cancel the change.
+                XTabControlCancelEventArgs cancelArgs = new XTabControlCancelEventArgs(tabProperties[index], index, false, TabControlAction.Deselecting);
+
+                Deselecting(this, cancelArgs);
+
+                if (cancelArgs.Cancel)
+                {
+                    return;
+                }
             }
 
             SelectTab(tabIndex);
@@ -1416,7 +1422,7 @@ public partial class XTabControl : Control
         {
             int newIndex = -1;
 
-            if (e.KeyData.HasFlag(Keys.Right))
+            if (e.KeyCode == Keys.Right)
             {
                 // Ctrl with an arrow scrolls the tab strip without changing the selection.
                 if (e.Control)
@@ -1428,7 +1434,7 @@ public partial class XTabControl : Control
 
                 newIndex = NextSelectableTab(SelectedIndex);
             }
-            else if (e.KeyData.HasFlag(Keys.Left))
+            else if (e.KeyCode == Keys.Left)
             {
                 if (e.Control)
                 {
@@ -1439,7 +1445,7 @@ public partial class XTabControl : Control
 
                 newIndex = PreviousSelectableTab(SelectedIndex);
             }
-            else if (e.KeyData.HasFlag(Keys.Tab) && e.Control && tabProperties.CountAll > 1)
+            else if (e.KeyCode == Keys.Tab && e.Control && tabProperties.CountAll > 1)
             {
                 if (!e.Shift)
                 {
