@@ -2915,7 +2915,7 @@ namespace Obrovio
 						this.closeButtonIsPressed = true;
 						this.InvalidateTabs(false);
 					}
-					else if (hitTest.TabPageType == XTabPageType.Normal && this.IsSelectable(hitTest))
+					else if (hitTest.TabPageType == XTabPageType.Normal && hitTest.Enabled && this.IsSelectable(hitTest))
 					{
 						this.SelectedTab = hitTest;
 					}
@@ -3835,7 +3835,7 @@ namespace Obrovio
 			{
 				if (right + this.tabMargin.X < num)
 				{
-					right = num - closeButtonMaxSize.Width - this.tabMargin.X;
+					right = num - this.tabMargin.X;
 				}
 				tabInfo.CloseButtonRectangle = new Rectangle(right, 0, 0, 0);
 				return;

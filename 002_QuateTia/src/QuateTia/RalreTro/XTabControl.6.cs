@@ -59,7 +59,7 @@ namespace QuateTia.RalreTro
                         InvalidateTabs(false);
                         return;
                     }
-                    if (hitTest.TabPageType == XTabPageType.Normal)
+                    if (hitTest.TabPageType == XTabPageType.Normal && hitTest.Enabled && hitTest.Selectable)
                     {
                         // Selection goes through the cancelable Changing notification. A handler
                         // can refuse it, and the current tab then stays selected.
@@ -1304,7 +1304,7 @@ namespace QuateTia.RalreTro
             {
                 if (imagesRight + vt.X < maxWidth)
                 {
-                    imagesRight = maxWidth - closeButtonSize.Width - vt.X;
+                    imagesRight = maxWidth - vt.X;
                 }
                 tabInfo.CloseButtonRectangle = new Rectangle(imagesRight, 0, 0, 0);
                 return;
