@@ -42,6 +42,8 @@ namespace Obrovio
         }
         [Browsable(false)]
         public int CountAll => _owner.Controls.Count;
+        // Collection consumers get every page, the range of the indexer and CopyTo.
+        int ICollection.Count => CountAll;
         public bool IsSynchronized => false;
         public object SyncRoot => this;
         public bool IsFixedSize => false;

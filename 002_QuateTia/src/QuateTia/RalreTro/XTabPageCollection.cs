@@ -76,6 +76,11 @@ namespace QuateTia.RalreTro
         public int CountAll => owner.Controls.Count;
 
         /// <summary>
+        /// Gets the total number of tab pages for collection consumers, matching the range of the indexer and CopyTo.
+        /// </summary>
+        int ICollection.Count => CountAll;
+
+        /// <summary>
         /// Gets a value indicating whether access to the associated collection is synchronized (thread safe).
         /// </summary>
         public bool IsSynchronized => false;
