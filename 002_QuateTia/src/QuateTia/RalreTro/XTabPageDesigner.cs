@@ -163,15 +163,15 @@ namespace QuateTia.RalreTro
                 foreach (Control _Control in tabPage.GetPage())
                 {
                     // Check location
-                    if (_Control.Left > left)
+                    if (_Control.Right > left)
                     {
                         // Set
-                        left = _Control.Left;
-                        // The loop tracks the rightmost control's Left and Width. The new panel
-                        // then sits at that same Left plus the margin, with that width, so it
-                        // overlaps the rightmost panel rather than going after it. Example: a
-                        // rightmost control with Left 210 and Width 180 and a left margin of 3
-                        // gives a panel at x 213, width 180.
+                        left = _Control.Right;
+                        // The loop tracks the rightmost control's right edge and Width. The new
+                        // panel then sits after that edge plus the margin, with that width, so it
+                        // goes after the rightmost panel. Example: a rightmost control with
+                        // Left 210 and Width 180 and a left margin of 3 gives a panel at x 393,
+                        // width 180.
                         width = _Control.Width;
                     }
                 }
