@@ -37,17 +37,17 @@ namespace QuateTia.RalreTro
         {
             using (MemoryStream stream = new MemoryStream(Convert.FromBase64String("\r\n\t\t\t\tiVBORw0KGgoAAAANSUhEUgAAAA0AAAANCAYAAABy6+R8AAAAAXNSR0IArs4c6QAAAARnQU1BAACxjwv8\r\n\t\t\t\tYQUAAAAgY0hSTQAAeiYAAICEAAD6AAAAgOgAAHUwAADqYAAAOpgAABdwnLpRPAAAAIFJREFUKFNjYACC\r\n\t\t\t\tKQvXsIHowQ2cgc7rg2I9qFNBdB0QFwIxTAzDFxxAkflArAqVAfEjQOz+4/8Y8fkZpAGkUQimARxYJ/Fr\r\n\t\t\t\tAqkBORXmLKIC1QLJ/SCNIAPwApDT0BWBAke1pqaacf7mY/woutnZOTKxOAlkK8i2OkYmpkhCNg4SeQA9\r\n\t\t\t\thxXanNUP+wAAAABJRU5ErkJggg==")))
             {
-                closeButtonImage = Image.FromStream(stream);
+                using (Image image = Image.FromStream(stream)) closeButtonImage = new Bitmap(image);
             }
 
             using (MemoryStream stream = new MemoryStream(Convert.FromBase64String("\r\n\t\t\t\tiVBORw0KGgoAAAANSUhEUgAAAA0AAAANCAYAAABy6+R8AAAAAXNSR0IArs4c6QAAAARnQU1BAACxjwv8\r\n\t\t\t\tYQUAAAAgY0hSTQAAeiYAAICEAAD6AAAAgOgAAHUwAADqYAAAOpgAABdwnLpRPAAAAIBJREFUKFNjYBgo\r\n\t\t\t\t0A20+DAQV0Ed4ACk1wHxHCDmwecokAKQYhiAGYDXIyATQbaBQAwpXvaDOgnZRoaJJ/4xEjIEZJsaIUXI\r\n\t\t\t\t8iBnSUIDgSh9INNhzgJpBgUE3FnzNx/D6sRsNKNBQQ6yFSsAhRoonkAY5hcQDYoCECbJf0T5iaAiAOv3\r\n\t\t\t\tEsJjUJBNAAAAAElFTkSuQmCC")))
             {
-                closeButtonHotImage = Image.FromStream(stream);
+                using (Image image = Image.FromStream(stream)) closeButtonHotImage = new Bitmap(image);
             }
 
             using (MemoryStream stream = new MemoryStream(Convert.FromBase64String("\r\n\t\t\t\tiVBORw0KGgoAAAANSUhEUgAAAA0AAAANCAYAAABy6+R8AAAAAXNSR0IArs4c6QAAAARnQU1BAACxjwv8\r\n\t\t\t\tYQUAAAAgY0hSTQAAeiYAAICEAAD6AAAAgOgAAHUwAADqYAAAOpgAABdwnLpRPAAAAH1JREFUKFNjYBgo\r\n\t\t\t\t0A20+DAQVyE5wAHIXgfEc4CYB5fDQJIghcgA2RCs+kCmgWyDgRhive0HdQ42W/GaAbINhNWItQnkJEko\r\n\t\t\t\tBgUCQQAyGTkgQAaAAoIRpHP+5mNgGh1kYxED2QayGQOAQg0UTyCM7A8QGxQgIEy0/wj6hygFAGjmEeLZ\r\n\t\t\t\tygdNAAAAAElFTkSuQmCC")))
             {
-                closeButtonPressedImage = Image.FromStream(stream);
+                using (Image image = Image.FromStream(stream)) closeButtonPressedImage = new Bitmap(image);
             }
         }
 			
