@@ -70,10 +70,10 @@ public class XTabThemeFF35 : XTabThemeBase
     /// </summary>
     private static Image LoadImage(string base64)
     {
-        using MemoryStream stream = new MemoryStream(Convert.FromBase64String(base64));
-        // The stream is disposed when this method returns. GDI+ images usually need their source
-        // stream to stay open while they are in use, so these images are read from a closed
-        // stream.
+        MemoryStream stream = new MemoryStream(Convert.FromBase64String(base64));
+        // The stream is left open when this method returns. GDI+ images usually need their source
+        // stream to stay open while they are in use, and these static images live as long as the
+        // program.
         return Image.FromStream(stream);
     }
 
@@ -359,7 +359,7 @@ public class XTabThemeIE8 : XTabThemeBase
     /// </summary>
     private static Image LoadImage(string base64)
     {
-        using MemoryStream stream = new MemoryStream(Convert.FromBase64String(base64));
+        MemoryStream stream = new MemoryStream(Convert.FromBase64String(base64));
         return Image.FromStream(stream);
     }
 
