@@ -55,7 +55,11 @@ namespace QuateTia.RalreTro
             try
             {
                 // Once entered the hint never returns, even if the box is emptied again.
-                if (m_Entered) return;
+                if (m_Entered)
+                {
+                    base.OnGotFocus(e);
+                    return;
+                }
 
                 this.ForeColor = m_DefaultForeColor;
                 this.Font = m_DefaultFont;
@@ -63,8 +67,8 @@ namespace QuateTia.RalreTro
                 m_Entered = true;
                 // Clearing the hint is not treated as a user edit.
                 this.Modified = false;
-                // base handler and its GotFocus event run only on first focus; later focus skips
-                // them entirely.
+                // base handler and its GotFocus event run here on first focus, after the hint is
+                // cleared; later focus runs them above.
                 base.OnGotFocus(e);
             }
             catch (System.Exception)
