@@ -3,8 +3,8 @@ using System.ComponentModel;
 namespace QuateTia.RalreTro;
 
 /// <summary>
-/// Menu item whose image is rendered from a XAML resource key, re-rendered on every paint so it
-/// follows the parent's image scaling size.
+/// Menu item whose image is rendered from a XAML resource key, re-rendered on paint when the
+/// parent's image scaling size changes so it follows that size.
 /// </summary>
 [ToolboxItem(true)]
 [DesignerCategory($"{nameof(QuateTia)}.{nameof(RalreTro)}")]
@@ -26,7 +26,7 @@ public class XToolStripMenuItem : ToolStripMenuItem
 
 	protected override void OnPaint(PaintEventArgs e)
 	{
-		SetImage();
+		if (!string.IsNullOrWhiteSpace(imageXamlKey) && XamlRenderer.IsLoaded && Parent is not null && (Image is null || Image.Size != Parent.ImageScalingSize)) SetImage();
 		base.OnPaint(e);
 	}
 
