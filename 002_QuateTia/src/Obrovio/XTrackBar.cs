@@ -206,6 +206,10 @@ namespace Obrovio
                         {
                             Minimum = 50;
                         }
+                        else
+                        {
+                            Minimum = oldMinimum;
+                        }
 
                         ShowMiddleTick = true;
                         Value = 100;

@@ -202,6 +202,10 @@ namespace QuateTia.RalreTro
                             {
                                 Minimum = 50;
                             }
+                            else
+                            {
+                                Minimum = min;
+                            }
                         }
                         else
                         {
