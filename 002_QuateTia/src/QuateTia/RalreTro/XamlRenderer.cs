@@ -53,7 +53,9 @@ public static class XamlRenderer {
     string cacheKey = $"{key}_{width}_{height}";
     // Bitmaps are cached by key and pixel size only, so a later call with a different imageDpi
     // returns the first rendering. Callers share the returned Bitmap and must not dispose it.
-    if(cache.TryGetValue(cacheKey,out Bitmap cached)) return cached;
+    lock(cache) {
+      if(cache.TryGetValue(cacheKey,out Bitmap cached)) return cached;
+      }
     
     //-------------------------------------------------------------------
     UIElement source = (UIElement)dict[key];
@@ -75,7 +77,13 @@ public static class XamlRenderer {
     else source.Dispatcher.Invoke(render,System.Windows.Threading.DispatcherPriority.ContextIdle);
     
     //-------------------------------------------------------------------
-    cache.Add(cacheKey,bitmap);
+    lock(cache) {
+      if(cache.TryGetValue(cacheKey,out Bitmap existing)) {
+        bitmap.Dispose();
+        return existing;
+        }
+      cache.Add(cacheKey,bitmap);
+      }
     return bitmap;
     }
   
