@@ -401,7 +401,17 @@ public class XLogger(string className, bool flushOnEveryMessages = false)
         {
             // The 100 ms wait keeps callers, including the timer thread, from blocking for long on
             // another process.
-            if (_writeMutex.WaitOne(100))
+            bool acquired;
+            try
+            {
+                acquired = _writeMutex.WaitOne(100);
+            }
+            catch (AbandonedMutexException)
+            {
+                // The wait still grants ownership when the previous owner ended without releasing.
+                acquired = true;
+            }
+            if (acquired)
             {
                 try
                 {
@@ -822,6 +832,7 @@ public static class XLoggerExtensions
         // Properties that are null, equal to their default or print as blank are left out; if none
         // remain the result is null rather than "{}".
         var defaultProperties = obj.GetType().GetProperties()
+            .Where(p => p.GetIndexParameters().Length == 0)
             .Aggregate(string.Empty, (agg, propertyInfo) =>
             {
                 var value = propertyInfo.GetValue(obj, BindingFlags.Instance, null, null, null);
