@@ -179,8 +179,7 @@ internal class TcResize : TcBase
 
             case TcResizeType.Right:
                 media.ClipEndInPixels = BufferCoordinates.Right;
-                // After either trim the cursor is placed at the clip start.
-                timelineControl.CursorPositionInPixels = media.ClipStartInPixels;
+                timelineControl.CursorPositionInPixels = media.ClipEndInPixels;
                 break;
         }
 

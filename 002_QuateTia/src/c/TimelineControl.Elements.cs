@@ -589,7 +589,7 @@ internal class k : f
 			break;
 		case TcResizeType.Right:
 			media.bbk = ds.Right;
-			timelineControl.bbs = media.bbj;
+			timelineControl.bbs = media.bbk;
 			break;
 		}
 		ft();
