@@ -45,7 +45,7 @@ namespace ClipboardImaging
             // A positive height makes this a bottom-up DIB, which is why the rows are copied in
             // reverse order below.
             h.bV5CSType = 0x73524742; // LCS_sRGB
-            h.bV5Intent = 4; // LCS_GM_IMAGES
+            h.bV5Intent = Native.LCS_GM_IMAGES;
             h.bV5SizeImage = imageSize;
 
             Marshal.StructureToPtr(h, destBase, false);
