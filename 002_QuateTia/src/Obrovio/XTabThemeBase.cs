@@ -44,18 +44,9 @@ namespace Obrovio
 
             // The three images are decoded once for all instances and shared, and each stream is
             // kept open for as long as its image lives, as GDI+ requires.
-            {
-                var stream = new MemoryStream(Convert.FromBase64String(closeButton));
-                DefaultCloseButtonImageStatic = Image.FromStream(stream);
-            }
-            {
-                var stream = new MemoryStream(Convert.FromBase64String(closeButtonHot));
-                DefaultCloseButtonHotImageStatic = Image.FromStream(stream);
-            }
-            {
-                var stream = new MemoryStream(Convert.FromBase64String(closeButtonPressed));
-                DefaultCloseButtonPressedImageStatic = Image.FromStream(stream);
-            }
+            DefaultCloseButtonImageStatic = Image.FromStream(new MemoryStream(Convert.FromBase64String(closeButton)));
+            DefaultCloseButtonHotImageStatic = Image.FromStream(new MemoryStream(Convert.FromBase64String(closeButtonHot)));
+            DefaultCloseButtonPressedImageStatic = Image.FromStream(new MemoryStream(Convert.FromBase64String(closeButtonPressed)));
         }
 
         #region Fields
