@@ -20,7 +20,7 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return wf;
+			return selectedTabBackColor;
 		}
 		set
 		{
@@ -28,9 +28,9 @@ public partial class XTabControl : Control
 			// are repainted only when the color actually changes.
 			for (; ; )
 			{
-				if (wf != value)
+				if (selectedTabBackColor != value)
 				{
-					wf = value;
+					selectedTabBackColor = value;
 					InvalidateTabs(false);
 				}
 				break;
@@ -44,15 +44,15 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return wg;
+			return selectedTabForeColor;
 		}
 		set
 		{
 			for (; ; )
 			{
-				if (wg != value)
+				if (selectedTabForeColor != value)
 				{
-					wg = value;
+					selectedTabForeColor = value;
 					InvalidateTabs(false);
 				}
 				break;
@@ -69,20 +69,20 @@ public partial class XTabControl : Control
 		// reuse after replacing it.
 		get
 		{
-			return wh;
+			return selectedTabFont;
 		}
 		set
 		{
 			for (; ; )
 			{
-				if ((wh != null) && (wh != value))
+				if ((selectedTabFont != null) && (selectedTabFont != value))
 				{
-					wh.Dispose();
+					selectedTabFont.Dispose();
 				}
-				wh = value;
+				selectedTabFont = value;
 				break;
 			}
-			zb();
+			ChooseTabsFont();
 			RefreshTabs(true);
 		}
 	}
@@ -93,7 +93,7 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return wj;
+			return hotTabInflate;
 		}
 		// Both dimensions must lie in 0..40 inclusive, or ArgumentOutOfRangeException is thrown.
 		// Assigning the current value returns before the range check, so it never throws.
@@ -101,13 +101,13 @@ public partial class XTabControl : Control
 		{
 			for (; ; )
 			{
-				if (wj != value)
+				if (hotTabInflate != value)
 				{
 					if ((value.Width >= 0) && (value.Width <= 40))
 					{
 						if ((value.Height >= 0) && (value.Height <= 40))
 						{
-							wj = value;
+							hotTabInflate = value;
 							OnHotTabInflateChanged();
 							break;
 						}
@@ -125,15 +125,15 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return wl;
+			return hotTabForeColor;
 		}
 		set
 		{
 			for (; ; )
 			{
-				if (wl != value)
+				if (hotTabForeColor != value)
 				{
-					wl = value;
+					hotTabForeColor = value;
 					// Repaint first, then raise the change notification. Per the description,
 					// Color.Transparent turns hot tracking off.
 					InvalidateTabs(false);
@@ -150,15 +150,15 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return wm;
+			return hotTabBackColor;
 		}
 		set
 		{
 			for (; ; )
 			{
-				if (wm != value)
+				if (hotTabBackColor != value)
 				{
-					wm = value;
+					hotTabBackColor = value;
 					InvalidateTabs(false);
 					OnHotTabBackColorChanged();
 				}
@@ -173,20 +173,20 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return wn.Color;
+			return borderPen.Color;
 		}
 		// A new Pen is built on every change, and the old one is disposed. The getter reads
-		// wn.Color, so wn must be non-null before BorderColor is read. Invalidate is called only
+		// borderPen.Color, so borderPen must be non-null before BorderColor is read. Invalidate is called only
 		// while the control is created and not disposed.
 		set
 		{
-			if ((wn == null) || (wn.Color != value))
+			if ((borderPen == null) || (borderPen.Color != value))
 			{
-				if (wn != null)
+				if (borderPen != null)
 				{
-					wn.Dispose();
+					borderPen.Dispose();
 				}
-				wn = new Pen(value);
+				borderPen = new Pen(value);
 				if (!IsDisposed && Created)
 				{
 					Invalidate();
@@ -201,19 +201,19 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return wo;
+			return borderRadius;
 		}
 		set
 		{
 			// The value must be at least 1. Because the equality test comes first, reassigning an
 			// existing value never throws.
-			if (wo != value)
+			if (borderRadius != value)
 			{
 				if (value < 1)
 				{
 					throw new ArgumentOutOfRangeException("BorderRadius", "Must be greater than 0");
 				}
-				wo = value;
+				borderRadius = value;
 				if (!base.IsDisposed && base.Created)
 				{
 					Invalidate();
@@ -228,18 +228,18 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return wp;
+			return borderTabTopRadius;
 		}
 		set
 		{
 			// Same rule as BorderRadius: the value must be at least 1.
-			if (wp != value)
+			if (borderTabTopRadius != value)
 			{
 				if (value < 1)
 				{
 					throw new ArgumentOutOfRangeException("BorderTabTopRadius", "Must be greater than 0");
 				}
-				wp = value;
+				borderTabTopRadius = value;
 				if (!base.IsDisposed && base.Created)
 				{
 					Invalidate();
@@ -254,12 +254,12 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return wq;
+			return panelsDefaultTitleBarBackColor;
 		}
 		set
 		{
 			// The value is only stored here. Nothing is repainted.
-			wq = value;
+			panelsDefaultTitleBarBackColor = value;
 		}
 	}
 
@@ -269,11 +269,11 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return wr;
+			return panelsDefaultTitleBarForeColor;
 		}
 		set
 		{
-			wr = value;
+			panelsDefaultTitleBarForeColor = value;
 		}
 	}
 
@@ -283,14 +283,14 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return wi;
+			return selectedTabInflate;
 		}
 		// The range rule is the same as for HotTabInflate: both dimensions in 0..40. Unlike
-		// HotTabInflate, this setter also recomputes the tab layout and notifies xh when Overflow
+		// HotTabInflate, this setter also recomputes the tab layout and notifies scrollButtons when Overflow
 		// is set.
 		set
 		{
-			if (wi == value)
+			if (selectedTabInflate == value)
 			{
 				return;
 			}
@@ -298,14 +298,14 @@ public partial class XTabControl : Control
 			{
 				throw new ArgumentOutOfRangeException("SelectedTabInflate");
 			}
-			wi = value;
+			selectedTabInflate = value;
 			RefreshTabs(true);
-			// When tabs overflow, changing tab geometry also changes the overflow area, so xh is
+			// When tabs overflow, changing tab geometry also changes the overflow area, so scrollButtons is
 			// told the client size changed. Without this it would keep measurements based on the
 			// old tab sizes.
 			if (Overflow)
 			{
-				xh.OnClientSizeChanged(EventArgs.Empty);
+				scrollButtons.OnClientSizeChanged(EventArgs.Empty);
 			}
 			OnSelectedTabInflateChanged();
 		}
@@ -317,11 +317,11 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return vi;
+			return spaceBetweenTabs;
 		}
 		set
 		{
-			if (vi == value)
+			if (spaceBetweenTabs == value)
 			{
 				return;
 			}
@@ -330,11 +330,11 @@ public partial class XTabControl : Control
 			{
 				throw new ArgumentOutOfRangeException("SpaceBetweenTabs");
 			}
-			vi = value;
+			spaceBetweenTabs = value;
 			RefreshTabs(true);
 			if (Overflow)
 			{
-				xh.OnClientSizeChanged(EventArgs.Empty);
+				scrollButtons.OnClientSizeChanged(EventArgs.Empty);
 			}
 			OnSpaceBeetweenTabsChanged();
 		}
@@ -345,7 +345,7 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return wn;
+			return borderPen;
 		}
 	}
 
@@ -354,7 +354,7 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return vc.Count;
+			return rowOrder.Count;
 		}
 	}
 
@@ -364,7 +364,7 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return wc;
+			return firstVisibleTab;
 		}
 		// Null throws ArgumentNullException, and a page whose Parent is not this control throws
 		// ArgumentException. Both checks run before the equality test, so they apply even when the
@@ -379,12 +379,12 @@ public partial class XTabControl : Control
 					{
 						throw new ArgumentException("Given tabPage is not owned by the XTabControl");
 					}
-					if (wc != value)
+					if (firstVisibleTab != value)
 					{
-						wc = value;
+						firstVisibleTab = value;
 						if (Overflow)
 						{
-							zf();
+							updateTabsToStartPage();
 							InvalidateTabs(false);
 						}
 					}
@@ -401,14 +401,14 @@ public partial class XTabControl : Control
 	{
 		// Walks forward from the first visible tab's index and stops at the first tab whose
 		// TabInfo is not visible. Returns null when there are no pages or when the first tab it
-		// reaches is hidden. When wc is null the walk starts at index 0.
+		// reaches is hidden. When firstVisibleTab is null the walk starts at index 0.
 		get
 		{
 			XTabPage xTabPage = null;
-			int i = ((wc == null) ? 0 : wc.TabInfo.Index);
+			int i = ((firstVisibleTab == null) ? 0 : firstVisibleTab.TabInfo.Index);
 			while (i < base.Controls.Count)
 			{
-				XTabPage xTabPage2 = vh[i];
+				XTabPage xTabPage2 = tabPages[i];
 				if (!xTabPage2.TabInfo.Visible)
 				{
 					break;
@@ -426,19 +426,19 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return vs;
+			return tabPadding;
 		}
 		set
 		{
-			if (vs.Equals(value))
+			if (tabPadding.Equals(value))
 			{
 				return;
 			}
-			vs = value;
+			tabPadding = value;
 			RefreshTabs(true);
 			if (Overflow)
 			{
-				xh.OnClientSizeChanged(EventArgs.Empty);
+				scrollButtons.OnClientSizeChanged(EventArgs.Empty);
 			}
 			OnTabPaddingChanged();
 		}
@@ -450,19 +450,19 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return vt;
+			return tabMargin;
 		}
 		set
 		{
-			if (vt.Equals(value))
+			if (tabMargin.Equals(value))
 			{
 				return;
 			}
-			vt = value;
+			tabMargin = value;
 			RefreshTabs(true);
 			if (Overflow)
 			{
-				xh.OnClientSizeChanged(EventArgs.Empty);
+				scrollButtons.OnClientSizeChanged(EventArgs.Empty);
 			}
 			OnTabMarginChanged();
 		}
@@ -474,11 +474,11 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return vu;
+			return tabMaxTextWidth;
 		}
 		set
 		{
-			if (vu == value)
+			if (tabMaxTextWidth == value)
 			{
 				return;
 			}
@@ -487,11 +487,11 @@ public partial class XTabControl : Control
 			{
 				throw new ArgumentOutOfRangeException("TabMaxTextWidth");
 			}
-			vu = value;
+			tabMaxTextWidth = value;
 			RefreshTabs(true);
 			if (Overflow)
 			{
-				xh.OnClientSizeChanged(EventArgs.Empty);
+				scrollButtons.OnClientSizeChanged(EventArgs.Empty);
 			}
 			OnTabMaxTextWidthChanged();
 		}
@@ -503,15 +503,15 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return vv;
+			return wrappedTabTextIndicator;
 		}
 		set
 		{
 			for (; ; )
 			{
-				if (vv != value)
+				if (wrappedTabTextIndicator != value)
 				{
-					vv = value;
+					wrappedTabTextIndicator = value;
 					InvalidateTabs(false);
 				}
 				break;
@@ -526,23 +526,23 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return vw;
+			return imageList;
 		}
 		set
 		{
 			for (; ; )
 			{
-				if (vw != value)
+				if (imageList != value)
 				{
-					// zi() runs before the new list is attached, whatever the new value. A
+					// detachImageList() runs before the new list is attached, whatever the new value. A
 					// non-null list is hooked for RecreateHandle and Disposed so the tab images
 					// can react to either event.
-					zi();
+					detachImageList();
 					if (value != null)
 					{
-						vw = value;
-						vw.RecreateHandle += new EventHandler(zj);
-						((Component)vw).Disposed += new EventHandler(zk);
+						imageList = value;
+						imageList.RecreateHandle += new EventHandler(imageList_RecreateHandle);
+						((Component)imageList).Disposed += new EventHandler(imageList_Disposed);
 					}
 					RefreshTabs(true);
 					break;
@@ -559,22 +559,22 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return vx;
+			return rightImageList;
 		}
 		set
 		{
 			for (; ; )
 			{
-				if (vx != value)
+				if (rightImageList != value)
 				{
-					// This mirrors ImageList: zl() runs first, then a non-null list is hooked for
+					// This mirrors ImageList: detachRightImageList() runs first, then a non-null list is hooked for
 					// RecreateHandle and Disposed.
-					zl();
+					detachRightImageList();
 					if (value != null)
 					{
-						vx = value;
-						vx.RecreateHandle += new EventHandler(zm);
-						((Component)vx).Disposed += new EventHandler(zn);
+						rightImageList = value;
+						rightImageList.RecreateHandle += new EventHandler(rightImageList_RecreateHandle);
+						((Component)rightImageList).Disposed += new EventHandler(rightImageList_Disposed);
 					}
 					RefreshTabs(true);
 					break;
@@ -590,19 +590,19 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return vz;
+			return minItemSize;
 		}
 		set
 		{
 			for (; ; )
 			{
-				if (!vz.Equals(value))
+				if (!minItemSize.Equals(value))
 				{
-					vz = value;
+					minItemSize = value;
 					RefreshTabs(true);
 					if (Overflow)
 					{
-						xh.OnClientSizeChanged(EventArgs.Empty);
+						scrollButtons.OnClientSizeChanged(EventArgs.Empty);
 					}
 				}
 				break;
@@ -628,12 +628,12 @@ public partial class XTabControl : Control
 					// ItemSize only affects layout in Fixed size mode. In other modes the new
 					// value is stored without a relayout, and it takes effect once SizeMode
 					// becomes Fixed.
-					if (wa == TabSizeMode.Fixed)
+					if (sizeMode == TabSizeMode.Fixed)
 					{
 						RefreshTabs(true);
 						if (Overflow)
 						{
-							xh.OnClientSizeChanged(EventArgs.Empty);
+							scrollButtons.OnClientSizeChanged(EventArgs.Empty);
 						}
 					}
 				}
@@ -649,15 +649,15 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return wa;
+			return sizeMode;
 		}
 		set
 		{
 			for (; ; )
 			{
-				if (wa != value)
+				if (sizeMode != value)
 				{
-					wa = value;
+					sizeMode = value;
 					RefreshTabs(true);
 				}
 				break;
@@ -672,11 +672,11 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return vp;
+			return tabHotChange;
 		}
 		set
 		{
-			vp = value;
+			tabHotChange = value;
 		}
 	}
 
@@ -686,19 +686,19 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return vq;
+			return multiline;
 		}
 		set
 		{
 			for (; ; )
 			{
-				if (vq != value)
+				if (multiline != value)
 				{
 					// Toggling Multiline changes how many rows exist, so the tabs are laid out
-					// again and then zc(true) runs.
-					vq = value;
+					// again and then updateTabRectangles(true) runs.
+					multiline = value;
 					RefreshTabs(true);
-					zc(true);
+					updateTabRectangles(true);
 				}
 				break;
 			}
@@ -712,17 +712,17 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return vr;
+			return selectedTabAtBottom;
 		}
 		set
 		{
 			for (; ; )
 			{
-				if (vr != value)
+				if (selectedTabAtBottom != value)
 				{
-					vr = value;
+					selectedTabAtBottom = value;
 					RefreshTabs(true);
-					zc(true);
+					updateTabRectangles(true);
 				}
 				break;
 			}
@@ -736,15 +736,15 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return we;
+			return showTabs;
 		}
 		set
 		{
 			for (; ; )
 			{
-				if (we != value)
+				if (showTabs != value)
 				{
-					we = value;
+					showTabs = value;
 					RefreshTabs(true);
 				}
 				break;
@@ -774,38 +774,38 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return ws;
+			return useMnemonic;
 		}
 		set
 		{
-			if (value == ws)
+			if (value == useMnemonic)
 			{
 				return;
 			}
-			ws = value;
+			useMnemonic = value;
 			// With mnemonics on, the ampersand prefix is always underlined in the designer. At run
 			// time it is underlined only while Alt is held at the moment of the change, and hidden
 			// otherwise.
-			if (!ws)
+			if (!useMnemonic)
 			{
 				// Turning mnemonics off renders ampersands literally rather than as shortcut
 				// markers.
-				xg.HotkeyPrefix = HotkeyPrefix.None;
+				stringFormat.HotkeyPrefix = HotkeyPrefix.None;
 			}
 			else
 			{
-				zo();
+				hideFocusCues();
 				if (DesignMode)
 				{
-					xg.HotkeyPrefix = HotkeyPrefix.Show;
+					stringFormat.HotkeyPrefix = HotkeyPrefix.Show;
 				}
 				else if ((Control.ModifierKeys & Keys.Alt) != Keys.None)
 				{
-					xg.HotkeyPrefix = HotkeyPrefix.Show;
+					stringFormat.HotkeyPrefix = HotkeyPrefix.Show;
 				}
 				else
 				{
-					xg.HotkeyPrefix = HotkeyPrefix.Hide;
+					stringFormat.HotkeyPrefix = HotkeyPrefix.Hide;
 				}
 			}
 			RefreshTabs(true);
@@ -819,16 +819,16 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return ve;
+			return imageAnimatorFrequency;
 		}
 		set
 		{
-			// The interval is stored even when vd is null, and it is pushed to vd only when vd
+			// The interval is stored even when imagesAnimator is null, and it is pushed to imagesAnimator only when imagesAnimator
 			// exists.
-			ve = value;
-			if (vd != null)
+			imageAnimatorFrequency = value;
+			if (imagesAnimator != null)
 			{
-				vd.Frequency = ve;
+				imagesAnimator.Frequency = imageAnimatorFrequency;
 			}
 		}
 	}
@@ -840,16 +840,16 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return vg;
+			return flashFrequency;
 		}
 		set
 		{
-			// The interval is stored even when vf is null, and it is pushed to vf only when vf
+			// The interval is stored even when tabFlasher is null, and it is pushed to tabFlasher only when tabFlasher
 			// exists.
-			vg = value;
-			if (vf != null)
+			flashFrequency = value;
+			if (tabFlasher != null)
 			{
-				vf.Frequency = vg;
+				tabFlasher.Frequency = flashFrequency;
 			}
 		}
 	}
@@ -860,15 +860,15 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return wu;
+			return closeButtonVisibleType;
 		}
 		set
 		{
 			for (; ; )
 			{
-				if (wu != value)
+				if (closeButtonVisibleType != value)
 				{
-					wu = value;
+					closeButtonVisibleType = value;
 					RefreshTabs(true);
 				}
 				break;
@@ -883,15 +883,15 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return wv;
+			return closeButtonPositions;
 		}
 		set
 		{
 			for (; ; )
 			{
-				if (wv != value)
+				if (closeButtonPositions != value)
 				{
-					wv = value;
+					closeButtonPositions = value;
 					RefreshTabs(true);
 				}
 				break;
@@ -905,13 +905,13 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return ww;
+			return closeButtonImage;
 		}
 		// The image is not disposed or copied, and the tabs are repainted on every assignment,
 		// even when the value is the same.
 		set
 		{
-			ww = value;
+			closeButtonImage = value;
 			InvalidateTabs(false);
 		}
 	}
@@ -922,11 +922,11 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return wx;
+			return closeButtonImageForSelectedTab;
 		}
 		set
 		{
-			wx = value;
+			closeButtonImageForSelectedTab = value;
 			InvalidateTabs(false);
 		}
 	}
@@ -937,11 +937,11 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return wy;
+			return closeButtonHotImage;
 		}
 		set
 		{
-			wy = value;
+			closeButtonHotImage = value;
 			InvalidateTabs(false);
 		}
 	}
@@ -952,11 +952,11 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			return wz;
+			return closeButtonPressedImage;
 		}
 		set
 		{
-			wz = value;
+			closeButtonPressedImage = value;
 			InvalidateTabs(false);
 		}
 	}

@@ -44,7 +44,7 @@ namespace QuateTia.RalreTro
                 }
                 // Scroll buttons get the first chance at the press. If they handle it, no tab is
                 // hit-tested.
-                if (wb && xh.OnMouseDown(e))
+                if (overflow && scrollButtons.OnMouseDown(e))
                 {
                     return;
                 }
@@ -91,9 +91,9 @@ namespace QuateTia.RalreTro
             base.OnMouseUp(e);
             try
             {
-                if (wb)
+                if (overflow)
                 {
-                    xh.OnMouseUp(e);
+                    scrollButtons.OnMouseUp(e);
                 }
                 if (isCloseButtonVisible)
                 {
@@ -139,7 +139,7 @@ namespace QuateTia.RalreTro
                     }
                     if (!cancel && !DesignMode)
                     {
-                        vh.Remove(tab);
+                        tabPages.Remove(tab);
                         return;
                     }
                 }
@@ -228,7 +228,7 @@ namespace QuateTia.RalreTro
                 // for tabs, so only one hot element shows at a time.
                 if (Overflow)
                 {
-                    overflowBtnWasAffected = xh.OnMouseMove(e);
+                    overflowBtnWasAffected = scrollButtons.OnMouseMove(e);
                 }
 
                 XTabPage hitTest = GetHitTest(e.Location);
@@ -244,7 +244,7 @@ namespace QuateTia.RalreTro
                         {
                             SelectedTab = hitTest;
                         }
-                        else if (wm != Color.Empty || wl != Color.Empty)
+                        else if (hotTabBackColor != Color.Empty || hotTabForeColor != Color.Empty)
                         {
                             if (hoveredPage != hitTest)
                             {
@@ -304,9 +304,9 @@ namespace QuateTia.RalreTro
             try
             {
                 base.OnMouseLeave(e);
-                if (wb)
+                if (overflow)
                 {
-                    xh.OnMouseLeave(e);
+                    scrollButtons.OnMouseLeave(e);
                 }
 
                 if (hoveredPage != null)
@@ -335,9 +335,9 @@ namespace QuateTia.RalreTro
             try
             {
                 base.OnMouseCaptureChanged(e);
-                if (wb)
+                if (overflow)
                 {
-                    xh.OnMouseCaptureChanged(e);
+                    scrollButtons.OnMouseCaptureChanged(e);
                 }
             }
             catch
@@ -362,60 +362,60 @@ namespace QuateTia.RalreTro
             {
                 if (disposing)
                 {
-                    xl = null;
-                    vo = null;
-                    wc = null;
+                    lastSelectedTabPage = null;
+                    selectedTab = null;
+                    firstVisibleTab = null;
                     hoveredPage = null;
                     tabPageOnCloseButton = null;
 
-                    if (xk != null)
+                    if (tabTheme != null)
                     {
                         // The theme's back-reference is cleared so that the theme no longer points
                         // at this control.
-                        xk.Owner = null;
-                        xk = null;
+                        tabTheme.Owner = null;
+                        tabTheme = null;
                     }
 
-                    if (vd != null)
+                    if (imagesAnimator != null)
                     {
-                        vd.FrameChanged -= new EventHandler(Images_FrameChanged);
-                        vd.Dispose();
-                        vd = null;
+                        imagesAnimator.FrameChanged -= new EventHandler(Images_FrameChanged);
+                        imagesAnimator.Dispose();
+                        imagesAnimator = null;
                     }
 
-                    if (vf != null)
+                    if (tabFlasher != null)
                     {
-                        vf.ColorsChanged -= Flasher_ColorsChanged;
-                        vf.Dispose();
-                        vf = null;
+                        tabFlasher.ColorsChanged -= Flasher_ColorsChanged;
+                        tabFlasher.Dispose();
+                        tabFlasher = null;
                     }
 
                     UnHandleTabProperties();
                     UnhandleFont();
-                    vc.Clear();
+                    rowOrder.Clear();
 
-                    if (xg != null)
+                    if (stringFormat != null)
                     {
-                        xg.Dispose();
-                        xg = null;
+                        stringFormat.Dispose();
+                        stringFormat = null;
                     }
 
-                    if (wh != null)
+                    if (selectedTabFont != null)
                     {
-                        wh.Dispose();
-                        wh = null;
+                        selectedTabFont.Dispose();
+                        selectedTabFont = null;
                     }
 
-                    if (wn != null)
+                    if (borderPen != null)
                     {
-                        wn.Dispose();
-                        wn = null;
+                        borderPen.Dispose();
+                        borderPen = null;
                     }
 
-                    if (xh != null)
+                    if (scrollButtons != null)
                     {
-                        xh.Dispose();
-                        xh = null;
+                        scrollButtons.Dispose();
+                        scrollButtons = null;
                     }
                 }
             }
@@ -434,7 +434,7 @@ namespace QuateTia.RalreTro
             try
             {
                 // Parent handling waits until control creation, when the parent is known.
-                if (ws)
+                if (useMnemonic)
                 {
                     HandleParent();
                 }
@@ -444,7 +444,7 @@ namespace QuateTia.RalreTro
                 RefreshTabs(true);
                 if (Overflow)
                 {
-                    xh.OnCreateControl();
+                    scrollButtons.OnCreateControl();
                 }
             }
             catch
@@ -463,13 +463,13 @@ namespace QuateTia.RalreTro
                 // Hover is reset, and animation and flashing follow the enabled state, so a
                 // disabled control stops redrawing for them.
                 hoveredPage = null;
-                if (vd != null)
+                if (imagesAnimator != null)
                 {
-                    vd.Enabled = Enabled;
+                    imagesAnimator.Enabled = Enabled;
                 }
-                if (vf != null)
+                if (tabFlasher != null)
                 {
-                    vf.Enabled = Enabled;
+                    tabFlasher.Enabled = Enabled;
                 }
             }
             catch
@@ -488,7 +488,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected virtual bool ShouldSerializeTabPadding()
         {
-            return !vs.Equals(xk.DefaultTabPadding);
+            return !tabPadding.Equals(tabTheme.DefaultTabPadding);
         }
 
         /// <summary>
@@ -497,7 +497,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected virtual bool ShouldSerializeTabMargin()
         {
-            return !vt.Equals(xk.DefaultTabMargin);
+            return !tabMargin.Equals(tabTheme.DefaultTabMargin);
         }
 
         /// <summary>
@@ -506,7 +506,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected virtual bool ShouldSerializeTabMaxTextWidth()
         {
-            return vu != xk.DefaultTabMaxTextWidth;
+            return tabMaxTextWidth != tabTheme.DefaultTabMaxTextWidth;
         }
 
         /// <summary>
@@ -515,7 +515,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected virtual bool ShouldSerializeCloseButtonPositions()
         {
-            return closeButtonPositions != xk.DefaultCloseButtonPositions;
+            return closeButtonPositions != tabTheme.DefaultCloseButtonPositions;
         }
 
         /// <summary>
@@ -524,7 +524,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected virtual bool ShouldSerializeCloseButtonImage()
         {
-            return ww != xk.DefaultCloseButtonImage;
+            return closeButtonImage != tabTheme.DefaultCloseButtonImage;
         }
 
         /// <summary>
@@ -533,7 +533,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected virtual bool ShouldSerializeCloseButtonImageForSelectedTab()
         {
-            return wx != xk.DefaultCloseButtonImageForSelectedTab;
+            return closeButtonImageForSelectedTab != tabTheme.DefaultCloseButtonImageForSelectedTab;
         }
 
         /// <summary>
@@ -542,7 +542,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected virtual bool ShouldSerializeCloseButtonHotImage()
         {
-            return !object.Equals(wy, xk.DefaultCloseButtonHotImage);
+            return !object.Equals(closeButtonHotImage, tabTheme.DefaultCloseButtonHotImage);
         }
 
         /// <summary>
@@ -551,7 +551,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected virtual bool ShouldSerializeCloseButtonPressedImage()
         {
-            return !object.Equals(wz, xk.DefaultCloseButtonPressedImage);
+            return !object.Equals(closeButtonPressedImage, tabTheme.DefaultCloseButtonPressedImage);
         }
 
         /// <summary>
@@ -560,7 +560,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected virtual bool ShouldSerializeNewTabButtonVisible()
         {
-            return xb != xk.DefaultNewTabButtonVisible;
+            return newTabButtonVisible != tabTheme.DefaultNewTabButtonVisible;
         }
 
         /// <summary>
@@ -569,7 +569,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected virtual bool ShouldSerializeNewTabButtonWidth()
         {
-            return xc != xk.DefaultNewTabButtonWidth;
+            return newTabButtonWidth != tabTheme.DefaultNewTabButtonWidth;
         }
 
         /// <summary>
@@ -578,7 +578,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected virtual bool ShouldSerializeNewTabButtonImage()
         {
-            return xd != xk.DefaultNewTabButtonImage;
+            return newTabButtonImage != tabTheme.DefaultNewTabButtonImage;
         }
 
         /// <summary>
@@ -587,7 +587,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected virtual bool ShouldSerializeNewTabButtonHotImage()
         {
-            return xe != xk.DefaultNewTabButtonHotImage;
+            return newTabButtonHotImage != tabTheme.DefaultNewTabButtonHotImage;
         }
 
         /// <summary>
@@ -596,7 +596,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected virtual bool ShouldSerializeMinItemSize()
         {
-            return !vz.Equals(xk.DefaultMinItemSize);
+            return !minItemSize.Equals(tabTheme.DefaultMinItemSize);
         }
 
         /// <summary>
@@ -605,7 +605,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected virtual bool ShouldSerializeSelectedTabFont()
         {
-            return !object.Equals(wh, xk.DefaultSelectedTabFont);
+            return !object.Equals(selectedTabFont, tabTheme.DefaultSelectedTabFont);
         }
 
         /// <summary>
@@ -614,7 +614,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected virtual bool ShouldSerializeItemSize()
         {
-            return !itemSize.Equals(xk.DefaultItemSize);
+            return !itemSize.Equals(tabTheme.DefaultItemSize);
         }
 
         /// <summary>
@@ -623,7 +623,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializeScrollButtonType()
         {
-            return ScrollButtonType != xk.DefaultScrollButtonType;
+            return ScrollButtonType != tabTheme.DefaultScrollButtonType;
         }
 
         /// <summary>
@@ -632,7 +632,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializeHotTabInflate()
         {
-            return !HotTabInflate.Equals(xk.DefaultHotTabInflate);
+            return !HotTabInflate.Equals(tabTheme.DefaultHotTabInflate);
         }
 
         /// <summary>
@@ -641,7 +641,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializeSelectedTabInflate()
         {
-            return !SelectedTabInflate.Equals(xk.DefaultSelectedTabInflate);
+            return !SelectedTabInflate.Equals(tabTheme.DefaultSelectedTabInflate);
         }
 
         /// <summary>
@@ -650,7 +650,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializeSpaceBetweenTabs()
         {
-            return SpaceBetweenTabs != xk.DefaultSpaceBetweenTabs;
+            return SpaceBetweenTabs != tabTheme.DefaultSpaceBetweenTabs;
         }
 
         /// <summary>
@@ -659,7 +659,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializeTabForeColor()
         {
-            return TabForeColor != xk.DefaultTabForeColor;
+            return TabForeColor != tabTheme.DefaultTabForeColor;
         }
 
         /// <summary>
@@ -668,7 +668,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializeHotTabForeColor()
         {
-            return HotTabForeColor != xk.DefaultHotTabForeColor;
+            return HotTabForeColor != tabTheme.DefaultHotTabForeColor;
         }
 
         /// <summary>
@@ -677,7 +677,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializeHotTabBackColor()
         {
-            return HotTabBackColor != xk.DefaultHotTabBackColor;
+            return HotTabBackColor != tabTheme.DefaultHotTabBackColor;
         }
 
         /// <summary>
@@ -686,7 +686,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializeBackColor()
         {
-            return BackColor != xk.DefaultBackColor;
+            return BackColor != tabTheme.DefaultBackColor;
         }
 
         /// <summary>
@@ -695,7 +695,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializeTabBackColor()
         {
-            return TabBackColor != xk.DefaultTabBackColor;
+            return TabBackColor != tabTheme.DefaultTabBackColor;
         }
 
         /// <summary>
@@ -704,7 +704,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializeSizeMode()
         {
-            return SizeMode != xk.DefaultSizeMode;
+            return SizeMode != tabTheme.DefaultSizeMode;
         }
 
         /// <summary>
@@ -713,7 +713,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializeMultiline()
         {
-            return Multiline != xk.DefaultMultiline;
+            return Multiline != tabTheme.DefaultMultiline;
         }
 
         /// <summary>
@@ -722,7 +722,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializeSelectedTabBackColor()
         {
-            return SelectedTabBackColor != xk.DefaultSelectedTabBackColor;
+            return SelectedTabBackColor != tabTheme.DefaultSelectedTabBackColor;
         }
 
         /// <summary>
@@ -731,7 +731,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializeSelectedTabForeColor()
         {
-            return SelectedTabForeColor != xk.DefaultSelectedTabForeColor;
+            return SelectedTabForeColor != tabTheme.DefaultSelectedTabForeColor;
         }
 
         /// <summary>
@@ -740,7 +740,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializeTabPageBackColor()
         {
-            return TabPageBackColor != xk.DefaultTabPageBackColor;
+            return TabPageBackColor != tabTheme.DefaultTabPageBackColor;
         }
 
         /// <summary>
@@ -751,7 +751,7 @@ namespace QuateTia.RalreTro
         {
             // An empty ForeColor counts as unset and is not written even when the theme default
             // differs.
-            return ForeColor != Color.Empty && ForeColor != xk.DefaultForeColor;
+            return ForeColor != Color.Empty && ForeColor != tabTheme.DefaultForeColor;
         }
 
         /// <summary>
@@ -760,7 +760,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializeBorderColor()
         {
-            return BorderColor != xk.DefaultBorderColor;
+            return BorderColor != tabTheme.DefaultBorderColor;
         }
 
         /// <summary>
@@ -769,7 +769,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializeBorderTabTopRadius()
         {
-            return BorderTabTopRadius != xk.DefaultBorderTabTopRadius;
+            return BorderTabTopRadius != tabTheme.DefaultBorderTabTopRadius;
         }
 
         /// <summary>
@@ -778,7 +778,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializePanelsDefaultTitleBarBackColor()
         {
-            return PanelsDefaultTitleBarBackColor != xk.DefaultPanelsDefaultTitleBarBackColor;
+            return PanelsDefaultTitleBarBackColor != tabTheme.DefaultPanelsDefaultTitleBarBackColor;
         }
 
         /// <summary>
@@ -787,7 +787,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializePanelsDefaultTitleBarForeColor()
         {
-            return PanelsDefaultTitleBarForeColor != xk.DefaultPanelsDefaultTitleBarForeColor;
+            return PanelsDefaultTitleBarForeColor != tabTheme.DefaultPanelsDefaultTitleBarForeColor;
         }
 
         /// <summary>
@@ -796,7 +796,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializeBorderRadius()
         {
-            return BorderRadius != xk.DefaultBorderRadius;
+            return BorderRadius != tabTheme.DefaultBorderRadius;
         }
 
         /// <summary>
@@ -805,7 +805,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializeCloseButtonVisibleType()
         {
-            return CloseButtonVisibleType != xk.DefaultCloseButtonVisibleType;
+            return CloseButtonVisibleType != tabTheme.DefaultCloseButtonVisibleType;
         }
 
         /// <summary>
@@ -814,7 +814,7 @@ namespace QuateTia.RalreTro
         /// <returns>A Boolean value.</returns>
         protected bool ShouldSerializeScrollButtonBackColor()
         {
-            return ScrollButtonBackColor != xk.DefaultScrollButtonBackColor;
+            return ScrollButtonBackColor != tabTheme.DefaultScrollButtonBackColor;
         }
 
         #endregion
@@ -832,9 +832,9 @@ namespace QuateTia.RalreTro
             XTabPage tabPage = (XTabPage)sender;
             if (tabPage.Image != null)
             {
-                if (vd != null)
+                if (imagesAnimator != null)
                 {
-                    vd.Remove(tabPage.Image);
+                    imagesAnimator.Remove(tabPage.Image);
                 }
             }
         }
@@ -859,9 +859,9 @@ namespace QuateTia.RalreTro
             XTabPage tabPage = (XTabPage)sender;
             if (tabPage.HotImage != null)
             {
-                if (vd != null)
+                if (imagesAnimator != null)
                 {
-                    vd.Remove(tabPage.HotImage);
+                    imagesAnimator.Remove(tabPage.HotImage);
                 }
             }
         }
@@ -888,9 +888,9 @@ namespace QuateTia.RalreTro
             // Otherwise it is removed from the flasher.
             if (tabPage.FlashBackColor == Color.Empty)
             {
-                if (vf != null)
+                if (tabFlasher != null)
                 {
-                    vf.Remove(tabPage);
+                    tabFlasher.Remove(tabPage);
                 }
             }
             else
@@ -901,9 +901,9 @@ namespace QuateTia.RalreTro
                 }
                 else
                 {
-                    if (vf != null)
+                    if (tabFlasher != null)
                     {
-                        vf.Remove(tabPage);
+                        tabFlasher.Remove(tabPage);
                     }
                 }
             }
@@ -935,40 +935,40 @@ namespace QuateTia.RalreTro
         {
             // Re-selecting the current appearance is a no-op once a theme exists. The first call
             // still creates one.
-            if (xj == newAppearance && xk != null)
+            if (appearance == newAppearance && tabTheme != null)
             {
                 return;
             }
-            xj = newAppearance;
-            if (xk != null)
+            appearance = newAppearance;
+            if (tabTheme != null)
             {
-                xk.Owner = null;
+                tabTheme.Owner = null;
             }
             switch (newAppearance)
             {
                 case XTabAppearance.XP:
                     {
-                        xk = new XTabThemeXP();
+                        tabTheme = new XTabThemeXP();
                         break;
                     }
                 case XTabAppearance.IE8:
                     {
-                        xk = new XTabThemeIE8();
+                        tabTheme = new XTabThemeIE8();
                         break;
                     }
                 case XTabAppearance.FF35:
                     {
-                        xk = new XTabThemeFF35();
+                        tabTheme = new XTabThemeFF35();
                         break;
                     }
                 case XTabAppearance.VS2008:
                     {
-                        xk = new XTabThemeVS2008();
+                        tabTheme = new XTabThemeVS2008();
                         break;
                     }
                 case XTabAppearance.Ribbon:
                     {
-                        xk = new XTabThemeRibbon();
+                        tabTheme = new XTabThemeRibbon();
                         break;
                     }
                 // Unknown values fall back to the base theme, and the stored appearance is
@@ -976,12 +976,12 @@ namespace QuateTia.RalreTro
                 case XTabAppearance.Default:
                 default:
                     {
-                        xk = new XTabThemeBase();
-                        xj = XTabAppearance.Default;
+                        tabTheme = new XTabThemeBase();
+                        appearance = XTabAppearance.Default;
                         break;
                     }
             }
-            xk.Owner = this;
+            tabTheme.Owner = this;
             // Outside the constructor, a theme switch resets all properties to the new theme's
             // defaults and repaints if the handle exists. The theme change is raised even on a
             // disposed control.
@@ -1006,15 +1006,15 @@ namespace QuateTia.RalreTro
         private void MakeNewTabAddingButton()
         {
             XTabPage tabPage = new XTabPage(XTabPageType.NewTabButton);
-            if (xd != null)
+            if (newTabButtonImage != null)
             {
-                tabPage.Image = xd;
+                tabPage.Image = newTabButtonImage;
             }
-            if (xe != null)
+            if (newTabButtonHotImage != null)
             {
-                tabPage.HotImage = xe;
+                tabPage.HotImage = newTabButtonHotImage;
             }
-            vh.Add(tabPage);
+            tabPages.Add(tabPage);
         }
 
         /// <summary>
@@ -1051,7 +1051,7 @@ namespace QuateTia.RalreTro
                 return;
             }
 
-            Point tabPosition = new Point(vs.Left + wi.Width, vs.Top + wi.Height);
+            Point tabPosition = new Point(tabPadding.Left + selectedTabInflate.Width, tabPadding.Top + selectedTabInflate.Height);
             int row = 0;
             if (Controls.Count == 0)
             {
@@ -1062,9 +1062,9 @@ namespace QuateTia.RalreTro
             foreach (XTabPage tabPage in Controls)
             {
                 tabIndex++;
-                if (vc.Count <= row)
+                if (rowOrder.Count <= row)
                 {
-                    vc.Add(row);
+                    rowOrder.Add(row);
                 }
                 //calculate mesurements
                 XTabInfo tabInfo = tabPage.TabInfo;
@@ -1079,7 +1079,7 @@ namespace QuateTia.RalreTro
                 int calculatedWidth;
                 if (tabPage.TabPageType == XTabPageType.NewTabButton)
                 {
-                    calculatedWidth = xc;
+                    calculatedWidth = newTabButtonWidth;
                 }
                 else
                 {
@@ -1087,50 +1087,50 @@ namespace QuateTia.RalreTro
                     // Outside Fixed mode it is raised to at least the minimum item width. For
                     // example, a close button ending at 90 with a margin of 6 and a minimum of 120
                     // gives 120.
-                    calculatedWidth = tabInfo.CloseButtonRectangle.Right + vt.X;
+                    calculatedWidth = tabInfo.CloseButtonRectangle.Right + tabMargin.X;
                     if (sizeMode != TabSizeMode.Fixed)
                     {
-                        calculatedWidth = Math.Max(calculatedWidth, vz.Width);
+                        calculatedWidth = Math.Max(calculatedWidth, minItemSize.Width);
                     }
                 }
                 tabInfo.ClientRectangleAbsolute = new Rectangle(tabPosition.X, tabPosition.Y, calculatedWidth, tabHeight);
                 
-                if (vq)
+                if (multiline)
                 {
                     // A tab only wraps when it is not already first in its row. This keeps a
                     // single tab wider than the control from moving to a new row on every pass.
-                    bool notFirstInRow = tabInfo.ClientRectangleAbsolute.Left > ClientRectangle.Left + vs.Left + wi.Width;
-                    bool reachesRightEdge = tabInfo.ClientRectangleAbsolute.Right >= ClientRectangle.Right - vs.Right - wi.Width;
+                    bool notFirstInRow = tabInfo.ClientRectangleAbsolute.Left > ClientRectangle.Left + tabPadding.Left + selectedTabInflate.Width;
+                    bool reachesRightEdge = tabInfo.ClientRectangleAbsolute.Right >= ClientRectangle.Right - tabPadding.Right - selectedTabInflate.Width;
                     if ((notFirstInRow && reachesRightEdge))
                     {
                         row++;
-                        if (vc.Count <= row)
+                        if (rowOrder.Count <= row)
                         {
-                            vc.Add(row);
+                            rowOrder.Add(row);
                         }
-                        tabPosition = new Point(vs.Left + wi.Width, vs.Top + wi.Height + tabHeight * row);
+                        tabPosition = new Point(tabPadding.Left + selectedTabInflate.Width, tabPadding.Top + selectedTabInflate.Height + tabHeight * row);
                         // The tab that wraps is re-measured without the minimum item width. It can
                         // therefore come out narrower than the same tab laid out in a row.
-                        tabInfo.ClientRectangleAbsolute = new Rectangle(tabPosition.X, tabPosition.Y, tabInfo.CloseButtonRectangle.Right + vt.X, tabHeight);
+                        tabInfo.ClientRectangleAbsolute = new Rectangle(tabPosition.X, tabPosition.Y, tabInfo.CloseButtonRectangle.Right + tabMargin.X, tabHeight);
                     }
                 }
                 tabInfo.Row = row;
                 tabAreaBottom = tabInfo.ClientRectangleAbsolute.Bottom;
                 // The next tab starts after this tab's right edge plus the spacing between tabs.
                 // Wrapped tabs therefore continue on the new row from its left edge.
-                tabPosition.X = tabInfo.ClientRectangleAbsolute.Right + vi;
+                tabPosition.X = tabInfo.ClientRectangleAbsolute.Right + spaceBetweenTabs;
                 
             }
 
-            if (vq)
+            if (multiline)
             {
                 // Trims the row list down to the number of rows actually used. Because the list
                 // holds its own indices, IndexOf(Count - 1) finds the last entry, which is then
                 // removed.
-                while (row < vc.Count - 1)
+                while (row < rowOrder.Count - 1)
                 {
-                    int lastindex = vc.IndexOf(vc.Count - 1);
-                    vc.RemoveAt(lastindex);
+                    int lastindex = rowOrder.IndexOf(rowOrder.Count - 1);
+                    rowOrder.RemoveAt(lastindex);
                 }
             }
             // Scroll and new-tab buttons are placed after all tab positions are known, and only
@@ -1150,12 +1150,12 @@ namespace QuateTia.RalreTro
                 img = tabPage.HotImage;
             }
             int imagesIndex = -1;
-            if (img == null && vw != null)
+            if (img == null && imageList != null)
             {
                 // Falls back to the image list only when no Image or HotImage is set and the index
                 // is within range. Any other index leaves the tab without an image.
                 int useIndex = tabPage.bca.bci;
-                if (useIndex >= 0 && useIndex < vw.Images.Count)
+                if (useIndex >= 0 && useIndex < imageList.Images.Count)
                 {
                     imagesIndex = useIndex;
                 }
@@ -1173,7 +1173,7 @@ namespace QuateTia.RalreTro
                 // Images are capped to the tab height minus the top and bottom margins, keeping
                 // the aspect ratio. For example, with a cap of 16, a 32x16 image has a ratio of 2
                 // and becomes 16x8.
-                maxHeight = TabHeight - vt.Y * 2;
+                maxHeight = TabHeight - tabMargin.Y * 2;
                 if (img.Height < maxHeight)
                 {
                     imgWidth = img.Width;
@@ -1196,13 +1196,13 @@ namespace QuateTia.RalreTro
             }
             else
             {
-                imgWidth = vw.ImageSize.Width;
-                imgHeight = vw.ImageSize.Height;
+                imgWidth = imageList.ImageSize.Width;
+                imgHeight = imageList.ImageSize.Height;
             }
             // The image is centred vertically and clamped at 0, so an image taller than the tab is
             // aligned to the top instead of given a negative Y.
             tabPage.TabInfo.ImageRectangle = new Rectangle(
-                vt.X,
+                tabMargin.X,
                 Math.Max((int)Math.Round((TabHeight - imgHeight) / 2f), 0),
                 imgWidth,
                 imgHeight);
@@ -1218,21 +1218,21 @@ namespace QuateTia.RalreTro
                 return;
             }
 
-            SizeF textSize = g.MeasureString(tabPage.Text, vn, PointF.Empty, xg);
+            SizeF textSize = g.MeasureString(tabPage.Text, tabFont, PointF.Empty, stringFormat);
             if (sizeMode == TabSizeMode.Fixed)
             {
                 // Fixed mode ignores the measured text and gives the text whatever item width is
                 // left after the image and two margins. For example, 100 - 20 - 2*4 = 72. If that
                 // goes negative, the text is treated as empty just below.
-                textSize.Width = itemSize.Width - tabInfo.ImageRectangle.Right - vt.X * 2;
+                textSize.Width = itemSize.Width - tabInfo.ImageRectangle.Right - tabMargin.X * 2;
             }
-            else if (vu >= 0)
+            else if (tabMaxTextWidth >= 0)
             {
                 // A negative max text width means no limit. Otherwise longer text is clipped to
                 // the limit and marked as wrapped.
-                if (textSize.Width > vu)
+                if (textSize.Width > tabMaxTextWidth)
                 {
-                    textSize.Width = vu;
+                    textSize.Width = tabMaxTextWidth;
                     tabInfo.TextIsWrapped = true;
                 }
             }
@@ -1247,7 +1247,7 @@ namespace QuateTia.RalreTro
             // Text starts one margin after the image and is centred vertically with a 1-pixel
             // downward nudge. Its height was capped to the tab height above.
             tabInfo.TextRectangle = new Rectangle(
-                tabInfo.ImageRectangle.Right + vt.X,
+                tabInfo.ImageRectangle.Right + tabMargin.X,
                 (int)((TabHeight - textSize.Height) / 2f) + 1,
                 (int)Math.Round(textSize.Width),
                 (int)Math.Round(textSize.Height)
@@ -1271,7 +1271,7 @@ namespace QuateTia.RalreTro
                 imagesXPos = tabInfo.TextRectangle.Right;
             }
 
-            if (vx == null || tabPage.RightImageIndices == null || tabPage.RightImageIndices.Length == 0)
+            if (rightImageList == null || tabPage.RightImageIndices == null || tabPage.RightImageIndices.Length == 0)
             {
                 tabInfo.RightImageRectangle = new Rectangle(imagesXPos, 0, 0, 0);
                 return;
@@ -1279,11 +1279,11 @@ namespace QuateTia.RalreTro
 
             // Right images sit side by side, so their total width is the image-list width times
             // the number of indices. For example, 3 indices of 16 px give 48.
-            int imagesWidth = vx.ImageSize.Width * tabPage.RightImageIndices.Length;
-            int imagesHeight = vx.ImageSize.Height;
+            int imagesWidth = rightImageList.ImageSize.Width * tabPage.RightImageIndices.Length;
+            int imagesHeight = rightImageList.ImageSize.Height;
             tabInfo.RightImageRectangle = new Rectangle(
-                imagesXPos + vt.X,
-                (int)((TabHeight - vx.ImageSize.Height) / 2f) + 2,
+                imagesXPos + tabMargin.X,
+                (int)((TabHeight - rightImageList.ImageSize.Height) / 2f) + 2,
                 imagesWidth,
                 imagesHeight);
         }
@@ -1295,26 +1295,26 @@ namespace QuateTia.RalreTro
             int imagesRight = tabInfo.RightImageRectangle.Right;
             Size closeButtonSize = GetCloseButtonMaxSize();
 
-            int maxWidth = sizeMode == TabSizeMode.Fixed ? itemSize.Width : vz.Width;
+            int maxWidth = sizeMode == TabSizeMode.Fixed ? itemSize.Width : minItemSize.Width;
             // With no visible close button, a zero-size rectangle is kept at the right content
             // edge. Its X is pushed out so that the tab fills the minimum (or fixed) width, and
             // CalculateTabs uses that Right as the width.
             if (closeButtonSize.Width == 0 || closeButtonSize.Height == 0 ||
                 !CloseButtonIsVisible())
             {
-                if (imagesRight + vt.X < maxWidth)
+                if (imagesRight + tabMargin.X < maxWidth)
                 {
-                    imagesRight = maxWidth - vt.X;
+                    imagesRight = maxWidth - tabMargin.X;
                 }
                 tabInfo.CloseButtonRectangle = new Rectangle(imagesRight, 0, 0, 0);
                 return;
             }
-            imagesRight += vt.X;
+            imagesRight += tabMargin.X;
             // Pushes the close button right so that the tab reaches at least the minimum (or
             // fixed) item width. The button keeps two margins of room on its right.
-            if (imagesRight + closeButtonSize.Width + vt.X < maxWidth)
+            if (imagesRight + closeButtonSize.Width + tabMargin.X < maxWidth)
             {
-                imagesRight = maxWidth - closeButtonSize.Width - vt.X * 2;
+                imagesRight = maxWidth - closeButtonSize.Width - tabMargin.X * 2;
             }
             tabInfo.CloseButtonRectangle = new Rectangle(
                 imagesRight,
@@ -1330,9 +1330,9 @@ namespace QuateTia.RalreTro
         /// </summary>
         private void ChooseTabsFont()
         {
-            if (wh == null)
+            if (selectedTabFont == null)
             {
-                vn = Font;
+                tabFont = Font;
                 return;
             }
             // Measuring needs a live handle. Before creation, the previous choice of font is kept.
@@ -1343,13 +1343,13 @@ namespace QuateTia.RalreTro
             Graphics g = CreateGraphics();
             try
             {
-                SizeF normalSize = g.MeasureString("xTabPage1", Font, PointF.Empty, xg);
-                if (g.MeasureString("xTabPage1", wh, PointF.Empty, xg).Width > normalSize.Width)
+                SizeF normalSize = g.MeasureString("xTabPage1", Font, PointF.Empty, stringFormat);
+                if (g.MeasureString("xTabPage1", selectedTabFont, PointF.Empty, stringFormat).Width > normalSize.Width)
                 {
-                    vn = wh;
+                    tabFont = selectedTabFont;
                     return;
                 }
-                vn = Font;
+                tabFont = Font;
             }
             finally
             {

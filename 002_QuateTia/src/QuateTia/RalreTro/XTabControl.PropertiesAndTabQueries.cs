@@ -26,22 +26,22 @@ public partial class XTabControl : Control
 	[Category("NewTabButton")]
 	public bool NewTabButtonVisible
 	{
-		get => xb;
+		get => newTabButtonVisible;
 		set
 		{
-			if (xb == value)
+			if (newTabButtonVisible == value)
 				return;
 
-			// The button is looked up before xb changes, so removal still finds it when the flag
+			// The button is looked up before newTabButtonVisible changes, so removal still finds it when the flag
 			// is switched off.
 			XTabPage newTabButton = GetNewTabButton();
-			xb = value;
+			newTabButtonVisible = value;
 			// Turning the flag on adds the button only if none exists, so repeated toggling never
 			// creates duplicates.
-			if (xb && newTabButton == null)
-				yv();
+			if (newTabButtonVisible && newTabButton == null)
+				MakeNewTabAddingButton();
 			else if (newTabButton != null)
-				vh.Remove(newTabButton);
+				tabPages.Remove(newTabButton);
 
 			RefreshTabs(true);
 		}
@@ -53,12 +53,12 @@ public partial class XTabControl : Control
 	[Description("Width for the button allowing the user to add a new tab.")]
 	public int NewTabButtonWidth
 	{
-		get => xc;
+		get => newTabButtonWidth;
 		set
 		{
-			if (xc != value)
+			if (newTabButtonWidth != value)
 			{
-				xc = value;
+				newTabButtonWidth = value;
 				RefreshTabs(true);
 			}
 		}
@@ -69,17 +69,17 @@ public partial class XTabControl : Control
 	[Category("NewTabButton")]
 	public Image NewTabButtonImage
 	{
-		get => xd;
+		get => newTabButtonImage;
 		set
 		{
-			if (xd != value)
+			if (newTabButtonImage != value)
 			{
-				xd = value;
-				if (xb)
+				newTabButtonImage = value;
+				if (newTabButtonVisible)
 				{
 					XTabPage newTabButton = GetNewTabButton();
 					if (newTabButton != null)
-						newTabButton.Image = xd;
+						newTabButton.Image = newTabButtonImage;
 				}
 				InvalidateTabs(true);
 			}
@@ -91,17 +91,17 @@ public partial class XTabControl : Control
 	[Description("Image when the mouse is over the button allowing the user to add a new tab.")]
 	public Image NewTabButtonHotImage
 	{
-		get => xe;
+		get => newTabButtonHotImage;
 		set
 		{
-			if (xe != value)
+			if (newTabButtonHotImage != value)
 			{
-				xe = value;
-				if (xb)
+				newTabButtonHotImage = value;
+				if (newTabButtonVisible)
 				{
 					XTabPage newTabButton = GetNewTabButton();
 					if (newTabButton != null)
-						newTabButton.HotImage = xe;
+						newTabButton.HotImage = newTabButtonHotImage;
 				}
 
 				InvalidateTabs(true);
@@ -115,24 +115,24 @@ public partial class XTabControl : Control
 	[DefaultValue(false)]
 	public bool VirtualMode 
 	{ 
-		get => xn;
+		get => virtualMode;
 		// Unlike the other setters this one is not guarded by an equality check, so setting true
-		// again re-syncs page visibility with the selected page (vo).
+		// again re-syncs page visibility with the selected page (selectedTab).
 		set
 		{
-			xn = value;
-			if (xn)
+			virtualMode = value;
+			if (virtualMode)
 			{
 				XTabPage visibleTabPage = GetVisibleTabPage();
 				// Hides the first visible page and shows the selected one, so that in this mode
 				// only the selected page is shown.
-				if (visibleTabPage != vo)
+				if (visibleTabPage != selectedTab)
 				{
 					if (visibleTabPage != null)
 						visibleTabPage.Visible = false;
 
-					if (vo != null)
-						vo.Visible = true;
+					if (selectedTab != null)
+						selectedTab.Visible = true;
 				}
 			}
 		}
@@ -143,12 +143,12 @@ public partial class XTabControl : Control
 	[Description("Indicates where the scroll buttons must be displayed. Used only when Multiline property is false.")]
 	public XTabScrollButtonType ScrollButtonType
 	{
-		get => xh.ButtonType;
+		get => scrollButtons.ButtonType;
 		set
 		{
-			// The null check lets the first assignment build a button set before xh exists. The
-			// getter alone would throw when xh is null.
-			if (xh == null || value != xh.ButtonType)
+			// The null check lets the first assignment build a button set before scrollButtons exists. The
+			// getter alone would throw when scrollButtons is null.
+			if (scrollButtons == null || value != scrollButtons.ButtonType)
 			{
 				if (value == XTabScrollButtonType.Custom)
 					throw new NotSupportedException();
@@ -176,22 +176,22 @@ public partial class XTabControl : Control
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 	public XTabScrollButtonsBase ScrollButton
 	{
-		get => xh;
+		get => scrollButtons;
 		set
 		{
 			// Assigning the same instance is ignored. A new one disposes the previous set, takes
 			// ownership, and clears the overflow flag until RefreshTabs recomputes the layout.
-			if (value != xh)
+			if (value != scrollButtons)
 			{
 				if (value == null)
 					throw new ArgumentNullException(nameof(value));
 
-				if (xh != null)
-					xh.Dispose();
+				if (scrollButtons != null)
+					scrollButtons.Dispose();
 
-				xh = value;
-				xh.Owner = this;
-				wb = false;
+				scrollButtons = value;
+				scrollButtons.Owner = this;
+				overflow = false;
 				RefreshTabs(true);
 			}
 		}
@@ -202,12 +202,12 @@ public partial class XTabControl : Control
 	[Category("AppearanceForTabs")]
 	public Color ScrollButtonBackColor
 	{
-		get => xi;
+		get => scrollButtonsColor;
 		set
 		{
-			if (!(xi == value))
+			if (!(scrollButtonsColor == value))
 			{
-				xi = value;
+				scrollButtonsColor = value;
 				InvalidateTabs(false);
 			}
 		}
@@ -216,33 +216,33 @@ public partial class XTabControl : Control
 	[Browsable(false)]
 	public bool CloseButtonIsPressed
 	{
-		get => xa;
+		get => isCloseButtonPressed;
 	}
 
 	[Browsable(false)]
 	public XTabPage HightlightedCloseButton
 	{
-		get => xf;
+		get => hightlightedCloseButton;
 	}
 
 	[Browsable(false)]
 	public StringFormat StringFormat
 	{
-		get => xg;
+		get => stringFormat;
 	}
 
 	[Browsable(false)]
 	public Rectangle TabsBounds
 	{
-		// Spans the width inside vs and uses the overall tab strip height wd. For example, width
-		// 300 with vs.Left 2 and vs.Right 2 gives X 2 and width 296.
+		// Spans the width inside tabPadding and uses the overall tab strip height overallTabHeight. For example, width
+		// 300 with tabPadding.Left 2 and tabPadding.Right 2 gives X 2 and width 296.
 		get
 		{
 			Rectangle clientRectangle = ClientRectangle;
-			clientRectangle.X = vs.Left;
-			clientRectangle.Y = vs.Top;
-			clientRectangle.Width = clientRectangle.Width - vs.Left - vs.Right;
-			clientRectangle.Height = wd;
+			clientRectangle.X = tabPadding.Left;
+			clientRectangle.Y = tabPadding.Top;
+			clientRectangle.Width = clientRectangle.Width - tabPadding.Left - tabPadding.Right;
+			clientRectangle.Height = overallTabHeight;
 			return clientRectangle;
 		}
 	}
@@ -260,11 +260,11 @@ public partial class XTabControl : Control
 				switch (ScrollButtonType)
 				{
 					case XTabScrollButtonType.BothOnTheRight:
-						tabsBounds.Width -= xh.ScrollLeftButtonBounds.Width + xh.ScrollRightButtonBounds.Width;
+						tabsBounds.Width -= scrollButtons.ScrollLeftButtonBounds.Width + scrollButtons.ScrollRightButtonBounds.Width;
 						break;
 					case XTabScrollButtonType.LeftAndRight:
-						tabsBounds.X = xh.ScrollLeftButtonBounds.Right;
-						tabsBounds.Width -= xh.ScrollLeftButtonBounds.Width + xh.ScrollRightButtonBounds.Width;
+						tabsBounds.X = scrollButtons.ScrollLeftButtonBounds.Right;
+						tabsBounds.Width -= scrollButtons.ScrollLeftButtonBounds.Width + scrollButtons.ScrollRightButtonBounds.Width;
 						break;
 				}
 			}
@@ -276,14 +276,14 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			// When tabs show, the page area starts below the tab strip (wd + vs.Bottom) plus
-			// padding. For example, height 150, wd 24, vs.Bottom 2 and zero padding gives Y 26 and
+			// When tabs show, the page area starts below the tab strip (overallTabHeight + tabPadding.Bottom) plus
+			// padding. For example, height 150, overallTabHeight 24, tabPadding.Bottom 2 and zero padding gives Y 26 and
 			// height 124.
-			Rectangle result = (!CanShowTabs()) ? base.DisplayRectangle : new Rectangle(base.ClientRectangle.X + base.Padding.Left, base.ClientRectangle.Y + wd + vs.Bottom + base.Padding.Top, base.ClientRectangle.Width - base.Padding.Horizontal, base.ClientRectangle.Height - (wd + vs.Bottom + base.Padding.Top) - base.Padding.Bottom);
-			// When wn is set, its width is taken off every side, so a width of 1 shrinks each side
+			Rectangle result = (!CanShowTabs()) ? base.DisplayRectangle : new Rectangle(base.ClientRectangle.X + base.Padding.Left, base.ClientRectangle.Y + overallTabHeight + tabPadding.Bottom + base.Padding.Top, base.ClientRectangle.Width - base.Padding.Horizontal, base.ClientRectangle.Height - (overallTabHeight + tabPadding.Bottom + base.Padding.Top) - base.Padding.Bottom);
+			// When borderPen is set, its width is taken off every side, so a width of 1 shrinks each side
 			// by 1 pixel.
-			if (wn != null)
-				result.Inflate((int)-wn.Width, (int)-wn.Width);
+			if (borderPen != null)
+				result.Inflate((int)-borderPen.Width, (int)-borderPen.Width);
 			return result;
 		}
 	}
@@ -300,9 +300,9 @@ public partial class XTabControl : Control
 			}
 			else
 			{
-				// Same as DisplayRectangle but without padding or the wn inset, so the border
+				// Same as DisplayRectangle but without padding or the borderPen inset, so the border
 				// fills the whole area below the tabs.
-				int num = wd + vs.Bottom;
+				int num = overallTabHeight + tabPadding.Bottom;
 				result = new Rectangle(base.ClientRectangle.X, base.ClientRectangle.Y + num, base.ClientRectangle.Width, base.ClientRectangle.Height - num);
 			}
 			return result;
@@ -313,7 +313,7 @@ public partial class XTabControl : Control
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public bool Overflow
 	{
-		get => wb;
+		get => overflow;
 	}
 
 	/// <summary>
@@ -325,22 +325,22 @@ public partial class XTabControl : Control
 		get
 		{
 			// In Fixed mode the height comes from itemSize. Otherwise an image list sets a minimum
-			// of image height plus vertical padding on both sides, but never less than vz.Height.
-			if (wa == TabSizeMode.Fixed)
+			// of image height plus vertical padding on both sides, but never less than minItemSize.Height.
+			if (sizeMode == TabSizeMode.Fixed)
 			{
 				return itemSize.Height;
 			}
-			else if (vw != null)
+			else if (imageList != null)
 			{
-				return Math.Max(vw.ImageSize.Height + vt.Y * 2, vz.Height);
+				return Math.Max(imageList.ImageSize.Height + tabMargin.Y * 2, minItemSize.Height);
 			}
-			else if (vx != null)
+			else if (rightImageList != null)
 			{
-				return Math.Max(vx.ImageSize.Height + vt.Y * 2, vz.Height);
+				return Math.Max(rightImageList.ImageSize.Height + tabMargin.Y * 2, minItemSize.Height);
 			}
 			else
 			{
-				return vz.Height + vt.Y * 2;
+				return minItemSize.Height + tabMargin.Y * 2;
 			}
 		}
 	}
@@ -348,23 +348,23 @@ public partial class XTabControl : Control
 	[Category("Appearance")]
 	[Description("Theme for painting the control.")]
 	[DefaultValue(XTabAppearance.Default)]
-	public XTabAppearance Appearance { get => xj; set => yu(value, false); }
+	public XTabAppearance Appearance { get => appearance; set => HandleAppearance(value, false); }
 
 	[Browsable(false)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 	public XTabThemeBase TabTheme
 	{
-		get => xk;
+		get => tabTheme;
 		set
 		{
 			if (value == null)
 				throw new ArgumentNullException(nameof(value));
 
-			xk = value;
-			xk.Owner = this;
+			tabTheme = value;
+			tabTheme.Owner = this;
 			// Assigning a theme object always switches Appearance to Custom, even when the theme
 			// matches a built-in one.
-			xj = XTabAppearance.Custom;
+			appearance = XTabAppearance.Custom;
 
 			// A disposed control keeps the new theme but skips the property reset and repaint. The
 			// event below is raised either way.
@@ -374,13 +374,13 @@ public partial class XTabControl : Control
 				if (Created)
 					Invalidate(true);
 			}
-			yh?.Invoke(this, EventArgs.Empty);
+			themeChanged?.Invoke(this, EventArgs.Empty);
 		}
 	}
 
 	/// <summary>for internal use only</summary>
 	[Browsable(false)]
-	public int OverallTabHeight => wd;
+	public int OverallTabHeight => overallTabHeight;
 
 	/// <summary>Gets the timer used to animate the images.</summary>
 	[Browsable(false)]
@@ -390,16 +390,16 @@ public partial class XTabControl : Control
 		{
 			// Created lazily on first access and starts with the control's Enabled state. Its
 			// handler is attached only once, here.
-			if (vd == null)
+			if (imagesAnimator == null)
 			{
-				vd = new XImagesAnimator
+				imagesAnimator = new XImagesAnimator
 				{
 					Enabled = Enabled
 				};
-				vd.Frequency = ve;
-				vd.FrameChanged += yr;
+				imagesAnimator.Frequency = imageAnimatorFrequency;
+				imagesAnimator.FrameChanged += imagesAnimator_FrameChanged;
 			}
-			return vd;
+			return imagesAnimator;
 		}
 	}
 
@@ -409,24 +409,24 @@ public partial class XTabControl : Control
 	{
 		get
 		{
-			// Created lazily like the animator. IsTabFlashed checks vf directly so that it never
+			// Created lazily like the animator. IsTabFlashed checks tabFlasher directly so that it never
 			// creates a flasher just to answer false.
-			if (vf == null)
+			if (tabFlasher == null)
 			{
-				vf = new XFlasher<XTabPage>
+				tabFlasher = new XFlasher<XTabPage>
 				{
 					Enabled = Enabled
 				};
-				vf.Frequency = vg;
-				vf.ColorsChanged += ys;
+				tabFlasher.Frequency = flashFrequency;
+				tabFlasher.ColorsChanged += tabFlasher_ColorsChanged;
 			}
-			return vf;
+			return tabFlasher;
 		}
 	}
 
 	/// <summary>For internal use only.</summary>
 	[Browsable(false)]
-	public XTabPage LastSelectedTabPage => xl;
+	public XTabPage LastSelectedTabPage => lastSelectedTabPage;
     #endregion
 
     #region Protected Properties
@@ -468,7 +468,7 @@ public partial class XTabControl : Control
 
 		// After the property resets, the panel title bar colors are pushed onto each XPanel
 		// directly inside a tab page. Nested panels are not reached.
-		foreach (XTabPage tp in vh)
+		foreach (XTabPage tp in tabPages)
 		{
 			foreach (var control in tp.Controls)
 			{
@@ -484,7 +484,7 @@ public partial class XTabControl : Control
 	/// <summary>Gets the first <see cref="XTabPage"/> that is visible.</summary>
 	public XTabPage GetVisibleTabPage()
 	{
-		foreach (XTabPage tabPage in vh)
+		foreach (XTabPage tabPage in tabPages)
 		{
 			if (tabPage.Visible)
 				return tabPage;
@@ -519,9 +519,9 @@ public partial class XTabControl : Control
 		if (tabPage.Parent != this)
 			throw new ArgumentException("Given tabPage is not owned by the XTabControl");
 
-		// Tab geometry is only valid once we is set or in design mode. Before that, no tab reports
+		// Tab geometry is only valid once showTabs is set or in design mode. Before that, no tab reports
 		// as fully visible.
-		if (we || DesignMode)
+		if (showTabs || DesignMode)
 		{
 			if (!IsTabVisible(tabPage))
 				return false;
@@ -535,7 +535,7 @@ public partial class XTabControl : Control
 
 			if (Overflow)
 			{
-				if (clientRectangle.IntersectsWith(xh.ScrollLeftButtonBounds) || clientRectangle.IntersectsWith(xh.ScrollRightButtonBounds))
+				if (clientRectangle.IntersectsWith(scrollButtons.ScrollLeftButtonBounds) || clientRectangle.IntersectsWith(scrollButtons.ScrollRightButtonBounds))
 					return false;
 			}
 			return true;
@@ -546,18 +546,18 @@ public partial class XTabControl : Control
 	/// <summary>Indicates whether a <see cref="XTabPage"/> is flashed.</summary>
 	/// <param name="tabPage">The <see cref="XTabPage"/> to check.</param>
 	/// <returns><see langword="true"/> if tab page is flashed, else <see langword="false"/>.</returns>
-	public bool IsTabFlashed(XTabPage tabPage) => (vf != null) ? vf.IsFlashed(tabPage) : false;
+	public bool IsTabFlashed(XTabPage tabPage) => (tabFlasher != null) ? tabFlasher.IsFlashed(tabPage) : false;
 
 	/// <summary>Gets the tab under the given point.</summary>
 	/// <param name="point">Coordinates relatively to the control.</param>
 	/// <returns>XTabPage under the point or null.</returns>
 	public XTabPage GetHitTest(Point point)
 	{
-		if (!we && !DesignMode)
+		if (!showTabs && !DesignMode)
 			return null;
 
 		// A point on a scroll button never hits a tab, even when a tab path lies under it.
-		if (Overflow && xh.GetHitTest(point) != default)
+		if (Overflow && scrollButtons.GetHitTest(point) != default)
 			return null;
 
 		// Enumerates Controls and casts every child to XTabPage, so any other child control here
@@ -568,7 +568,7 @@ public partial class XTabControl : Control
 			{
 				// The theme builds a new path for each tab, and it is disposed on every iteration,
 				// including the one that returns.
-				GraphicsPath gp = xk.GetTabPath(tp);
+				GraphicsPath gp = tabTheme.GetTabPath(tp);
 				try
 				{
 					if (gp.IsVisible(point))
@@ -588,12 +588,12 @@ public partial class XTabControl : Control
 	/// <remarks>It may vary for each tab page.</remarks>
 	public bool CloseButtonIsVisible()
 	{
-		bool a = wu != XTabCloseButtonVisibleType.None;
-		bool b = (wv & XTabCloseButtonPositions.InTabs) == XTabCloseButtonPositions.InTabs;
-		// The two "more than one tab" modes count vh, so with a single page these checks report no
+		bool a = closeButtonVisibleType != XTabCloseButtonVisibleType.None;
+		bool b = (closeButtonPositions & XTabCloseButtonPositions.InTabs) == XTabCloseButtonPositions.InTabs;
+		// The two "more than one tab" modes count tabPages, so with a single page these checks report no
 		// close button.
-		bool c = wu != XTabCloseButtonVisibleType.MoreThanOneTab || vh.Count > 1;
-		bool d = wu != XTabCloseButtonVisibleType.SelectedTabOnlyAndMoreThanOneTab || vh.Count > 1;
+		bool c = closeButtonVisibleType != XTabCloseButtonVisibleType.MoreThanOneTab || tabPages.Count > 1;
+		bool d = closeButtonVisibleType != XTabCloseButtonVisibleType.SelectedTabOnlyAndMoreThanOneTab || tabPages.Count > 1;
 		return a && b && c && d;
 	}
 
@@ -608,21 +608,21 @@ public partial class XTabControl : Control
 		if (tabPage == null || tabPage.TabPageType != XTabPageType.Normal)
 			return false;
 
-		switch (wu)
+		switch (closeButtonVisibleType)
 		{
 			case XTabCloseButtonVisibleType.MoreThanOneTab:
-				if (vh.Count > 1)
+				if (tabPages.Count > 1)
 					return true;
 				break;
 			case XTabCloseButtonVisibleType.Always:
 				return true;
 			case XTabCloseButtonVisibleType.SelectedTabOnly:
-				if (tabPage == vo)
+				if (tabPage == selectedTab)
 					return true;
 				break;
 			case XTabCloseButtonVisibleType.SelectedTabOnlyAndMoreThanOneTab:
-				if (tabPage == vo)
-					return vh.Count > 1;
+				if (tabPage == selectedTab)
+					return tabPages.Count > 1;
 				break;
 		}
 		return false;
@@ -636,9 +636,9 @@ public partial class XTabControl : Control
 		if (tabPage == null)
 			return null;
 
-		int index = PreviousSelectableTab(vh.IndexOf(tabPage));
+		int index = PreviousSelectableTab(tabPages.IndexOf(tabPage));
 
-		return (index == -1 ? null : vh[index]);
+		return (index == -1 ? null : tabPages[index]);
 	}
 
 
@@ -649,14 +649,14 @@ public partial class XTabControl : Control
 	{
 		// An index above CountAll is clamped to the last page. Index 0 or -1 from IndexOf yields
 		// -1.
-		if (tabIndex > vh.CountAll)
-			tabIndex = vh.CountAll - 1;
+		if (tabIndex > tabPages.CountAll)
+			tabIndex = tabPages.CountAll - 1;
 
 		while (tabIndex > 0)
 		{
-			XTabPage tabPage = vh[--tabIndex];
-			// Skips non-Normal pages and those zh rejects, scanning toward index 0.
-			if (tabPage.TabPageType == XTabPageType.Normal && zh(tabPage))
+			XTabPage tabPage = tabPages[--tabIndex];
+			// Skips non-Normal pages and those tabPageVisible rejects, scanning toward index 0.
+			if (tabPage.TabPageType == XTabPageType.Normal && tabPageVisible(tabPage))
 				return tabIndex;
 		}
 		return -1;
@@ -672,9 +672,9 @@ public partial class XTabControl : Control
 		if (tabPage == null)
 			return null;
 
-		int index = NextSelectableTab(vh.IndexOf(tabPage));
+		int index = NextSelectableTab(tabPages.IndexOf(tabPage));
 
-		return (index == -1 ? null : vh[index]);
+		return (index == -1 ? null : tabPages[index]);
 	}
 
 
@@ -688,12 +688,12 @@ public partial class XTabControl : Control
 		if (tabIndex < 0)
 			tabIndex = 0;
 
-		// The bound uses Controls.Count while indexing vh. This assumes both collections hold the
+		// The bound uses Controls.Count while indexing tabPages. This assumes both collections hold the
 		// same pages.
 		while (tabIndex < Controls.Count - 1)
 		{
-			XTabPage tabPage = vh[++tabIndex];
-			if (tabPage.TabPageType == XTabPageType.Normal && zh(tabPage))
+			XTabPage tabPage = tabPages[++tabIndex];
+			if (tabPage.TabPageType == XTabPageType.Normal && tabPageVisible(tabPage))
 				return tabIndex;
 		}
 		return -1;
@@ -706,9 +706,9 @@ public partial class XTabControl : Control
 	/// <exception cref="ArgumentNullException"></exception>
 	public void SelectTab(string tabPageName)
 	{
-		if (vh.ContainsKey(tabPageName))
+		if (tabPages.ContainsKey(tabPageName))
 		{
-			XTabPage tabPage = vh[tabPageName];
+			XTabPage tabPage = tabPages[tabPageName];
 			SelectTab(tabPage);
 		}
 		else

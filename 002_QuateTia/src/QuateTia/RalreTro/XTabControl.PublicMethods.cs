@@ -27,7 +27,7 @@ public partial class XTabControl : Control
         int tabIndex = -1;
 
         // With fewer than two tabs there is no other tab to select, so the call does nothing.
-        if (tabProperties.CountAll < 2)
+        if (tabPages.CountAll < 2)
         {
             return;
         }
@@ -47,7 +47,7 @@ public partial class XTabControl : Control
             if (Deselecting != null)
             {
                 // Deselecting is raised before the change; a handler can cancel the change.
-                XTabControlCancelEventArgs cancelArgs = new XTabControlCancelEventArgs(tabProperties[index], index, false, TabControlAction.Deselecting);
+                XTabControlCancelEventArgs cancelArgs = new XTabControlCancelEventArgs(tabPages[index], index, false, TabControlAction.Deselecting);
 
                 Deselecting(this, cancelArgs);
 
@@ -62,7 +62,7 @@ public partial class XTabControl : Control
             // Fire event
             if (Deselected != null)
             {
-                Deselected(this, new XTabControlEventArgs(tabProperties[index], index, TabControlAction.Deselected));
+                Deselected(this, new XTabControlEventArgs(tabPages[index], index, TabControlAction.Deselected));
             }
         }
     }
@@ -77,13 +77,13 @@ public partial class XTabControl : Control
     {
         int index = -1;
 
-        if (tabProperties.CountAll < 2)
+        if (tabPages.CountAll < 2)
         {
             return;
         }
 
         // Get index of XTabPage
-        index = tabProperties.IndexOfKey(tabPageName);
+        index = tabPages.IndexOfKey(tabPageName);
 
         if (index != -1)
         {
@@ -100,7 +100,7 @@ public partial class XTabControl : Control
     public void DeselectTab(XTabPage tabPage)
     {
         // Get index of XTabPage
-        int index = tabProperties.IndexOf(tabPage);
+        int index = tabPages.IndexOf(tabPage);
 
         // Deselect
         DeselectTab(index);
@@ -211,14 +211,14 @@ public partial class XTabControl : Control
         // usable width.
         int availableWidth = clientRectangle.Width - selectedTabInflate.Width;
         XTabInfo tInfo = tabPage.TabInfo;
-        int index = tabProperties.IndexOf(tabPage);
+        int index = tabPages.IndexOf(tabPage);
         XTabScrollType scrollDir;
 
         scrollDir = XTabScrollType.Left;
 
-        if (firstTab != null)
+        if (firstVisibleTab != null)
         {
-            int firstTabIndex = tabProperties.IndexOf(firstTab);
+            int firstTabIndex = tabPages.IndexOf(firstVisibleTab);
 
             if (index > firstTabIndex)
             {
@@ -230,7 +230,7 @@ public partial class XTabControl : Control
                 // tab directly.
                 while (index >= 0)
                 {
-                    Rectangle ci = tabProperties[index].TabInfo.ClientRectangleAbsolute;
+                    Rectangle ci = tabPages[index].TabInfo.ClientRectangleAbsolute;
                     int w = ci.Width;
                     sum += w + spaceBetweenTabs;
 
@@ -268,12 +268,12 @@ public partial class XTabControl : Control
             // Abort scroll if needed
             if (e.Cancel == true)
             {
-                // A canceled scroll leaves firstTab unchanged and raises no Scrolled event.
+                // A canceled scroll leaves firstVisibleTab unchanged and raises no Scrolled event.
                 return;
             }
         }
 
-        firstTab = tabProperties[index];
+        firstVisibleTab = tabPages[index];
 
         // Recalculate info
         if (recalculate)
@@ -311,7 +311,7 @@ public partial class XTabControl : Control
             index = 0;
         }
 
-        EnsureVisible(tabProperties[index]);
+        EnsureVisible(tabPages[index]);
     }
 
     /// <summary>
@@ -330,17 +330,17 @@ public partial class XTabControl : Control
         index = last.TabInfo.Index;
 
         // If the last visible tab is fully visible, take the next one
-        if (IsTabVisibleFull(tabProperties[index]))
+        if (IsTabVisibleFull(tabPages[index]))
         {
             index++;
         }
 
-        if (index >= tabProperties.CountAll)
+        if (index >= tabPages.CountAll)
         {
-            index = tabProperties.CountAll - 1;
+            index = tabPages.CountAll - 1;
         }
 
-        EnsureVisible(tabProperties[index]);
+        EnsureVisible(tabPages[index]);
     }
 
     /// <summary>
@@ -366,7 +366,7 @@ public partial class XTabControl : Control
                     rect.Width + selectedTabInflate.Width * 2,
                     rect.Height + selectedTabInflate.Height);
         }
-        else if (tabPage == hotTab)
+        else if (tabPage == hotTabPage)
         {
             rect = new Rectangle(
                        rect.X - hotTabInflate.Width,
@@ -457,7 +457,7 @@ public partial class XTabControl : Control
     public virtual bool CanShowTabs()
     {
         // Hidden tabs are still drawn in design mode.
-        if (!tabsVisible && !DesignMode)
+        if (!showTabs && !DesignMode)
         {
             return false;
         }
@@ -475,7 +475,7 @@ public partial class XTabControl : Control
         }
 
         // In fixed size mode a width of zero or less leaves no room for any tab.
-        if (tabSizeMode == TabSizeMode.Fixed && itemSize.Width <= 0)
+        if (sizeMode == TabSizeMode.Fixed && itemSize.Width <= 0)
         {
             return false;
         }
@@ -815,9 +815,9 @@ public partial class XTabControl : Control
 
         // The first added page becomes the scroll start tab, so scrolling has a reference from the
         // start.
-        if (firstTab == null)
+        if (firstVisibleTab == null)
         {
-            firstTab = tabProperties[0];
+            firstVisibleTab = tabPages[0];
         }
 
         // The first page added is selected; every later page is created hidden so that only the
@@ -882,8 +882,8 @@ public partial class XTabControl : Control
                     // Removing and re-adding the new-tab button moves it to the end of the
                     // collection, so it always stays after the real tabs. The flag makes
                     // OnControlRemoved skip its cleanup for this temporary removal.
-                    tabProperties.Remove(xtpNtb);
-                    tabProperties.Add(xtpNtb);
+                    tabPages.Remove(xtpNtb);
+                    tabPages.Add(xtpNtb);
                 }
                 finally
                 {
@@ -904,7 +904,7 @@ public partial class XTabControl : Control
     protected override void OnControlRemoved(ControlEventArgs e)
     {
         // Set only while the new-tab button is moved to the end in OnControlAdded; the page is
-        // added back at once, so events, selection and firstTab must stay as they are.
+        // added back at once, so events, selection and firstVisibleTab must stay as they are.
         if (inInsertTabButton)
         {
             return;
@@ -937,13 +937,13 @@ public partial class XTabControl : Control
             animateImages.Remove(xtp.Image);
         }
 
-        if (firstTab != null)
+        if (firstVisibleTab != null)
         {
-            if (firstTab == e.Control)
+            if (firstVisibleTab == e.Control)
             {
                 if (Controls.Count == 0)
                 {
-                    firstTab = null;
+                    firstVisibleTab = null;
                 }
                 else
                 {
@@ -954,11 +954,11 @@ public partial class XTabControl : Control
 
                     if (index == 0)
                     {
-                        firstTab = tabProperties[0];
+                        firstVisibleTab = tabPages[0];
                     }
                     else
                     {
-                        firstTab = tabProperties[index - 1];
+                        firstVisibleTab = tabPages[index - 1];
                     }
                 }
             }
@@ -978,15 +978,15 @@ public partial class XTabControl : Control
 
                 if (index == 0)
                 {
-                    SelectedTab = tabProperties[0];
+                    SelectedTab = tabPages[0];
                 }
-                else if (index >= tabProperties.Count)
+                else if (index >= tabPages.Count)
                 {
-                    SelectedTab = tabProperties[index - 1];
+                    SelectedTab = tabPages[index - 1];
                 }
                 else
                 {
-                    SelectedTab = tabProperties[index];
+                    SelectedTab = tabPages[index];
                 }
             }
         }
@@ -1310,7 +1310,7 @@ public partial class XTabControl : Control
         XTabPage[] cache = TabPages.ToArray();
 
         // Clear
-        tabProperties.Clear();
+        tabPages.Clear();
 
         base.RecreateHandle();
 
@@ -1333,9 +1333,9 @@ public partial class XTabControl : Control
     /// </returns>
     protected override bool ProcessMnemonic(char charCode)
     {
-        if (useMnemonics && Enabled && tabProperties != null)
+        if (useMnemonics && Enabled && tabPages != null)
         {
-            foreach (XTabPage page in tabProperties)
+            foreach (XTabPage page in tabPages)
             {
                 // The selected page is skipped, so its mnemonic does not select it again and the
                 // key goes on to the base handling.
@@ -1445,11 +1445,11 @@ public partial class XTabControl : Control
 
                 newIndex = PreviousSelectableTab(SelectedIndex);
             }
-            else if (e.KeyCode == Keys.Tab && e.Control && tabProperties.CountAll > 1)
+            else if (e.KeyCode == Keys.Tab && e.Control && tabPages.CountAll > 1)
             {
                 if (!e.Shift)
                 {
-                    newIndex = NextSelectableTab(tabProperties.IndexOf(selectedTab));
+                    newIndex = NextSelectableTab(tabPages.IndexOf(selectedTab));
 
                     // Ctrl+Tab wraps: when no next tab can be selected it goes to the first tab,
                     // and Ctrl+Shift+Tab goes to the last.
@@ -1460,11 +1460,11 @@ public partial class XTabControl : Control
                 }
                 else
                 {
-                    newIndex = PreviousSelectableTab(tabProperties.IndexOf(selectedTab));
+                    newIndex = PreviousSelectableTab(tabPages.IndexOf(selectedTab));
 
                     if (newIndex == -1)
                     {
-                        newIndex = tabProperties.Count - 1;
+                        newIndex = tabPages.Count - 1;
                     }
                 }
             }

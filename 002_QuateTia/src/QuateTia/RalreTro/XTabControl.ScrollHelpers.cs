@@ -16,28 +16,28 @@ namespace QuateTia.RalreTro
         {
             // Runs once per process. PlatformID lists the Windows values before Unix, so "less
             // than Unix" is true only for the Windows platform IDs.
-            uz = Environment.OSVersion.Platform < PlatformID.Unix;
-            va = Type.GetType("Mono.Runtime") != null;
+            runningOnWindows = Environment.OSVersion.Platform < PlatformID.Unix;
+            runningOnMono = Type.GetType("Mono.Runtime") != null;
             // Compares the current process name with "devenv". The result is fixed for the life of
             // the process.
-            vb = System.Diagnostics.Process.GetCurrentProcess().ProcessName == "devenv";
+            runningOnVisualStudio = System.Diagnostics.Process.GetCurrentProcess().ProcessName == "devenv";
         }
 
         private void updateTabRectangles(bool recalculate)
         {
-            // There is nothing to lay out without vo or without any tabs.
-            if (vo == null || vh.CountAll == 0)
+            // There is nothing to lay out without selectedTab or without any tabs.
+            if (selectedTab == null || tabPages.CountAll == 0)
             {
                 return;
             }
-            if (!vq)
+            if (!multiline)
             {
-                EnsureVisible(vo, recalculate);
+                EnsureVisible(selectedTab, recalculate);
                 return;
             }
-            // The row is moved to the end of vc only when it is not already last. A re-layout and
+            // The row is moved to the end of rowOrder only when it is not already last. A re-layout and
             // repaint follow only if recalculate is also true.
-            if (vr && vc.MoveToEnd(vo.TabInfo.Row) && recalculate)
+            if (selectedTabAtBottom && rowOrder.MoveToEnd(selectedTab.TabInfo.Row) && recalculate)
             {
                 updateTabsToStartPage();
                 InvalidateTabs(true);
@@ -51,40 +51,40 @@ namespace QuateTia.RalreTro
                 return;
             }
 
-            bool wasScrollable = wb;
-            wb = isTabsScrollable();
+            bool wasScrollable = overflow;
+            overflow = isTabsScrollable();
 
-            if (vq)
+            if (multiline)
             {
                 foreach (XTabPage tabPage in Controls)
                 {
                     XTabInfo tabInfo = tabPage.TabInfo;
                     Rectangle oldRect = tabInfo.ClientRectangleAbsolute;
-                    // In multi-row mode, Y comes from the row's position in vc rather than from
-                    // the row number. Example: vs.Top 10, wi.Height 4, tab height 20 and row
+                    // In multi-row mode, Y comes from the row's position in rowOrder rather than from
+                    // the row number. Example: tabPadding.Top 10, selectedTabInflate.Height 4, tab height 20 and row
                     // position 2 give Y = 10 + 4 + 40 = 54.
-                    tabInfo.ClientRectangle = new Rectangle(oldRect.X, vs.Top + wi.Height + oldRect.Height * vc.IndexOf(tabInfo.Row), oldRect.Width, oldRect.Height);
+                    tabInfo.ClientRectangle = new Rectangle(oldRect.X, tabPadding.Top + selectedTabInflate.Height + oldRect.Height * rowOrder.IndexOf(tabInfo.Row), oldRect.Width, oldRect.Height);
                 }
             }
             else
             {
-                // When the tabs become scrollable, scrolling restarts at vh[0] and xh is told the
+                // When the tabs become scrollable, scrolling restarts at tabPages[0] and scrollButtons is told the
                 // client size changed.
-                if (wb && wb != wasScrollable)
+                if (overflow && overflow != wasScrollable)
                 {
-                    wc = vh[0];
-                    xh.OnClientSizeChanged(EventArgs.Empty);
+                    firstVisibleTab = tabPages[0];
+                    scrollButtons.OnClientSizeChanged(EventArgs.Empty);
                 }
 
                 int xOffset = 0;
 
                 // With left and right buttons, the tabs start after the left button.
-                if (wb && ScrollButtonType == XTabScrollButtonType.LeftAndRight)
+                if (overflow && ScrollButtonType == XTabScrollButtonType.LeftAndRight)
                 {
-                    xOffset = xh.ScrollLeftButtonBounds.Width;
+                    xOffset = scrollButtons.ScrollLeftButtonBounds.Width;
                 }
 
-                if (!wb || wc == null || wc == vh[0])
+                if (!overflow || firstVisibleTab == null || firstVisibleTab == tabPages[0])
                 {
                     foreach (XTabPage tabPage in Controls)
                     {
@@ -96,11 +96,11 @@ namespace QuateTia.RalreTro
                 }
                 else
                 {
-                    int originalStart = vh[0].TabInfo.ClientRectangleAbsolute.X;
-                    int shiftedStart = wc.TabInfo.ClientRectangleAbsolute.X;
-                    // This shift puts wc where the first tab would sit unscrolled. Example: the
-                    // first tab's absolute X is 0 and wc's absolute X is 250. toShift is then
-                    // -250, so wc lands at xOffset.
+                    int originalStart = tabPages[0].TabInfo.ClientRectangleAbsolute.X;
+                    int shiftedStart = firstVisibleTab.TabInfo.ClientRectangleAbsolute.X;
+                    // This shift puts firstVisibleTab where the first tab would sit unscrolled. Example: the
+                    // first tab's absolute X is 0 and firstVisibleTab's absolute X is 250. toShift is then
+                    // -250, so firstVisibleTab lands at xOffset.
                     int toShift = originalStart - shiftedStart;
 
                     foreach (XTabPage tabPage in Controls)
@@ -115,14 +115,14 @@ namespace QuateTia.RalreTro
         
         private bool isTabsScrollable()
         {
-            if (!vq)
+            if (!multiline)
             {
                 if (Controls.Count > 1)
                 {
                     Rectangle bounds = TabsBounds;
-                    // The last tab is measured against the right bound less wi.Width. Touching
+                    // The last tab is measured against the right bound less selectedTabInflate.Width. Touching
                     // that margin already counts as scrollable. Fewer than two tabs never scroll.
-                    return vh[Controls.Count - 1].TabInfo.ClientRectangleAbsolute.Right >= bounds.Right - wi.Width;
+                    return tabPages[Controls.Count - 1].TabInfo.ClientRectangleAbsolute.Right >= bounds.Right - selectedTabInflate.Width;
                 }
                 return false;
             }
@@ -131,12 +131,12 @@ namespace QuateTia.RalreTro
         
         private void updateScroll()
         {
-            if (!vq)
+            if (!multiline)
             {
                 // Whether the tabs scroll changes the layout. If that state is out of date, the
                 // layout is redone, and that pass calls updateScroll again. The recursion stops
-                // once wb matches isTabsScrollable().
-                if (wb != isTabsScrollable())
+                // once overflow matches isTabsScrollable().
+                if (overflow != isTabsScrollable())
                 {
                     updateTabsToStartPage();
                     return;
@@ -155,30 +155,30 @@ namespace QuateTia.RalreTro
             {
                 // Only the left edge X is checked. A tab whose X is inside the margins stays
                 // visible even if its right side is clipped.
-                if (vq)
+                if (multiline)
                     tabPage.TabInfo.Visible = true;
-                else if (tabPage.TabInfo.ClientRectangle.X < clientRect.Left + wi.Width)
+                else if (tabPage.TabInfo.ClientRectangle.X < clientRect.Left + selectedTabInflate.Width)
                     tabPage.TabInfo.Visible = false;
-                else if (tabPage.TabInfo.ClientRectangle.X > clientRect.Right - wi.Width)
+                else if (tabPage.TabInfo.ClientRectangle.X > clientRect.Right - selectedTabInflate.Width)
                     tabPage.TabInfo.Visible = false;
                 else
                     tabPage.TabInfo.Visible = true;
             }
             
             // Left enabled with right disabled means the last tab already fits. This walks back
-            // from wc, adding the width of each earlier tab, to find the earliest start tab that
+            // from firstVisibleTab, adding the width of each earlier tab, to find the earliest start tab that
             // still leaves the last tab inside the client area. That removes empty space on the
             // right. Example: the last tab's right edge is at 300 and clientRect.Right is 400.
             // Adding a 60-wide tab gives 360, which fits, so that tab becomes the candidate.
             // Adding a 50-wide tab gives 410, which does not fit, so the loop stops.
-            if (wc != null && xh.ScrollLeftButtonEnabled && !xh.ScrollRightButtonEnabled)
+            if (firstVisibleTab != null && scrollButtons.ScrollLeftButtonEnabled && !scrollButtons.ScrollRightButtonEnabled)
             {
-                int endDistance = vh[vh.CountAll - 1].TabInfo.ClientRectangle.Right;
+                int endDistance = tabPages[tabPages.CountAll - 1].TabInfo.ClientRectangle.Right;
                 XTabPage newStartTabPage = null;
 
-                for (int tabIndex = wc.TabInfo.Index - 1; tabIndex >= 0; tabIndex--)
+                for (int tabIndex = firstVisibleTab.TabInfo.Index - 1; tabIndex >= 0; tabIndex--)
                 {
-                    XTabPage tabPage = vh[tabIndex];
+                    XTabPage tabPage = tabPages[tabIndex];
                     endDistance += tabPage.TabInfo.ClientRectangle.Width;
                     if (endDistance >= clientRect.Right)
                     {
@@ -192,9 +192,9 @@ namespace QuateTia.RalreTro
                 
                 // Re-layout happens only when the start tab really changes. Without this check,
                 // updateTabsToStartPage and updateScroll would keep calling each other.
-                if (newStartTabPage != null && wc != newStartTabPage)
+                if (newStartTabPage != null && firstVisibleTab != newStartTabPage)
                 {
-                    wc = newStartTabPage;
+                    firstVisibleTab = newStartTabPage;
                     updateTabsToStartPage();
                 }
             }
@@ -204,30 +204,30 @@ namespace QuateTia.RalreTro
         {
             // The buttons are left untouched when scrolling is off or there are fewer than two
             // tabs.
-            if (!vq && wb && Controls.Count >= 2)
+            if (!multiline && overflow && Controls.Count >= 2)
             {
                 Rectangle scrollRect = TabsClientRectangle;
-                Rectangle firstRect = vh[0].TabInfo.ClientRectangle;
+                Rectangle firstRect = tabPages[0].TabInfo.ClientRectangle;
                 // Left scrolling is possible while the first tab starts before the left margin.
-                if (firstRect.X < scrollRect.Left + wi.Width)
+                if (firstRect.X < scrollRect.Left + selectedTabInflate.Width)
                 {
-                    xh.ScrollLeftButtonEnabled = true;
+                    scrollButtons.ScrollLeftButtonEnabled = true;
                 }
                 else
                 {
-                    xh.ScrollLeftButtonEnabled = false;
+                    scrollButtons.ScrollLeftButtonEnabled = false;
                 }
 
-                Rectangle lastRect = vh[Controls.Count - 1].TabInfo.ClientRectangle;
+                Rectangle lastRect = tabPages[Controls.Count - 1].TabInfo.ClientRectangle;
 
                 // Right scrolling is possible until the last tab ends before the right margin.
-                if (lastRect.Right < scrollRect.Right - wi.Width)
+                if (lastRect.Right < scrollRect.Right - selectedTabInflate.Width)
                 {
-                    xh.ScrollRightButtonEnabled = false;
+                    scrollButtons.ScrollRightButtonEnabled = false;
                 }
                 else
                 {
-                    xh.ScrollRightButtonEnabled = true;
+                    scrollButtons.ScrollRightButtonEnabled = true;
                 }
             }
         }
@@ -252,11 +252,11 @@ namespace QuateTia.RalreTro
         {
             // The handlers are removed before the reference is cleared, so a later RecreateHandle
             // or Disposed on that list no longer reaches this control.
-            if (vw != null)
+            if (imageList != null)
             {
-                vw.RecreateHandle -= new EventHandler(imageList_RecreateHandle);
-                vw.Disposed -= new EventHandler(imageList_Disposed);
-                vw = null;
+                imageList.RecreateHandle -= new EventHandler(imageList_RecreateHandle);
+                imageList.Disposed -= new EventHandler(imageList_Disposed);
+                imageList = null;
             }
         }
         
@@ -273,11 +273,11 @@ namespace QuateTia.RalreTro
 
         private void detachRightImageList()
         {
-            if (vx != null)
+            if (rightImageList != null)
             {
-                vx.RecreateHandle -= new EventHandler(rightImageList_RecreateHandle);
-                vx.Disposed -= new EventHandler(rightImageList_Disposed);
-                vx = null;
+                rightImageList.RecreateHandle -= new EventHandler(rightImageList_RecreateHandle);
+                rightImageList.Disposed -= new EventHandler(rightImageList_Disposed);
+                rightImageList = null;
             }
         }
 
@@ -296,17 +296,17 @@ namespace QuateTia.RalreTro
         /// </summary>
         private void hideFocusCues()
         {
-            // WM_CHANGEUISTATE with UIS_SET and the hide-focus and hide-accelerator flags. wt
+            // WM_CHANGEUISTATE with UIS_SET and the hide-focus and hide-accelerator flags. focusCuesHidden
             // makes the message go out only once. The step is skipped on Mono, and any exception
             // is ignored.
             const uint WM_CHANGEUISTATE = 0x0127;
             const int UIS_SET_HIDEFOCUS_HIDEACCEL = 0x30001;
             try
             {
-                if (!wt && !IsRunningOnMono)
+                if (!focusCuesHidden && !IsRunningOnMono)
                 {
                     NativeMethods.SendMessage(Handle, WM_CHANGEUISTATE, (IntPtr)UIS_SET_HIDEFOCUS_HIDEACCEL, IntPtr.Zero);
-                    wt = true;
+                    focusCuesHidden = true;
                 }
             }
             catch (Exception)

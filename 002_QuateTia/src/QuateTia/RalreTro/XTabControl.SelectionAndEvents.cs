@@ -20,19 +20,19 @@ namespace QuateTia.RalreTro
         /// Gets a flag indicating if the control is running on the Windows operating system.
         /// </summary>
         [Browsable(false)]
-        public static bool IsRunningOnWindows => uz;
+        public static bool IsRunningOnWindows => runningOnWindows;
 
         /// <summary>
         /// Gets a flag indicating if the control is running on the Mono runtime.
         /// </summary>
         [Browsable(false)]
-        public static bool IsRunningOnMono => va;
+        public static bool IsRunningOnMono => runningOnMono;
 
         /// <summary>
         /// Gets a flag indicating if the control is running inside Visual Studio.
         /// </summary>
         [Browsable(false)]
-        public static bool IsRunningOnVisualStudio => vb;
+        public static bool IsRunningOnVisualStudio => runningOnVisualStudio;
 
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace QuateTia.RalreTro
         [Category("Behavior")]
         [MergableProperty(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public XTabPageCollection TabPages => vh;
+        public XTabPageCollection TabPages => tabPages;
 
 
 
@@ -50,23 +50,23 @@ namespace QuateTia.RalreTro
 
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         [Browsable(false)]
-        public int TabCount => vh.CountAll;
+        public int TabCount => tabPages.CountAll;
 
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         [Browsable(false)]
-        public int TabCountAll => vh.Count;
+        public int TabCountAll => tabPages.Count;
 
 
         [Category("Appearance")]
         [Description("Default color to use when painting the background of a tab tab.")]
         public Color TabPageBackColor
         {
-            get => vj;
+            get => tabPageBackColor;
             set
             {
                 // Skipping equal values avoids a needless repaint.
-                if (vj == value) return;
-                vj = value;
+                if (tabPageBackColor == value) return;
+                tabPageBackColor = value;
                 // Invalidate only once the window handle exists and the control is not disposed.
                 // Setting the color during construction or after disposal just stores it.
                 if (!IsDisposed && Created) Invalidate();
@@ -111,9 +111,9 @@ namespace QuateTia.RalreTro
             get
             {
                 // An empty collection always reports -1, whatever the field holds.
-                if (vh.CountAll == 0) return -1;
+                if (tabPages.CountAll == 0) return -1;
                 // Gives the position of the selected page in TabPages.
-                return vh.IndexOf(vo);
+                return tabPages.IndexOf(selectedTab);
             }
             set
             {
@@ -128,13 +128,13 @@ namespace QuateTia.RalreTro
                 // pages.
                 try
                 {
-                    SelectedTab = vh[value];
+                    SelectedTab = tabPages[value];
                 }
                 catch (Exception)
                 {
                     // If the first page is not a User page, the SelectedTab setter ignores it and
                     // the selection is left unchanged.
-                    if (vh.CountAll > 0) SelectedTab = vh[0];
+                    if (tabPages.CountAll > 0) SelectedTab = tabPages[0];
                     else SelectedTab = null;
                 }
             }
@@ -149,20 +149,20 @@ namespace QuateTia.RalreTro
         [RefreshProperties(RefreshProperties.All)]
         public XTabPage SelectedTab
         {
-            get => vo;
+            get => selectedTab;
             set
             {
                 // Re-selecting the current tab returns here, so no Selecting or Selected events
                 // are raised and nothing repaints.
-                if (vo == value) return;
+                if (selectedTab == value) return;
 
                 // ensure the new tab is found in the collection.
-                if (vh.Count > 0)
+                if (tabPages.Count > 0)
                 {
                     // Null is rejected only while the collection holds pages; when it is empty,
                     // any value is coerced to null below, which clears the selection.
                     if (value == null) throw new ArgumentNullException("value is null", "value");
-                    if (!vh.Contains(value))
+                    if (!tabPages.Contains(value))
                         throw new ArgumentException("Given XTabPage cannot be selected because it is not part of the XTabPAges collection", "value");
                 }
                 else value = null;
@@ -172,30 +172,30 @@ namespace QuateTia.RalreTro
                 // ignored and the previous selection stays.
                 if (value != null && value.TabPageType != TabPageType.User) return;
 
-                if (base.Parent != null) xl = vo;
+                if (base.Parent != null) lastSelectedTabPage = selectedTab;
                 // Index passed to the event args; -1 when the selection is being cleared.
-                int num = value == null ? -1 : vh.IndexOf(value);
+                int num = value == null ? -1 : tabPages.IndexOf(value);
 
-                if (xq != null && value != null && value.TabPageType == TabPageType.User)
+                if (Selecting != null && value != null && value.TabPageType == TabPageType.User)
                 {
                     // Raised before any state changes, so handlers still see the old page in
                     // SelectedTab. It is not raised when clearing to null.
                     XTabControlCancelEventArgs selectingArgs = new XTabControlCancelEventArgs(value, num, false, TabControlAction.Selecting);
-                    xq(this, selectingArgs);
+                    Selecting(this, selectingArgs);
                     if (selectingArgs.Cancel) return;
                 }
                 // The old page is hidden before the field is reassigned, because after the
                 // assignment the reference to it is gone.
-                if (vo != null && !xn) vo.Visible = false;
+                if (selectedTab != null && !virtualMode) selectedTab.Visible = false;
 
                 // From here on, SelectedTab returns the new page, or null.
-                vo = value;
+                selectedTab = value;
 
-                if (vo != null)
+                if (selectedTab != null)
                 {
-                    if (!xn)
+                    if (!virtualMode)
                     {
-                        vo.Visible = true;
+                        selectedTab.Visible = true;
                     }
                     else
                     {
@@ -203,7 +203,7 @@ namespace QuateTia.RalreTro
                     }
                     // Only runs for a non-null selection. Clearing to null skips both the
                     // visibility change and this call.
-                    zc(true);
+                    updateTabRectangles(true);
                 }
 
                 // Runs for every change, including clearing, so the tab strip never keeps drawing
@@ -212,21 +212,21 @@ namespace QuateTia.RalreTro
 
                 // Raised after the field is updated, so handlers reading SelectedTab see the new
                 // page. Nothing is raised when the selection is cleared.
-                if (xr != null && vo != null && vo.TabPageType == TabPageType.User)
+                if (Selected != null && selectedTab != null && selectedTab.TabPageType == TabPageType.User)
                 {
-                    xr(this, new XTabControlEventArgs(value, num, TabControlAction.Selected));
+                    Selected(this, new XTabControlEventArgs(value, num, TabControlAction.Selected));
                 }
                 // A second Selected notification with the same arguments, raised after the first
                 // handler list.
-                if (xs != null && vo != null && vo.TabPageType == TabPageType.User)
+                if (SelectedIndexChanged != null && selectedTab != null && selectedTab.TabPageType == TabPageType.User)
                 {
-                    xs(this, new XTabControlEventArgs(value, num, TabControlAction.Selected));
+                    SelectedIndexChanged(this, new XTabControlEventArgs(value, num, TabControlAction.Selected));
                 }
             }
         }
 
         [Browsable(false)]
-        public XTabPage HotTab => wk;
+        public XTabPage HotTab => hotTabPage;
 
         /// <summary>
         /// Raised when the user mouse-clicks on any part of the tab control
@@ -239,12 +239,12 @@ namespace QuateTia.RalreTro
                 // publishes it only if the field still holds the delegate that was read. Otherwise
                 // it retries with the newer value, so concurrent subscriptions are never lost.
                 EventHandler<XTabClickEventArgs> original;
-                EventHandler<XTabClickEventArgs> current = ya;
+                EventHandler<XTabClickEventArgs> current = tabMouseClick;
                 do
                 {
                     original = current;
                     EventHandler<XTabClickEventArgs> updated = (EventHandler<XTabClickEventArgs>)Delegate.Combine(original, value);
-                    current = Interlocked.CompareExchange(ref ya, updated, original);
+                    current = Interlocked.CompareExchange(ref tabMouseClick, updated, original);
                 }
                 while ((object)current != original);
             }
@@ -253,12 +253,12 @@ namespace QuateTia.RalreTro
                 // Same compare-exchange retry as add. Removing a handler that was never added
                 // leaves the list unchanged, and the loop ends on the first pass.
                 EventHandler<XTabClickEventArgs> original;
-                EventHandler<XTabClickEventArgs> current = ya;
+                EventHandler<XTabClickEventArgs> current = tabMouseClick;
                 do
                 {
                     original = current;
                     EventHandler<XTabClickEventArgs> updated = (EventHandler<XTabClickEventArgs>)Delegate.Remove(original, value);
-                    current = Interlocked.CompareExchange(ref ya, updated, original);
+                    current = Interlocked.CompareExchange(ref tabMouseClick, updated, original);
                 }
                 while ((object)current != original);
             }
@@ -274,24 +274,24 @@ namespace QuateTia.RalreTro
                 // Same compare-exchange retry loop as TabMouseClick, applied to the double-click
                 // handler list.
                 EventHandler<XTabClickEventArgs> original;
-                EventHandler<XTabClickEventArgs> current = yb;
+                EventHandler<XTabClickEventArgs> current = tabMouseDoubleClick;
                 do
                 {
                     original = current;
                     EventHandler<XTabClickEventArgs> updated = (EventHandler<XTabClickEventArgs>)Delegate.Combine(original, value);
-                    current = Interlocked.CompareExchange(ref yb, updated, original);
+                    current = Interlocked.CompareExchange(ref tabMouseDoubleClick, updated, original);
                 }
                 while ((object)current != original);
             }
             remove
             {
                 EventHandler<XTabClickEventArgs> original;
-                EventHandler<XTabClickEventArgs> current = yb;
+                EventHandler<XTabClickEventArgs> current = tabMouseDoubleClick;
                 do
                 {
                     original = current;
                     EventHandler<XTabClickEventArgs> updated = (EventHandler<XTabClickEventArgs>)Delegate.Remove(original, value);
-                    current = Interlocked.CompareExchange(ref yb, updated, original);
+                    current = Interlocked.CompareExchange(ref tabMouseDoubleClick, updated, original);
                 }
                 while ((object)current != original);
             }
@@ -307,24 +307,24 @@ namespace QuateTia.RalreTro
                 // Same compare-exchange retry loop as TabMouseClick, applied to the new-tab button
                 // handler list.
                 EventHandler<XTabClickEventArgs> original;
-                EventHandler<XTabClickEventArgs> current = yc;
+                EventHandler<XTabClickEventArgs> current = newTabButtonClick;
                 do
                 {
                     original = current;
                     EventHandler<XTabClickEventArgs> updated = (EventHandler<XTabClickEventArgs>)Delegate.Combine(original, value);
-                    current = Interlocked.CompareExchange(ref yc, updated, original);
+                    current = Interlocked.CompareExchange(ref newTabButtonClick, updated, original);
                 }
                 while ((object)current != original);
             }
             remove
             {
                 EventHandler<XTabClickEventArgs> original;
-                EventHandler<XTabClickEventArgs> current = yc;
+                EventHandler<XTabClickEventArgs> current = newTabButtonClick;
                 do
                 {
                     original = current;
                     EventHandler<XTabClickEventArgs> updated = (EventHandler<XTabClickEventArgs>)Delegate.Remove(original, value);
-                    current = Interlocked.CompareExchange(ref yc, updated, original);
+                    current = Interlocked.CompareExchange(ref newTabButtonClick, updated, original);
                 }
                 while ((object)current != original);
             }
@@ -340,24 +340,24 @@ namespace QuateTia.RalreTro
                 // Same compare-exchange retry loop as TabMouseClick, applied to the close-button
                 // handler list.
                 EventHandler<XTabCloseButtonClickCancelEventArgs> original;
-                EventHandler<XTabCloseButtonClickCancelEventArgs> current = yd;
+                EventHandler<XTabCloseButtonClickCancelEventArgs> current = tabCloseButtonClicked;
                 do
                 {
                     original = current;
                     EventHandler<XTabCloseButtonClickCancelEventArgs> updated = (EventHandler<XTabCloseButtonClickCancelEventArgs>)Delegate.Combine(original, value);
-                    current = Interlocked.CompareExchange(ref yd, updated, original);
+                    current = Interlocked.CompareExchange(ref tabCloseButtonClicked, updated, original);
                 }
                 while ((object)current != original);
             }
             remove
             {
                 EventHandler<XTabCloseButtonClickCancelEventArgs> original;
-                EventHandler<XTabCloseButtonClickCancelEventArgs> current = yd;
+                EventHandler<XTabCloseButtonClickCancelEventArgs> current = tabCloseButtonClicked;
                 do
                 {
                     original = current;
                     EventHandler<XTabCloseButtonClickCancelEventArgs> updated = (EventHandler<XTabCloseButtonClickCancelEventArgs>)Delegate.Remove(original, value);
-                    current = Interlocked.CompareExchange(ref yd, updated, original);
+                    current = Interlocked.CompareExchange(ref tabCloseButtonClicked, updated, original);
                 }
                 while ((object)current != original);
             }
@@ -370,24 +370,24 @@ namespace QuateTia.RalreTro
                 // Same compare-exchange retry loop as TabMouseClick, applied to the scroll-button
                 // handler list.
                 EventHandler<XScrollButtonCancelEventArgs> original;
-                EventHandler<XScrollButtonCancelEventArgs> current = ye;
+                EventHandler<XScrollButtonCancelEventArgs> current = scrollButtonClick;
                 do
                 {
                     original = current;
                     EventHandler<XScrollButtonCancelEventArgs> updated = (EventHandler<XScrollButtonCancelEventArgs>)Delegate.Combine(original, value);
-                    current = Interlocked.CompareExchange(ref ye, updated, original);
+                    current = Interlocked.CompareExchange(ref scrollButtonClick, updated, original);
                 }
                 while ((object)current != original);
             }
             remove
             {
                 EventHandler<XScrollButtonCancelEventArgs> original;
-                EventHandler<XScrollButtonCancelEventArgs> current = ye;
+                EventHandler<XScrollButtonCancelEventArgs> current = scrollButtonClick;
                 do
                 {
                     original = current;
                     EventHandler<XScrollButtonCancelEventArgs> updated = (EventHandler<XScrollButtonCancelEventArgs>)Delegate.Remove(original, value);
-                    current = Interlocked.CompareExchange(ref ye, updated, original);
+                    current = Interlocked.CompareExchange(ref scrollButtonClick, updated, original);
                 }
                 while ((object)current != original);
             }
@@ -400,24 +400,24 @@ namespace QuateTia.RalreTro
                 // Same compare-exchange retry loop as TabMouseClick, applied to the TabScrolling
                 // handler list.
                 EventHandler<XTabScrollCancelEventArgs> original;
-                EventHandler<XTabScrollCancelEventArgs> current = yf;
+                EventHandler<XTabScrollCancelEventArgs> current = tabScrolling;
                 do
                 {
                     original = current;
                     EventHandler<XTabScrollCancelEventArgs> updated = (EventHandler<XTabScrollCancelEventArgs>)Delegate.Combine(original, value);
-                    current = Interlocked.CompareExchange(ref yf, updated, original);
+                    current = Interlocked.CompareExchange(ref tabScrolling, updated, original);
                 }
                 while ((object)current != original);
             }
             remove
             {
                 EventHandler<XTabScrollCancelEventArgs> original;
-                EventHandler<XTabScrollCancelEventArgs> current = yf;
+                EventHandler<XTabScrollCancelEventArgs> current = tabScrolling;
                 do
                 {
                     original = current;
                     EventHandler<XTabScrollCancelEventArgs> updated = (EventHandler<XTabScrollCancelEventArgs>)Delegate.Remove(original, value);
-                    current = Interlocked.CompareExchange(ref yf, updated, original);
+                    current = Interlocked.CompareExchange(ref tabScrolling, updated, original);
                 }
                 while ((object)current != original);
             }
@@ -430,24 +430,24 @@ namespace QuateTia.RalreTro
                 // Same compare-exchange retry loop as TabMouseClick, applied to the TabScrolled
                 // handler list.
                 EventHandler<XTabScrollEventArgs> original;
-                EventHandler<XTabScrollEventArgs> current = yg;
+                EventHandler<XTabScrollEventArgs> current = tabScrolled;
                 do
                 {
                     original = current;
                     EventHandler<XTabScrollEventArgs> updated = (EventHandler<XTabScrollEventArgs>)Delegate.Combine(original, value);
-                    current = Interlocked.CompareExchange(ref yg, updated, original);
+                    current = Interlocked.CompareExchange(ref tabScrolled, updated, original);
                 }
                 while ((object)current != original);
             }
             remove
             {
                 EventHandler<XTabScrollEventArgs> original;
-                EventHandler<XTabScrollEventArgs> current = yg;
+                EventHandler<XTabScrollEventArgs> current = tabScrolled;
                 do
                 {
                     original = current;
                     EventHandler<XTabScrollEventArgs> updated = (EventHandler<XTabScrollEventArgs>)Delegate.Remove(original, value);
-                    current = Interlocked.CompareExchange(ref yg, updated, original);
+                    current = Interlocked.CompareExchange(ref tabScrolled, updated, original);
                 }
                 while ((object)current != original);
             }
@@ -464,24 +464,24 @@ namespace QuateTia.RalreTro
                 // Same compare-exchange retry loop as TabMouseClick, applied to the ThemeChanged
                 // handler list.
                 EventHandler original;
-                EventHandler current = yh;
+                EventHandler current = themeChanged;
                 do
                 {
                     original = current;
                     EventHandler updated = (EventHandler)Delegate.Combine(original, value);
-                    current = Interlocked.CompareExchange(ref yh, updated, original);
+                    current = Interlocked.CompareExchange(ref themeChanged, updated, original);
                 }
                 while ((object)current != original);
             }
             remove
             {
                 EventHandler original;
-                EventHandler current = yh;
+                EventHandler current = themeChanged;
                 do
                 {
                     original = current;
                     EventHandler updated = (EventHandler)Delegate.Remove(original, value);
-                    current = Interlocked.CompareExchange(ref yh, updated, original);
+                    current = Interlocked.CompareExchange(ref themeChanged, updated, original);
                 }
                 while ((object)current != original);
             }
@@ -497,24 +497,24 @@ namespace QuateTia.RalreTro
                 // Same compare-exchange retry loop as TabMouseClick, applied to the
                 // TabPaddingChanged handler list.
                 EventHandler original;
-                EventHandler current = yi;
+                EventHandler current = tabPaddingChanged;
                 do
                 {
                     original = current;
                     EventHandler updated = (EventHandler)Delegate.Combine(original, value);
-                    current = Interlocked.CompareExchange(ref yi, updated, original);
+                    current = Interlocked.CompareExchange(ref tabPaddingChanged, updated, original);
                 }
                 while ((object)current != original);
             }
             remove
             {
                 EventHandler original;
-                EventHandler current = yi;
+                EventHandler current = tabPaddingChanged;
                 do
                 {
                     original = current;
                     EventHandler updated = (EventHandler)Delegate.Remove(original, value);
-                    current = Interlocked.CompareExchange(ref yi, updated, original);
+                    current = Interlocked.CompareExchange(ref tabPaddingChanged, updated, original);
                 }
                 while ((object)current != original);
             }
@@ -530,24 +530,24 @@ namespace QuateTia.RalreTro
                 // Same compare-exchange retry loop as TabMouseClick, applied to the
                 // TabMarginChanged handler list.
                 EventHandler original;
-                EventHandler current = yj;
+                EventHandler current = tabMarginChanged;
                 do
                 {
                     original = current;
                     EventHandler updated = (EventHandler)Delegate.Combine(original, value);
-                    current = Interlocked.CompareExchange(ref yj, updated, original);
+                    current = Interlocked.CompareExchange(ref tabMarginChanged, updated, original);
                 }
                 while ((object)current != original);
             }
             remove
             {
                 EventHandler original;
-                EventHandler current = yj;
+                EventHandler current = tabMarginChanged;
                 do
                 {
                     original = current;
                     EventHandler updated = (EventHandler)Delegate.Remove(original, value);
-                    current = Interlocked.CompareExchange(ref yj, updated, original);
+                    current = Interlocked.CompareExchange(ref tabMarginChanged, updated, original);
                 }
                 while ((object)current != original);
             }
@@ -563,24 +563,24 @@ namespace QuateTia.RalreTro
                 // Same compare-exchange retry loop as TabMouseClick, applied to the
                 // TabMaxTextWidthChanged handler list.
                 EventHandler original;
-                EventHandler current = yk;
+                EventHandler current = tabMaxTextWidthChanged;
                 do
                 {
                     original = current;
                     EventHandler updated = (EventHandler)Delegate.Combine(original, value);
-                    current = Interlocked.CompareExchange(ref yk, updated, original);
+                    current = Interlocked.CompareExchange(ref tabMaxTextWidthChanged, updated, original);
                 }
                 while ((object)current != original);
             }
             remove
             {
                 EventHandler original;
-                EventHandler current = yk;
+                EventHandler current = tabMaxTextWidthChanged;
                 do
                 {
                     original = current;
                     EventHandler updated = (EventHandler)Delegate.Remove(original, value);
-                    current = Interlocked.CompareExchange(ref yk, updated, original);
+                    current = Interlocked.CompareExchange(ref tabMaxTextWidthChanged, updated, original);
                 }
                 while ((object)current != original);
             }
@@ -593,12 +593,12 @@ namespace QuateTia.RalreTro
         [Category("AppearanceForTabs")]
         public Color TabBackColor
         {
-            get => vl;
+            get => tabBackColor;
             set
             {
                 // There is no equality check, so every assignment repaints the tabs and raises the
                 // change notification, even for the same color.
-                vl = value;
+                tabBackColor = value;
                 InvalidateTabs(false);
                 OnTabBackColorChanged();
             }
@@ -609,12 +609,12 @@ namespace QuateTia.RalreTro
         [Description("Fore color for all tabs.")]
         public Color TabForeColor
         {
-            get => vm;
+            get => tabForeColor;
             set
             {
                 // As with TabBackColor, every assignment repaints and notifies, even when the
                 // color is unchanged.
-                vm = value;
+                tabForeColor = value;
                 InvalidateTabs(false);
                 OnTabForeColorChanged();
             }

@@ -13,9 +13,9 @@ namespace QuateTia.RalreTro
     [DesignerCategory("QuateTia.RalreTro")]
     public partial class XTabControl : Control
     {
-        private static readonly bool sharedFlag1;
-        private static readonly bool sharedFlag2;
-        private static readonly bool sharedFlag3;
+        private static readonly bool runningOnWindows;
+        private static readonly bool runningOnMono;
+        private static readonly bool runningOnVisualStudio;
 
         private readonly ControlState controlState;
 
@@ -83,7 +83,7 @@ namespace QuateTia.RalreTro
         private bool showTabPagesListButton;
         private bool showCloseTabPagesButton;
         private XTabCloseButtonVisibleType closeButtonVisibleType;
-        private XTabCloseButtonPositions closeButtonPosition;
+        private XTabCloseButtonPositions closeButtonPositions;
         private System.Drawing.Image closeButtonImage;
         private System.Drawing.Image closeButtonHotImage;
         private System.Drawing.Image closeButtonPressedImage;
@@ -107,7 +107,7 @@ namespace QuateTia.RalreTro
         #region Внешний вид.
 
         private XTabAppearance appearance;
-        private XTabThemeBase theme;
+        private XTabThemeBase tabTheme;
         private XTabPage closingTabPage;
         #endregion
 
