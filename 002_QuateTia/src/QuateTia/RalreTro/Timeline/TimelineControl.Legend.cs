@@ -4,12 +4,12 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using QuateTia.RalreTro;
 
-namespace c
+namespace QuateTia.RalreTro.Timeline
 {
 /// <summary>
 /// This class represents the element that is drawn on the top of the <see cref="TimelineControl"/> control.
 /// </summary>
-internal class n : f
+internal class TimelineControlRule : Element
 {
 	/// <summary>
 	/// Heigth of the legend in pixels (unscaled).
@@ -31,7 +31,7 @@ internal class n : f
 	/// </summary>
 	/// <param name="timelineControl">TimelineControl the element is drawn on.</param>
 	/// <param name="defaultColor">Default color of the media node.</param>
-	public n(TimelineControl timelineControl, Color defaultColor)
+	public TimelineControlRule(TimelineControl timelineControl, Color defaultColor)
 		: base(timelineControl)
 	{
 		Color = defaultColor;
@@ -41,7 +41,7 @@ internal class n : f
 	/// Hight of the element in pixels. This value is scaled by the system based on the screen
 	/// DPI.
 	/// </summary>
-	public int bbm
+	public int Height
 	{
 		get
 		{
@@ -77,15 +77,15 @@ internal class n : f
 	/// </summary>
 	public void Refresh()
 	{
-		__n1f5b1b0e1ed768e425c94705();
-		__nc08e4186978212018f183556();
+		RebuildArtwork();
+		Invalidate();
 	}
 
-	protected override void __n1f5b1b0e1ed768e425c94705()
+	protected override void RebuildArtwork()
 	{
 		// The bitmap matches the client width, so it has to be rebuilt when the control is
 		// resized.
-		Bitmap bitmap = new Bitmap(TimelineControl.ClientSize.Width, bbm);
+		Bitmap bitmap = new Bitmap(TimelineControl.ClientSize.Width, Height);
 		Graphics graphics = Graphics.FromImage(bitmap);
 		try
 		{
@@ -126,13 +126,13 @@ internal class n : f
 				graphics.Dispose();
 			}
 		}
-		if (dr != null)
+		if (Picture != null)
 		{
-			dr.Dispose();
-			dr = null;
+			Picture.Dispose();
+			Picture = null;
 		}
-		dr = bitmap;
-		ds = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
+		Picture = bitmap;
+		PictureBounds = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
 	}
 
 	protected override void Dispose(bool disposing)
@@ -164,7 +164,7 @@ internal class n : f
 	/// <summary>
 	/// Static constructor.
 	/// </summary>
-	static n()
+	static TimelineControlRule()
 	{
 		legendFont = new Font("Segoe UI", 8f, FontStyle.Regular);
 	}

@@ -4,12 +4,12 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using QuateTia.RalreTro;
 
-namespace c
+namespace QuateTia.RalreTro.Timeline
 {
 /// <summary>
 /// This class represents the element that is drawn in the <see cref="TimelineControl"/> control.
 /// </summary>
-internal class j : f
+internal class TimelineControlMedia : Element
 {
 	private static readonly Pen borderPen;
 
@@ -28,7 +28,7 @@ internal class j : f
 	/// <param name="duration">Total duration in seconds.</param>
 	/// <param name="clip">Clip to be represented</param>
 	/// <param name="defaultColor">Default color of the media node.</param>
-	public j(TimelineControl timelineControl, double duration, TcClip clip, Color defaultColor)
+	public TimelineControlMedia(TimelineControl timelineControl, double duration, TcClip clip, Color defaultColor)
 		: base(timelineControl)
 	{
 		mediaDuration = duration;
@@ -50,7 +50,7 @@ internal class j : f
 	/// <summary>
 	/// The duration of the media file in seconds.
 	/// </summary>
-	public double bbe => mediaDuration;
+	public double TotalDuration => mediaDuration;
 
 	/// <summary>
 	/// Length in seconds of the clip.
@@ -60,7 +60,7 @@ internal class j : f
 	/// <summary>
 	/// Start time in seconds of the clip .
 	/// </summary>
-	public double bbf
+	public double ClipStart
 	{
 		get
 		{
@@ -95,7 +95,7 @@ internal class j : f
 	/// <summary>
 	/// End time in seconds of the clip.
 	/// </summary>
-	public double bbg
+	public double ClipEnd
 	{
 		get
 		{
@@ -113,9 +113,9 @@ internal class j : f
 			{
 				value = currentClip.ClipStart + 1.0;
 			}
-			else if (value > bbe)
+			else if (value > TotalDuration)
 			{
-				value = bbe;
+				value = TotalDuration;
 			}
 			// As with the start, the value returned by gp wins over the clamped value.
 			double num = TimelineControl.gp(TcResizeType.Right, value);
@@ -151,59 +151,59 @@ internal class j : f
 	/// <summary>
 	/// Gets the total width in pixels.
 	/// </summary>
-	internal int bbh
+	internal int TotalDurationInPixels
 	{
 		get
 		{
 			// The duration cancels out, so this is the control width, e.g. 600 px for any
 			// duration, truncated. A zero duration gives NaN before the cast.
-			return (int)(bbe * (double)TimelineControl.Width / bbe);
+			return (int)(TotalDuration * (double)TimelineControl.Width / TotalDuration);
 		}
 	}
 
 	/// <summary>
 	/// Gets the clip width in pixels.
 	/// </summary>
-	internal int bbi
+	internal int DurationInPixels
 	{
 		get
 		{
 			// Seconds map linearly to pixels. For example, a 30 s clip in a 120 s media on a 600
 			// px control is 150 px wide.
-			return (int)(Duration * (double)TimelineControl.Width / bbe);
+			return (int)(Duration * (double)TimelineControl.Width / TotalDuration);
 		}
 	}
 
 	/// <summary>
 	/// Gets or sets the left position of the clip represented by this element in pixels.
 	/// </summary>
-	internal int bbj
+	internal int ClipStartInPixels
 	{
 		get
 		{
-			return (int)(bbf * (double)TimelineControl.Width / bbe);
+			return (int)(ClipStart * (double)TimelineControl.Width / TotalDuration);
 		}
 		set
 		{
 			// Inverse of the getter. Pixel 150 on a 600 px control with 120 s of media sets the
 			// start to 30 s. Snapping and clamping happen in the start setter.
-			bbf = (double)value * bbe / (double)TimelineControl.Width;
+			ClipStart = (double)value * TotalDuration / (double)TimelineControl.Width;
 		}
 	}
 
 	/// <summary>
 	/// Gets or sets the right position of the clip represented by this element in pixels.
 	/// </summary>
-	internal int bbk
+	internal int ClipEndInPixels
 	{
 		get
 		{
-			return (int)(bbg * (double)TimelineControl.Width / bbe);
+			return (int)(ClipEnd * (double)TimelineControl.Width / TotalDuration);
 		}
 		set
 		{
 			// Inverse mapping for the end. The end setter still clamps and snaps the result.
-			bbg = (double)value * bbe / (double)TimelineControl.Width;
+			ClipEnd = (double)value * TotalDuration / (double)TimelineControl.Width;
 		}
 	}
 
@@ -215,9 +215,9 @@ internal class j : f
 		// Invalidates the old bounds before the bitmap and bounds are rebuilt, then invalidates
 		// the new bounds. That way both the old and new areas get repainted when the clip moves or
 		// shrinks.
-		__nc08e4186978212018f183556();
-		__n1f5b1b0e1ed768e425c94705();
-		__nc08e4186978212018f183556();
+		Invalidate();
+		RebuildArtwork();
+		Invalidate();
 	}
 
 	/// <summary>
@@ -234,7 +234,7 @@ internal class j : f
 		Rectangle rectangle = new Rectangle(e.X, e.Y, 1, 1);
 		// A cheap bounds test runs before the grip rectangles are built. A press outside the
 		// element never starts a resize.
-		if (!__n43618bbabe58a58e8b1123e8(rectangle))
+		if (!IsInRect(rectangle))
 		{
 			return false;
 		}
@@ -242,12 +242,12 @@ internal class j : f
 		// The left grip is tested first, so when the two grips touch, the left side wins.
 		if (leftGrip.IntersectsWith(rectangle))
 		{
-			TimelineControl.bbn.fr(this, TcResizeType.Left);
+			TimelineControl.RESIZE.StartResize(this, TcResizeType.Left);
 			return true;
 		}
 		if (rightGrip.IntersectsWith(rectangle))
 		{
-			TimelineControl.bbn.fr(this, TcResizeType.Right);
+			TimelineControl.RESIZE.StartResize(this, TcResizeType.Right);
 			return true;
 		}
 		return false;
@@ -267,12 +267,12 @@ internal class j : f
 		if (!TimelineControl.ReadOnly)
 		{
 			Point point = e.Location;
-			// Only points below the legend band, at bbr, can hit a grip. Above it the cursor is
+			// Only points below the legend band, at EmptyTopBar, can hit a grip. Above it the cursor is
 			// reset.
-			if (point.Y > TimelineControl.bbr)
+			if (point.Y > TimelineControl.EmptyTopBar)
 			{
 				Rectangle rectangle = new Rectangle(e.X, e.Y, 1, 1);
-				if (!__n43618bbabe58a58e8b1123e8(rectangle))
+				if (!IsInRect(rectangle))
 				{
 					TimelineControl.Cursor = Cursors.Default;
 					return false;
@@ -301,11 +301,11 @@ internal class j : f
 		}
 	}
 
-	protected override void __n1f5b1b0e1ed768e425c94705()
+	protected override void RebuildArtwork()
 	{
 		// The bitmap width equals the clip width. A clip narrower than one pixel gives a zero
 		// width, which Bitmap rejects.
-		Bitmap bitmap = new Bitmap(bbi, TimelineControl.TrackHeight);
+		Bitmap bitmap = new Bitmap(DurationInPixels, TimelineControl.TrackHeight);
 		Graphics graphics = Graphics.FromImage(bitmap);
 		try
 		{
@@ -335,13 +335,13 @@ internal class j : f
 				graphics.Dispose();
 			}
 		}
-		if (dr != null)
+		if (Picture != null)
 		{
-			dr.Dispose();
+			Picture.Dispose();
 		}
-		dr = bitmap;
+		Picture = bitmap;
 		// The element's bounds follow the clip's pixel start and sit just below the legend.
-		ds = new Rectangle(bbj, TimelineControl.bbr, dr.Width, dr.Height);
+		PictureBounds = new Rectangle(ClipStartInPixels, TimelineControl.EmptyTopBar, Picture.Width, Picture.Height);
 	}
 
 	/// <summary>
@@ -352,10 +352,10 @@ internal class j : f
 	private void GetGrips(out Rectangle leftGrip, out Rectangle rightGrip)
 	{
 		// Each grip is at most gripWidth pixels wide, and never wider than the clip itself.
-		int num = Math.Min(gripWidth, ds.Width);
-		leftGrip = ds;
+		int num = Math.Min(gripWidth, PictureBounds.Width);
+		leftGrip = PictureBounds;
 		leftGrip.Width = num;
-		rightGrip = ds;
+		rightGrip = PictureBounds;
 		rightGrip.X += rightGrip.Width - num;
 		rightGrip.Width = num;
 		AdjustGrips(ref leftGrip, ref rightGrip);
@@ -376,7 +376,7 @@ internal class j : f
 		}
 		// When the clip sits closer to the media end than to the start, the right grip shrinks.
 		// This keeps the grip facing the nearer edge usable.
-		if (bbf > bbe - bbg)
+		if (ClipStart > TotalDuration - ClipEnd)
 		{
 			if (rightGrip.Width <= -num)
 			{
@@ -400,7 +400,7 @@ internal class j : f
 	/// <summary>
 	/// Static constructor.
 	/// </summary>
-	static j()
+	static TimelineControlMedia()
 	{
 		// Pens.White is a shared system pen. It is never disposed here.
 		borderPen = Pens.White;
@@ -410,11 +410,11 @@ internal class j : f
 /// <summary>
 /// This class represents the element that is drawn while a clip resizing is performed.
 /// </summary>
-internal class k : f
+internal class TimelineControlResize : Element
 {
 	private Pen pen;
 
-	private j media;
+	private TimelineControlMedia media;
 
 	private TcResizeType currentResizeType;
 
@@ -423,7 +423,7 @@ internal class k : f
 	/// </summary>
 	/// <param name="timelineControl">TimelineControl the element is drawn on.</param>
 	/// <param name="defaultColor">Default color of the media node.</param>
-	public k(TimelineControl timelineControl, Color defaultColor)
+	public TimelineControlResize(TimelineControl timelineControl, Color defaultColor)
 		: base(timelineControl)
 	{
 		Color = defaultColor;
@@ -432,7 +432,7 @@ internal class k : f
 	/// <summary>
 	/// Represents 'none' if not resizing.  If ResizeType is resizing, returns the left or right side being resized.
 	/// </summary>
-	public TcResizeType bbl => currentResizeType;
+	public TcResizeType ResizeType => currentResizeType;
 
 	/// <summary>
 	/// Color of the ResizeBox.
@@ -459,7 +459,7 @@ internal class k : f
 	/// </summary>
 	/// <param name="media">The MediaElement element representing the Media Content.</param>
 	/// <param name="resizeType">Which side or none is being resized.</param>
-	public void fr(j media, TcResizeType resizeType)
+	public void StartResize(TimelineControlMedia media, TcResizeType resizeType)
 	{
 		// A resize starts only from the idle state. A second press during a drag is ignored.
 		if (resizeType == TcResizeType.None || currentResizeType != TcResizeType.None)
@@ -468,7 +468,7 @@ internal class k : f
 		}
 		// The control is asked first with the side and its current time, and can refuse to let the
 		// resize start.
-		bool num = (resizeType == TcResizeType.Left) ? TimelineControl.go(resizeType, media.bbf) : TimelineControl.go(resizeType, media.bbg);
+		bool num = (resizeType == TcResizeType.Left) ? TimelineControl.FireMediaResize(resizeType, media.ClipStart) : TimelineControl.FireMediaResize(resizeType, media.ClipEnd);
 		if (!num)
 		{
 			return;
@@ -476,15 +476,15 @@ internal class k : f
 		this.media = media;
 		currentResizeType = resizeType;
 		// The preview bitmap is built from the media's current bounds before it is shown.
-		__n1f5b1b0e1ed768e425c94705();
-		__nc08e4186978212018f183556();
+		RebuildArtwork();
+		Invalidate();
 		TimelineControl.Cursor = Cursors.SizeWE;
 	}
 
 	/// <summary>
 	/// Cancels the resizing.
 	/// </summary>
-	public void ft()
+	public void StopResize()
 	{
 		if (currentResizeType == TcResizeType.None)
 		{
@@ -492,15 +492,15 @@ internal class k : f
 		}
 		media = null;
 		currentResizeType = TcResizeType.None;
-		if (dr != null)
+		if (Picture != null)
 		{
-			dr.Dispose();
-			dr = null;
+			Picture.Dispose();
+			Picture = null;
 		}
-		__nc08e4186978212018f183556();
+		Invalidate();
 		TimelineControl.Cursor = Cursors.Default;
 		// Tells the control the resize has ended. The return value is not used here.
-		TimelineControl.go(TcResizeType.None, 0.0);
+		TimelineControl.FireMediaResize(TcResizeType.None, 0.0);
 	}
 
 	/// <summary>
@@ -516,7 +516,7 @@ internal class k : f
 		}
 		// The outline is drawn one pixel smaller so its right and bottom edges stay inside the
 		// bounds.
-		e.Graphics.DrawRectangle(pen, ds.X, ds.Y, ds.Width - 1, ds.Height - 1);
+		e.Graphics.DrawRectangle(pen, PictureBounds.X, PictureBounds.Y, PictureBounds.Width - 1, PictureBounds.Height - 1);
 		return true;
 	}
 
@@ -540,7 +540,7 @@ internal class k : f
 		// left button cancels the drag.
 		if (e.Button != MouseButtons.Left)
 		{
-			ft();
+			StopResize();
 			return false;
 		}
 		int num = e.X;
@@ -584,19 +584,19 @@ internal class k : f
 		case TcResizeType.Left:
 			// The preview's pixel edge is written back as time. The setter then clamps and snaps
 			// it, and the snapped position is reported to the control.
-			media.bbj = ds.Left;
-			timelineControl.bbs = media.bbj;
+			media.ClipStartInPixels = PictureBounds.Left;
+			timelineControl.CursorPositionInPixel = media.ClipStartInPixels;
 			break;
 		case TcResizeType.Right:
-			media.bbk = ds.Right;
-			timelineControl.bbs = media.bbk;
+			media.ClipEndInPixels = PictureBounds.Right;
+			timelineControl.CursorPositionInPixel = media.ClipEndInPixels;
 			break;
 		}
-		ft();
+		StopResize();
 		return true;
 	}
 
-	protected override void __n1f5b1b0e1ed768e425c94705()
+	protected override void RebuildArtwork()
 	{
 		TimelineControl timelineControl = TimelineControl;
 		if (timelineControl == null || timelineControl.ReadOnly)
@@ -605,7 +605,7 @@ internal class k : f
 		}
 		// The bitmap spans the full control width while the bounds use the clip width. Only the
 		// part inside the bounds is shown.
-		Bitmap bitmap = new Bitmap(media.bbh, timelineControl.TrackHeight);
+		Bitmap bitmap = new Bitmap(media.TotalDurationInPixels, timelineControl.TrackHeight);
 		Graphics graphics = Graphics.FromImage(bitmap);
 		try
 		{
@@ -630,12 +630,12 @@ internal class k : f
 				graphics.Dispose();
 			}
 		}
-		if (dr != null)
+		if (Picture != null)
 		{
-			dr.Dispose();
+			Picture.Dispose();
 		}
-		dr = bitmap;
-		ds = new Rectangle(media.bbj, timelineControl.bbr, media.bbi, bitmap.Height);
+		Picture = bitmap;
+		PictureBounds = new Rectangle(media.ClipStartInPixels, timelineControl.EmptyTopBar, media.DurationInPixels, bitmap.Height);
 	}
 
 	protected override void Dispose(bool disposing)
@@ -665,25 +665,25 @@ internal class k : f
 		{
 			posX = num;
 		}
-		int clipRight = media.bbk;
+		int clipRight = media.ClipEndInPixels;
 		// The left edge stays at least one pixel before the clip's right edge.
 		if (posX >= clipRight)
 		{
 			posX = clipRight - 1;
 		}
 		// Invalidates the old preview area before the bounds change.
-		__nc08e4186978212018f183556();
-		if (ds.X == posX)
+		Invalidate();
+		if (PictureBounds.X == posX)
 		{
 			return;
 		}
-		int num2 = posX - ds.X;
-		ds.X = posX;
+		int num2 = posX - PictureBounds.X;
+		PictureBounds.X = posX;
 		// The right edge stays fixed while the left edge moves. For example, moving X from 100 to
 		// 90 adds 10 px of width.
-		ds.Width -= num2;
-		__nc08e4186978212018f183556();
-		timelineControl.bbs = posX;
+		PictureBounds.Width -= num2;
+		Invalidate();
+		timelineControl.CursorPositionInPixel = posX;
 	}
 
 	/// <summary>
@@ -697,27 +697,27 @@ internal class k : f
 		{
 			return;
 		}
-		int clipLeft = media.bbj;
+		int clipLeft = media.ClipStartInPixels;
 		if (posX <= clipLeft)
 		{
 			// The right edge stays at least one pixel after the clip's left edge and within the
 			// total width.
 			posX = clipLeft + 1;
 		}
-		int totalWidth = media.bbh;
+		int totalWidth = media.TotalDurationInPixels;
 		if (posX > totalWidth)
 		{
 			posX = totalWidth;
 		}
-		__nc08e4186978212018f183556();
-		int num = posX - (ds.X + ds.Width);
+		Invalidate();
+		int num = posX - (PictureBounds.X + PictureBounds.Width);
 		if (num == 0)
 		{
 			return;
 		}
-		ds.Width += num;
-		__nc08e4186978212018f183556();
-		timelineControl.bbs = posX;
+		PictureBounds.Width += num;
+		Invalidate();
+		timelineControl.CursorPositionInPixel = posX;
 	}
 }
 }
