@@ -45,8 +45,7 @@ internal class TimelineControlRule : Element
 	{
 		get
 		{
-			// This must match LegendHeight. The literal is used here instead of the constant.
-			return (int)(17f * TimelineControl.ScaleFactor.Height);
+			return (int)(LegendHeight * TimelineControl.ScaleFactor.Height);
 		}
 	}
 
