@@ -633,21 +633,21 @@ namespace Obrovio
                     break;
             }
 
-            int diffScreenLocationY = 0;
+            int cursorOffset = 0;
             // Uses the screen that holds the parent form when there is one, otherwise the screen
             // that contains the target point.
             var wa = (parentForm != null ? Screen.FromControl(parentForm) : Screen.FromPoint(targetBounds.Location)).WorkingArea;
             if (Left < wa.Left)
             {
-                // Despite its name, this value is the horizontal or vertical shift passed as
-                // cursorOffset. When several edges overflow, the last check wins.
-                diffScreenLocationY = Left - wa.Left;
+                // The shift moves the arrow back over the target. When several edges overflow,
+                // the last check wins.
+                cursorOffset = Left - wa.Left;
                 Left = wa.Left;
             }
 
             if (Right > wa.Right)
             {
-                diffScreenLocationY = Right - wa.Right;
+                cursorOffset = Right - wa.Right;
                 // Pushing the form left by d means a positive d here; the tip offset keeps the
                 // arrow over the target after the shift.
                 Left = wa.Right - Width;
@@ -659,7 +659,7 @@ namespace Obrovio
             {
                 if (verticalArrow)
                 {
-                    diffScreenLocationY = Top - wa.Top;
+                    cursorOffset = Top - wa.Top;
                 }
 
                 Top = wa.Top;
@@ -670,7 +670,7 @@ namespace Obrovio
                 overflowsBottom = true;
                 if (verticalArrow)
                 {
-                    diffScreenLocationY = Bottom - wa.Bottom;
+                    cursorOffset = Bottom - wa.Bottom;
                 }
 
                 Top = wa.Bottom - Height;
@@ -678,12 +678,12 @@ namespace Obrovio
 
             // The region path is disposed right away; the Region is not released before being
             // replaced.
-            using (var path = CreatePath(false, diffScreenLocationY))
+            using (var path = CreatePath(false, cursorOffset))
             {
                 Region = new Region(path);
             }
 
-            this.path = CreatePath(true, diffScreenLocationY);
+            this.path = CreatePath(true, cursorOffset);
 
             // If an Under popup overflows the bottom and fits above the target, layout runs again
             // as Above. This recursion happens at most once because the style changes.
