@@ -799,10 +799,7 @@ public class XButtonBase : Control
                             if (this.State == XButtonState.Normal)
                             {
                                 t.Dispose();
-                                if (this.hitTestTimer == t)
-                                {
-                                    this.hitTestTimer = null;
-                                }
+                                this.hitTestTimer = null;
                             }
                         };
                         this.hitTestTimer = t;
