@@ -183,6 +183,12 @@ public class ValueControlTests
             animator.FrameChanged += (s, e) => { lock (animator.Sync) pixels.Add(image.GetPixel(0, 0).ToArgb()); };
             animator.Add(image);
             ParentSession.Pump(500);
+            // Adds from two threads at once all count: the image leaves with the last Remove only.
+            var start = new Barrier(2);
+            var adders = Enumerable.Range(0, 2).Select(_ => new Thread(() => { start.SignalAndWait(); for (var i = 0; i < 1000000; i++) animator.Add(image); })).ToList();
+            adders.ForEach(t => t.Start());
+            adders.ForEach(t => t.Join());
+            Assert.Equal(2000001, Enumerable.Range(1, 2000001).First(_ => animator.Remove(image)));
             animator.Dispose();
 
             Assert.True(XImagesAnimator.CanAnimate(image));

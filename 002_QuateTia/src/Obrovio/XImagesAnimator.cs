@@ -139,16 +139,16 @@ namespace Obrovio
 
 		public void Add(Image image)
 		{
-			if (!images.TryGetValue(image, out XAnimatedImage animatedImage))
-			{
-				animatedImage = new XAnimatedImage(image);
-			}
-			// Adding an image already present only raises its count; each Add needs a matching
-			// Remove before the image leaves the set.
-			animatedImage.RefCounter++;
-
 			lock (sync)
 			{
+				if (!images.TryGetValue(image, out XAnimatedImage animatedImage))
+				{
+					animatedImage = new XAnimatedImage(image);
+				}
+				// Adding an image already present only raises its count; each Add needs a matching
+				// Remove before the image leaves the set.
+				animatedImage.RefCounter++;
+
 				images[image] = animatedImage;
 
 				if (timer == null && enabled)

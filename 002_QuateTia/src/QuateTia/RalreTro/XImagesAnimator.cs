@@ -129,12 +129,12 @@ namespace QuateTia.RalreTro {
         /// </summary>
         public void Add(Image image) {
             Entry entry;
-            if (!images.TryGetValue(image, out entry)) {
-                entry = new Entry(image);
-            }
-
-            ++entry.RefCount;
             lock (sync) {
+                if (!images.TryGetValue(image, out entry)) {
+                    entry = new Entry(image);
+                }
+
+                ++entry.RefCount;
                 images[image] = entry;
                 if (timer == null && enabled) {
                     timer = new Timer(OnTimerTick, null,
