@@ -66,6 +66,12 @@ public class ValueControlTests
                 timeline.DrawToBitmap(picture, new Rectangle(Point.Empty, timeline.Size));
                 Assert.NotEqual(picture.GetPixel(50, 80), picture.GetPixel(300, 80));
             }
+            // With no CursorStartChange handler a press on the rule moves the cursor.
+            var press = timeline.PointToScreen(new Point(200, 5));
+            ParentSession.Mouse($"mousemove {press.X} {press.Y} mousedown 1 mouseup 1");
+            ParentSession.Pump(600);
+            Assert.InRange(timeline.CursorPosition, 35, 45);
+
             var raised = new List<string>();
             timeline.CursorStartChange += () => { raised.Add("CursorStartChange"); return true; };
             timeline.CursorChanging += position => raised.Add("CursorChanging");

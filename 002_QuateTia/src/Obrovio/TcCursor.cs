@@ -246,8 +246,8 @@ internal class TcCursor : TcBase
     /// <summary>Fires the CursorStartChange event.</summary>
     private bool FireCursorStartChange()
     {
-        // Only an explicit true from a handler allows the drag; no handler counts as refusal.
-        return CursorStartChange?.Invoke() == true;
+        // With no handler the drag is allowed; otherwise the handler's answer decides.
+        return CursorStartChange?.Invoke() ?? true;
     }
 
     /// <summary>Fires the CursorChanging event.</summary>

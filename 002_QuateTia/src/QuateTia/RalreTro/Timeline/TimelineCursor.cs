@@ -276,8 +276,7 @@ internal class TimelineCursor : Element
       if (e.Location.Y > TimelineControl.TimeMarkersHeight && !TimelineControl.ReadOnly)
         return;
 
-      // Returns false when a CursorStartChange handler refuses or when none is attached, and the
-      // press is then ignored.
+      // Returns false when a CursorStartChange handler refuses, and the press is then ignored.
       if (!RegisterMouseEvents(true))
         return;
 
@@ -378,7 +377,7 @@ internal class TimelineCursor : Element
     if ((CursorStartChange != null))
       return CursorStartChange();
 
-    return false;
+    return true;
   }
 
   /// <summary>
