@@ -141,6 +141,7 @@ namespace Obrovio
         /// <summary>ctor</summary>
         public XContextForm()
         {
+            Initialize(XLocationStyle.Under, null, false);
         }
 
         /// <summary>

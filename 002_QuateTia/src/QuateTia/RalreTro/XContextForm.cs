@@ -91,6 +91,7 @@ namespace QuateTia.RalreTro
 
         public XContextForm()
         {
+            SetParameter(XLocationStyle.Under, null, false);
         }
 
         /// <summary>
