@@ -130,7 +130,11 @@ public class ShortcutTests
     {
         // Tracked through its finalization, the object is gone only once its finalizer has run
         // and the heap has been collected again.
-        var weak = Unreachable();
+        // Made on a thread of its own, so that no stale slot of this thread's stack keeps it alive.
+        WeakReference weak = null;
+        var maker = new Thread(() => weak = Unreachable());
+        maker.Start();
+        maker.Join();
         NativeMethods.CollectMemory();
         Assert.False(weak.IsAlive);
     }
