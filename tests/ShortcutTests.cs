@@ -132,9 +132,7 @@ public class ShortcutTests
         // and the heap has been collected again.
         // Made on a thread of its own, so that no stale slot of this thread's stack keeps it alive.
         WeakReference weak = null;
-        var maker = new Thread(() => weak = Unreachable());
-        maker.Start();
-        maker.Join();
+        ParentSession.OffTheTestContext(() => weak = Unreachable());
         NativeMethods.CollectMemory();
         Assert.False(weak.IsAlive);
     }
